@@ -1,0 +1,727 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Runtime.Serialization.Json;
+using System.Security;
+using System.Security.Cryptography;
+using System.Security.Permissions;
+using System.Text;
+using System.Timers;
+using System.Windows;
+using System.Windows.Forms;
+using Datalogics.PDFL;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using CefSharp;
+using CefSharp.WinForms;
+using Workstation_Integration;
+using MessageBox = System.Windows.MessageBox;
+using Size = System.Drawing.Size;
+
+namespace OneTierClientApp
+{
+    public partial class DashboardWindow : System.Windows.Forms.Form, IDossierEditor, IDatasetEditor, IVisulizationEditor
+    {
+        #region Delegate definations
+        public delegate void InitializeComponentDelegate();
+        public delegate void MenuItemClickDelegate(object sender, EventArgs e);
+        #endregion
+        #region exposed methods
+        public delegate void ClickWithStringDelegate(string utf8String);
+        public delegate void SaveDelegate();
+        public delegate bool SaveDelegate_WS();
+        public delegate void ActivationResponseDelegate(uint result, string productCode);
+        public delegate void ShowNotificationDelegate(string title, string notification);
+
+        public delegate void ImportCustomVisualizationDelegate(string iJasFilePath);
+
+        public delegate void ExportToPdfDelegate(string exportType);
+        #endregion 
+
+        /// <summary>
+        /// This builds the whole window: the controller, the browser handlers, the localized menus,
+        /// the menu-id map, drag and drop, and the delegates. The iGUID argument goes to the
+        /// controller, while mGuid is given a new random value.
+        /// </summary>
+        protected void Init(MainAppForm iMainAppForm, ControllerManagerProxy iControllerMgr, string fileName, string iGUID, bool ibRecover)
+        {
+            InitializeComponent();
+            Guid guid = Guid.NewGuid();
+            mGuid = guid.ToString();
+            // The server version starts out empty and the busy count starts at zero.
+            mServerVersion = "";
+
+            mnBusyCount = 0;
+            mbRecover = ibRecover;
+
+            mPDFExportTaskCounter = 0;
+            // PDF export state starts with a task counter of zero and fresh task, option and
+            // margin objects.
+            mPDFTempFolder = getTemporaryPDFFolderPath();
+            mPDFExportTask = new PDFExportTask();
+            mPDFExportOptions = new PDFExportOptions();
+            mPDFExportMargins = new PDFExportMargins();
+
+            mMainAppForm = iMainAppForm;
+            controllerManager = iControllerMgr;
+
+            // Menu items are built with OwnerDraw turned off, so the system draws them.
+            mMainMenu = new MainMenu();
+
+            fileItem = new OneTierMenuItem();
+            fileItem.OwnerDraw = false;
+
+            serverItem = new OneTierMenuItem();
+            serverItem.OwnerDraw = false;
+
+            viewItem = new OneTierMenuItem();
+            viewItem.OwnerDraw = false;
+            // The view and style menus refresh their items each time they pop up.
+            viewItem.Popup += updateMenu_Click;
+
+            styleItem = new OneTierMenuItem();
+            styleItem.OwnerDraw = false;
+            styleItem.Popup += updateMenu_Click;
+
+            OneTierMenuItem helpItem = new OneTierMenuItem();
+            helpItem.OwnerDraw = false;
+
+            logoutItem = new OneTierMenuItem();
+            separatorItemForLogout = new OneTierMenuItem();
+
+            developerItem = new OneTierMenuItem();
+            developerItem.OwnerDraw = false;
+
+			// The mode must already be set before Init runs, because the controller is built from
+			// it here. This method never assigns mWindowMode, so the form always uses the value
+			// the caller put there.
+			bool isWorkstationExclusiveMode = this.mWindowMode == EnumDashboardWindowMode.EnumDashboardWindowWorkstationLive
+			                               || this.mWindowMode == EnumDashboardWindowMode.EnumDashboardWindowDataImport;
+            // The controller receives the view, logout, separator and style menu items while they
+            // are still empty. The localized text and child items are added further down, so the
+            // controller must not expect them to be filled in when it is constructed.
+            controller = new ControllerProxy(this.webBrowser, this.webBrowserPDF,
+                                                this.webBrowserPDF,
+                                                this.viewItem, this.logoutItem, this.separatorItemForLogout, this.styleItem,
+                                                mMainAppForm.GetControllerManager(), this, iGUID, (isWorkstationExclusiveMode ? true : false),
+                                                this.mDossierRestApi);
+            if (null == controller)
+            {
+                return;
+            }
+
+            // Registering this controller as the current one before the menus are built means
+            // later calls through the controller manager go to this window.
+            mMainAppForm.GetControllerManager().setCurrentController(controller);
+            mLoadingDataWindow = new LoadingDataWindow(controller);
+            // The loading window is added as an owned form, so it stays above this window and is
+            // minimized and closed with it.
+            this.AddOwnedForm(mLoadingDataWindow);
+
+            #region event handler
+            // The browser handlers are set before any page is loaded.
+            this.webBrowser.RequestHandler = new ClientRequestHandler(this, this.controller);
+            this.webBrowser.LoadHandler = new ClientLoadHandler();
+            this.webBrowser.DialogHandler = new FileDialogHandler();
+            Activated += new EventHandler(OnDashboardWindowActivated);
+			#endregion
+
+            // One buffer with a capacity of 255 is reused for every localized string. Each
+            // getLocaledString call writes into it, and the text is copied out with ToString
+            // before the next call. Any string longer than the capacity will be cut off at that
+            // limit.
+            System.Text.StringBuilder localedString = new System.Text.StringBuilder(255);
+
+            // The top-level captions are looked up through controllerManager, while the item
+            // captions below go through controller. Both are given the same buffer and capacity.
+            controllerManager.getLocaledString(1073782285u, localedString, localedString.Capacity);
+            fileItem.Text = localedString.ToString();
+
+            controllerManager.getLocaledString(1073782412u, localedString, localedString.Capacity);
+            serverItem.Text = localedString.ToString();
+
+            controllerManager.getLocaledString(1073782303u, localedString, localedString.Capacity);
+            viewItem.Text = localedString.ToString();
+
+            controllerManager.getLocaledString(1073782304u, localedString, localedString.Capacity);
+            styleItem.Text = localedString.ToString();
+
+            controllerManager.getLocaledString(1073782278u, localedString, localedString.Capacity);
+            helpItem.Text = localedString.ToString();
+
+            // for file menu
+            controller.getLocaledString(1073782299u, localedString, localedString.Capacity);
+            OneTierMenuItem newItem = new OneTierMenuItem();
+            newItem.Text = localedString.ToString();
+            // When ShowShortcut is true, the key combination appears next to the item's text.
+            newItem.Shortcut = Shortcut.CtrlN;
+            newItem.ShowShortcut = true;
+
+            newItem.Click += new EventHandler(newDocMenuItem_Click);
+            fileItem.MenuItems.Add(newItem);
+
+            controller.getLocaledString(1073782283u, localedString, localedString.Capacity);
+            // Appending "..." after the lookup marks items that open a dialog. The lookup is
+            // called before each Append, so the suffix never carries over from one item to the
+            // next.
+            localedString.Append("...");
+            OneTierMenuItem openItem = new OneTierMenuItem();
+            openItem.Text = localedString.ToString();
+            openItem.Shortcut = Shortcut.CtrlO;
+            openItem.ShowShortcut = true;
+            openItem.Click += new EventHandler(loadmstrMenuItem_Click);
+            fileItem.MenuItems.Add(openItem);
+
+            controller.getLocaledString(1073784834u, localedString, localedString.Capacity);
+            OneTierMenuItem openFromGalleryItem = new OneTierMenuItem();
+            openFromGalleryItem.Text = localedString.ToString();
+            openFromGalleryItem.Click += new EventHandler(openDashboardGallery_Click);
+            fileItem.MenuItems.Add(openFromGalleryItem);
+
+            controller.getLocaledString(1073782417u, localedString, localedString.Capacity);
+            localedString.Append("...");
+            OneTierMenuItem importEvrelorItem = new OneTierMenuItem();
+            importEvrelorItem.Text = localedString.ToString();
+            importEvrelorItem.Click += new EventHandler(importDashboardItem_Click);
+            fileItem.MenuItems.Add(importEvrelorItem);
+
+            OneTierMenuItem separatorItem1 = new OneTierMenuItem();
+            // A MenuItem whose text is "-" is drawn as a separator line.
+            separatorItem1.Text = "-";
+            fileItem.MenuItems.Add(separatorItem1);
+
+            controller.getLocaledString(1073782321u, localedString, localedString.Capacity);
+            localedString.Append("...");
+            OneTierMenuItem importDataItem = new OneTierMenuItem();
+            importDataItem.Text = localedString.ToString();
+            importDataItem.Shortcut = Shortcut.CtrlI;
+            importDataItem.ShowShortcut = true;
+            importDataItem.Click += new EventHandler(importDataMenuItem_Click);
+            fileItem.MenuItems.Add(importDataItem);
+
+            OneTierMenuItem separatorItemImport = new OneTierMenuItem();
+            separatorItemImport.Text = "-";
+            fileItem.MenuItems.Add(separatorItemImport);
+
+            controller.getLocaledString(1073784835u, localedString, localedString.Capacity);
+            OneTierMenuItem importCustomVizItem = new OneTierMenuItem();
+            importCustomVizItem.Text = localedString.ToString();
+            importCustomVizItem.Click += new EventHandler(importVizMenuItem_Click);
+            fileItem.MenuItems.Add(importCustomVizItem);
+
+            controller.getLocaledString(1073784836u, localedString, localedString.Capacity);
+            OneTierMenuItem importVizMenuItem = new OneTierMenuItem();
+            importVizMenuItem.Text = localedString.ToString();
+            importVizMenuItem.Click += new EventHandler(openVisGallery_Click);
+            fileItem.MenuItems.Add(importVizMenuItem);
+
+            OneTierMenuItem separatorItem4 = new OneTierMenuItem();
+            separatorItem4.Text = "-";
+            fileItem.MenuItems.Add(separatorItem4);
+
+            controller.getLocaledString(1073782284u, localedString, localedString.Capacity);
+            OneTierMenuItem saveItem = new OneTierMenuItem();
+            saveItem.Text = localedString.ToString();
+            saveItem.Shortcut = Shortcut.CtrlS;
+            saveItem.ShowShortcut = true;
+            saveItem.Click += new EventHandler(savemstrMenuItem_Click);
+            fileItem.MenuItems.Add(saveItem);
+
+            controller.getLocaledString(1073782322u, localedString, localedString.Capacity);
+            localedString.Append("...");
+            OneTierMenuItem saveAsItem = new OneTierMenuItem();
+            saveAsItem.Text = localedString.ToString();
+            saveAsItem.Shortcut = Shortcut.CtrlShiftS;
+            saveAsItem.ShowShortcut = true;
+            saveAsItem.Click += new EventHandler(saveasmstrMenuItem_Click);
+            fileItem.MenuItems.Add(saveAsItem);
+
+
+            // This uses the same resource id as Save As above, but it is a separate item with its
+            // own click handler and its own menu-map entry.
+            controller.getLocaledString(1073782322u, localedString, localedString.Capacity);
+            OneTierMenuItem savePromtOptionMenuItem = new OneTierMenuItem();
+            savePromtOptionMenuItem.Text = localedString.ToString();
+            savePromtOptionMenuItem.Click += new EventHandler(savePromptOptionMenuItem_Click);
+            fileItem.MenuItems.Add(savePromtOptionMenuItem);
+
+            OneTierMenuItem separatorItem2 = new OneTierMenuItem();
+            separatorItem2.Text = "-";
+            fileItem.MenuItems.Add(separatorItem2);
+
+            controller.getLocaledString(1073782317u, localedString, localedString.Capacity);
+            OneTierMenuItem exportToItem = new OneTierMenuItem();
+            exportToItem.Text = localedString.ToString();
+            // The Export To item has no click handler of its own. It only holds the PDF and image
+            // sub-items.
+            fileItem.MenuItems.Add(exportToItem);
+
+            controller.getLocaledString(1073782318u, localedString, localedString.Capacity);
+            OneTierMenuItem exportToPDFItem = new OneTierMenuItem();
+            exportToPDFItem.Text = localedString.ToString();
+            exportToPDFItem.Shortcut = Shortcut.CtrlShiftP;
+            exportToPDFItem.ShowShortcut = true;
+            exportToPDFItem.Click += new EventHandler(exportToPDFItem_Click);
+            exportToItem.MenuItems.Add(exportToPDFItem);
+
+            controller.getLocaledString(1073782319u, localedString, localedString.Capacity);
+            OneTierMenuItem exportToIMAGEItem = new OneTierMenuItem();
+            exportToIMAGEItem.Text = localedString.ToString();
+            exportToIMAGEItem.Shortcut = Shortcut.CtrlShiftI;
+            exportToIMAGEItem.ShowShortcut = true;
+            exportToIMAGEItem.Click += new EventHandler(exportToIMAGEItem_Click);
+            exportToItem.MenuItems.Add(exportToIMAGEItem);
+
+            controller.getLocaledString(1073784837u, localedString, localedString.Capacity);
+            OneTierMenuItem shareToGalleryItem = new OneTierMenuItem();
+            shareToGalleryItem.Text = localedString.ToString();
+            shareToGalleryItem.Click += new EventHandler(submitToGallery_Click);
+            fileItem.MenuItems.Add(shareToGalleryItem);
+
+            controller.getLocaledString(1073782394u, localedString, localedString.Capacity);
+            localedString.Append("...");
+            OneTierMenuItem dashboardPropertiesItem = new OneTierMenuItem();
+            dashboardPropertiesItem.Text = localedString.ToString();
+
+            dashboardPropertiesItem.Click += new EventHandler(dashboardPropertiesItem_Click);
+            fileItem.MenuItems.Add(dashboardPropertiesItem);
+
+            OneTierMenuItem separatorItem3 = new OneTierMenuItem();
+            separatorItem3.Text = "-";
+            fileItem.MenuItems.Add(separatorItem3);
+
+            controller.getLocaledString(1073782320u, localedString, localedString.Capacity);
+            localedString.Append("...");
+            OneTierMenuItem preferencesItem = new OneTierMenuItem();
+            preferencesItem.Text = localedString.ToString();
+
+            preferencesItem.Click += new EventHandler(preferencesItem_Click);
+            fileItem.MenuItems.Add(preferencesItem);
+
+            controller.getLocaledString(1073782286u, localedString, localedString.Capacity);
+            OneTierMenuItem quittoItem = new OneTierMenuItem();
+            quittoItem.Text = localedString.ToString();
+            quittoItem.Shortcut = Shortcut.CtrlQ;
+            quittoItem.ShowShortcut = true;
+            quittoItem.Click += new EventHandler(exitMenuItem_Click);
+            fileItem.MenuItems.Add(quittoItem);
+
+            // An empty or null file name leaves mFileName at whatever value it already had.
+            if (!string.IsNullOrEmpty(fileName))
+            {
+                mFileName = fileName;
+            }
+            #region serverpopupmenu
+
+            controller.getLocaledString(1073782408u, localedString, localedString.Capacity);
+            localedString.Append("...");
+            OneTierMenuItem addDatasetsFromServerItem = new OneTierMenuItem();
+            addDatasetsFromServerItem.Text = localedString.ToString();
+
+            addDatasetsFromServerItem.Click += new EventHandler(addDatasetsFromServerItem_Click);
+            serverItem.MenuItems.Add(addDatasetsFromServerItem);
+
+            controller.getLocaledString(1073782409u, localedString, localedString.Capacity);
+            localedString.Append("...");
+            OneTierMenuItem browseAllObjectsItem = new OneTierMenuItem();
+            browseAllObjectsItem.Text = localedString.ToString();
+            browseAllObjectsItem.Click += new EventHandler(browseAllObjects_Click);
+            serverItem.MenuItems.Add(browseAllObjectsItem);
+
+            controller.getLocaledString(1073782410u, localedString, localedString.Capacity);
+            localedString.Append("...");
+            OneTierMenuItem downloadFromServerItem = new OneTierMenuItem();
+            downloadFromServerItem.Text = localedString.ToString();
+            downloadFromServerItem.Click += new EventHandler(downloadFromServerItem_Click);
+            serverItem.MenuItems.Add(downloadFromServerItem);
+
+            controller.getLocaledString(1073782417u, localedString, localedString.Capacity);
+            localedString.Append("...");
+            OneTierMenuItem importFromServerItem = new OneTierMenuItem();
+            importFromServerItem.Text = localedString.ToString();
+            importFromServerItem.Click += new EventHandler(importFromServerItem_Click);
+            serverItem.MenuItems.Add(importFromServerItem);
+
+            controller.getLocaledString(1073782411u, localedString, localedString.Capacity);
+            localedString.Append("...");
+            OneTierMenuItem saveToServerItem = new OneTierMenuItem();
+            saveToServerItem.Text = localedString.ToString();
+            saveToServerItem.Click += new EventHandler(saveToServerItem_Click);
+            serverItem.MenuItems.Add(saveToServerItem);
+            // The logout separator and the logout item are created hidden. The same objects were
+            // handed to the controller, which can show them later.
+            separatorItemForLogout.Text = "-";
+            serverItem.MenuItems.Add(separatorItemForLogout);
+            separatorItemForLogout.Visible = false;
+
+            
+            controller.getLocaledString(1073782891u, localedString, localedString.Capacity);
+
+            logoutItem.Text = localedString.ToString();
+            logoutItem.Click += new EventHandler(logoutItem_Click);
+            serverItem.MenuItems.Add(logoutItem);
+            logoutItem.Visible = false;
+            #endregion
+            #region viewpopupmenu
+
+
+            //dataset Panel
+            controller.getLocaledString(1073782305u, localedString, localedString.Capacity);
+            OneTierMenuItem mDatasetPanelMenuItem = new OneTierMenuItem();
+            mDatasetPanelMenuItem.Text = localedString.ToString();
+            mDatasetPanelMenuItem.Click += new EventHandler(datasetPanelMenuItem_Click);
+            viewItem.MenuItems.Add(mDatasetPanelMenuItem);
+
+            //Editor Panel
+            controller.getLocaledString(1073782306u, localedString, localedString.Capacity);
+            OneTierMenuItem mEditorPanelMenuItem = new OneTierMenuItem();
+            mEditorPanelMenuItem.Text = localedString.ToString();
+            mEditorPanelMenuItem.Click += new EventHandler(editorPanelMenuItem_Click);
+            viewItem.MenuItems.Add(mEditorPanelMenuItem);
+
+            //Properties Panel
+            controller.getLocaledString(1073782524u, localedString, localedString.Capacity);
+            OneTierMenuItem mPropertiesPanelMenuItem = new OneTierMenuItem();
+            mPropertiesPanelMenuItem.Text = localedString.ToString();
+            mPropertiesPanelMenuItem.Click += new EventHandler(propertiesPanelMenuItem_Click);
+            viewItem.MenuItems.Add(mPropertiesPanelMenuItem);
+
+            //Filter Panel
+            controller.getLocaledString(1073782308u, localedString, localedString.Capacity);
+            OneTierMenuItem mFilterPanelMenuItem = new OneTierMenuItem();
+            mFilterPanelMenuItem.Text = localedString.ToString();
+            mFilterPanelMenuItem.Click += new EventHandler(filterPanelMenuItem_Click);
+            viewItem.MenuItems.Add(mFilterPanelMenuItem);
+
+            //Gallery Panel
+            controller.getLocaledString(1073782309u, localedString, localedString.Capacity);
+            OneTierMenuItem mGalleryPanelMenuItem = new OneTierMenuItem();
+            mGalleryPanelMenuItem.Text = localedString.ToString();
+            mGalleryPanelMenuItem.Click += new EventHandler(vizGalleryPanelMenuItem_Click);
+            viewItem.MenuItems.Add(mGalleryPanelMenuItem);
+
+            //Layers Panel
+            controller.getLocaledString(1073784866u, localedString, localedString.Capacity);
+            OneTierMenuItem mLayersPanelMenuItem = new OneTierMenuItem();
+            mLayersPanelMenuItem.Text = localedString.ToString();
+            mLayersPanelMenuItem.Click += new EventHandler(layersPanelMenuItem_Click);
+            viewItem.MenuItems.Add(mLayersPanelMenuItem);
+
+            //Page By Panel
+            controller.getLocaledString(1073782310u, localedString, localedString.Capacity);
+            OneTierMenuItem mPageByPanelMenuItem = new OneTierMenuItem();
+            mPageByPanelMenuItem.Text = localedString.ToString();
+            mPageByPanelMenuItem.Click += new EventHandler(pagebyPanelMenuItem_Click);
+            viewItem.MenuItems.Add(mPageByPanelMenuItem);
+
+            //TOC Panel
+            controller.getLocaledString(1073784847u, localedString, localedString.Capacity);
+            OneTierMenuItem mTocPanelMenuItem = new OneTierMenuItem();
+            mTocPanelMenuItem.Text = localedString.ToString();
+            mTocPanelMenuItem.Click += new EventHandler(TOCMenuItem_Click);
+            viewItem.MenuItems.Add(mTocPanelMenuItem);
+
+            OneTierMenuItem separatorItem = new OneTierMenuItem();
+            separatorItem.Text = "-";
+            viewItem.MenuItems.Add(separatorItem);
+
+
+            //presentation mode : full screen
+            if (!mPresentationModeOn)//full screen mode item
+            {
+                controller.getLocaledString(1073782313u, localedString, localedString.Capacity);
+            }
+            else //normal mode item
+            {
+                controller.getLocaledString(1073782315u, localedString, localedString.Capacity);
+            }
+            OneTierMenuItem presentationModeMenuItem = new OneTierMenuItem();
+            presentationModeMenuItem.Text = localedString.ToString();
+            presentationModeMenuItem.Shortcut = Shortcut.ShiftF5;
+            presentationModeMenuItem.ShowShortcut = true;
+
+            presentationModeMenuItem.Click += new EventHandler(presentationModeMenuItem_Click);
+            viewItem.MenuItems.Add(presentationModeMenuItem);
+            #endregion
+
+            #region stylepopupMenu
+            //apply theme items
+            controller.getLocaledString(1073782382u, localedString, localedString.Capacity);
+            OneTierMenuItem CHSMenuItem = new OneTierMenuItem();
+            CHSMenuItem.Text = localedString.ToString();
+            // The Name carries a fixed identifier for each theme. It is most likely read by
+            // themeItem_Click, which all three theme items share, so do not change it as if it
+            // were a label.
+            CHSMenuItem.Name = "0C2437E3440A676379C06C8C7C6E2AA6";
+            CHSMenuItem.Click += new EventHandler(themeItem_Click);
+            styleItem.MenuItems.Add(CHSMenuItem);
+
+            controller.getLocaledString(1073782383u, localedString, localedString.Capacity);
+            OneTierMenuItem MgMenuItem = new OneTierMenuItem();
+            MgMenuItem.Text = localedString.ToString();
+            MgMenuItem.Name = "21E8ECEA4EACEA161B5828BD79A4B1E2";
+            MgMenuItem.Click += new EventHandler(themeItem_Click);
+            styleItem.MenuItems.Add(MgMenuItem);
+
+            controller.getLocaledString(1073782384u, localedString, localedString.Capacity);
+            OneTierMenuItem OgMenuItem = new OneTierMenuItem();
+            OgMenuItem.Text = localedString.ToString();
+            OgMenuItem.Name = "F1FED8AC42B57AC1B0E9518FED0F89D6";
+            OgMenuItem.Click += new EventHandler(themeItem_Click);
+            styleItem.MenuItems.Add(OgMenuItem);
+
+            //reset dynnamic item index for color palette group
+            styleItem.SetDynamiceItemsStringIndex(styleItem.MenuItems.Count);
+            // Palette and theme click handlers are stored on the style menu so it can attach them
+            // to items it creates on the fly when it pops up.
+            styleItem.SetEventHandler(new EventHandler(paletteItem_Click));
+            styleItem.SetThemeEventHandler(new EventHandler(themeItem_Click));
+
+            controller.getLocaledString(1073782393u, localedString, localedString.Capacity);
+            OneTierMenuItem customColorpMenuItem = new OneTierMenuItem();
+            customColorpMenuItem.Text = localedString.ToString();
+            customColorpMenuItem.Click += new EventHandler(customColorPalettePropertiesItem_Click);
+            styleItem.MenuItems.Add(customColorpMenuItem);
+
+            OneTierMenuItem separatorItem5 = new OneTierMenuItem();
+            separatorItem5.Text = "-";
+            styleItem.MenuItems.Add(separatorItem5);
+
+            controller.getLocaledString(1073782392u, localedString, localedString.Capacity);
+            OneTierMenuItem menuItemFormatObject = new OneTierMenuItem();
+            menuItemFormatObject.Text = localedString.ToString();
+            menuItemFormatObject.Click += new EventHandler(formatObjectPropertiesItem_Click);
+            styleItem.MenuItems.Add(menuItemFormatObject);
+
+
+
+            controller.getLocaledString(1073782385u, localedString, localedString.Capacity);
+            OneTierMenuItem dashboardFormattingMenuItem = new OneTierMenuItem();
+            dashboardFormattingMenuItem.Text = localedString.ToString();
+            dashboardFormattingMenuItem.Click += new EventHandler(dashboardFormattingPropertiesItem_Click);
+            styleItem.MenuItems.Add(dashboardFormattingMenuItem);
+            #endregion
+
+            #region helppopupmenu
+            controller.getLocaledString(1073782330u, localedString, localedString.Capacity);
+            OneTierMenuItem showWelcometItem = new OneTierMenuItem();
+            showWelcometItem.Text = localedString.ToString();
+            showWelcometItem.Click += new EventHandler(welcomeItem_Click);
+            helpItem.MenuItems.Add(showWelcometItem);
+
+            controller.getLocaledString(1073784838u, localedString, localedString.Capacity);
+            OneTierMenuItem desktopHelpItem = new OneTierMenuItem();
+            desktopHelpItem.Text = localedString.ToString();
+            desktopHelpItem.Click += new EventHandler(DesktopHelp_Click);
+            helpItem.MenuItems.Add(desktopHelpItem);
+            
+            controller.getLocaledString(1073784839u, localedString, localedString.Capacity);
+            OneTierMenuItem communityForumItem = new OneTierMenuItem();
+            communityForumItem.Text = localedString.ToString();
+            communityForumItem.Click += new EventHandler(CommunityForum_Click);
+            helpItem.MenuItems.Add(communityForumItem);
+
+            controller.getLocaledString(1073782335u, localedString, localedString.Capacity);
+            OneTierMenuItem userGuideItem = new OneTierMenuItem();
+            userGuideItem.Text = localedString.ToString();
+            userGuideItem.Click += new EventHandler(UserGuide_Click);
+            helpItem.MenuItems.Add(userGuideItem);
+
+            OneTierMenuItem separatorItem8 = new OneTierMenuItem();
+            separatorItem8.Text = "-";
+            helpItem.MenuItems.Add(separatorItem8);
+
+            controller.getLocaledString(1073784840u, localedString, localedString.Capacity);
+            OneTierMenuItem learnMoreItem = new OneTierMenuItem();
+            learnMoreItem.Text = localedString.ToString();
+            learnMoreItem.Click += new EventHandler(TrainOffer_Click);
+            helpItem.MenuItems.Add(learnMoreItem);
+
+            controller.getLocaledString(1073784841u, localedString, localedString.Capacity);
+            OneTierMenuItem contactUsItem = new OneTierMenuItem();
+            contactUsItem.Text = localedString.ToString();
+            contactUsItem.Click += new EventHandler(ContactUs_Click);
+            helpItem.MenuItems.Add(contactUsItem);
+
+            controller.getLocaledString(1073782312u, localedString, localedString.Capacity);
+            OneTierMenuItem aboutItem = new OneTierMenuItem();
+            aboutItem.Text = localedString.ToString();
+            aboutItem.Click += new EventHandler(aboutItem_Click);
+            helpItem.MenuItems.Add(aboutItem);
+            #endregion
+
+            controller.getLocaledString(1073782521u, localedString, localedString.Capacity);
+            developerItem.Text = localedString.ToString();
+
+            controller.getLocaledString(1073782520u, localedString, localedString.Capacity);
+            OneTierMenuItem visBuilderItem = new OneTierMenuItem();
+            visBuilderItem.Text = localedString.ToString();
+            visBuilderItem.Click += new EventHandler(visBuilderMenuItem_Click);
+            developerItem.MenuItems.Add(visBuilderItem);
+
+            // The developer menu is shown only when the VisBuilder plugin folder exists under the
+            // install path. The check runs once here and is not repeated.
+            if (Directory.Exists(getInstallPath() + "\\code\\plugins\\_VisBuilder"))
+            {
+                developerItem.Visible = true;
+            }
+            else
+            {
+                developerItem.Visible = false;
+            }
+
+            // The order in which items are added here sets the left-to-right order of the menu
+            // bar.
+            mMainMenu.MenuItems.Add(fileItem);
+            mMainMenu.MenuItems.Add(serverItem);
+            mMainMenu.MenuItems.Add(viewItem);
+            mMainMenu.MenuItems.Add(styleItem);
+            mMainMenu.MenuItems.Add(developerItem);
+            mMainMenu.MenuItems.Add(helpItem);
+
+
+            //initial dashboard menu mapping
+            mMenuMap = new Dictionary<Workstation_Integration.DesktopMenus, OneTierMenuItem>();
+            mMenuMap.Add(DesktopMenus.MENU_NEW, newItem);
+            mMenuMap.Add(DesktopMenus.MENU_OPEN, openItem);
+            mMenuMap.Add(DesktopMenus.MENU_IMPORT_EVRELOR_FILE, importEvrelorItem);
+            mMenuMap.Add(DesktopMenus.MENU_IMPORT_HEADERLESS_CSV, importDataItem);
+            mMenuMap.Add(DesktopMenus.MENU_IMPORT_VISUALIZATION, importCustomVizItem);
+            mMenuMap.Add(DesktopMenus.MENU_SAVE, saveItem);
+            mMenuMap.Add(DesktopMenus.MENU_SAVE_AS, saveAsItem);
+            mMenuMap.Add(DesktopMenus.MENU_SAVE_PROMPT_OPTIONS, savePromtOptionMenuItem);
+            mMenuMap.Add(DesktopMenus.MENU_EXPORT_TO, exportToItem);
+            mMenuMap.Add(DesktopMenus.MENU_EXPORT_TO_PDF, exportToPDFItem);
+            mMenuMap.Add(DesktopMenus.MENU_EXPORT_TO_IMAGE, exportToIMAGEItem);
+            mMenuMap.Add(DesktopMenus.MENU_DOSSIER_PROPERTIES, dashboardPropertiesItem);
+            mMenuMap.Add(DesktopMenus.MENU_DOSSIER_PREFERENCES, preferencesItem);
+            mMenuMap.Add(DesktopMenus.MENU_CLOSE, quittoItem);
+            mMenuMap.Add(DesktopMenus.MENU_TOC, mTocPanelMenuItem);
+            mMenuMap.Add(DesktopMenus.MENU_DATASET_PANEL, mDatasetPanelMenuItem);
+            mMenuMap.Add(DesktopMenus.MENU_EDIT_PANEL, mEditorPanelMenuItem);
+            mMenuMap.Add(DesktopMenus.MENU_PROPERTIES_PANEL, mPropertiesPanelMenuItem);
+            mMenuMap.Add(DesktopMenus.MENU_FILTER_PANEL, mFilterPanelMenuItem);
+            mMenuMap.Add(DesktopMenus.MENU_VIZ_GALLERY_PANEL, mGalleryPanelMenuItem);
+            mMenuMap.Add(DesktopMenus.MENU_LAYER_PANEL, mLayersPanelMenuItem);
+            mMenuMap.Add(DesktopMenus.MENU_PRESENTATION_MODE, presentationModeMenuItem);
+            mMenuMap.Add(DesktopMenus.MENU_APPLY_THEME_MG, MgMenuItem);
+            mMenuMap.Add(DesktopMenus.MENU_APPLY_THEME_OG, OgMenuItem);
+            mMenuMap.Add(DesktopMenus.MENU_APPLY_THEME_CHS, CHSMenuItem);
+            mMenuMap.Add(DesktopMenus.MENU_EDIT_CUSTOM_COLOR_PALETTE, customColorpMenuItem);
+            mMenuMap.Add(DesktopMenus.MENU_FORMAT_OBJECT, menuItemFormatObject);
+            mMenuMap.Add(DesktopMenus.MENU_FORMAT_DASHBOARD, dashboardFormattingMenuItem);
+
+            // The main menu is attached only after all items and the map are ready.
+            Menu = mMainMenu;
+            // Drag and drop is enabled on both the form and the browser control, with the same
+            // handlers. Drops that land on the browser area would otherwise not reach the form.
+            this.AllowDrop = true;
+            this.DragDrop += File_Drop;
+            this.DragEnter += Drop_Enter;
+            this.FormClosing += form_Closing;
+            this.FormClosed += form_Closed;
+            webBrowser.AllowDrop = true;
+            webBrowser.DragEnter += Drop_Enter;
+            webBrowser.DragDrop += File_Drop;
+
+            //settings the window border style
+            this.FormBorderStyle = FormBorderStyle.Sizable;
+
+            // In live mode the palette list is fetched right after the menus are built. In
+            // VisBuilder mode the menus are adjusted for that mode.
+            if (mWindowMode == EnumDashboardWindowMode.EnumDashboardWindowWorkstationLive)
+            {
+				getLivePaletteList();
+            }
+
+            if (mWindowMode == DashboardWindow.EnumDashboardWindowMode.EnumDashboardWindowVisBuilder)
+            {
+                setMenuForVisBuilder();
+			}
+
+            // The presentation item is kept in a field so its caption can be changed later when
+            // the mode toggles.
+            mPresentationModeMenuItem = presentationModeMenuItem;
+
+            // These runtime flags are reset after the menus are built. The presentation caption
+            // above was chosen before this reset.
+            mPresentationModeOn = false;
+            mIsFirstLoadingBrowser = true;
+
+            mIsFrontEndRecovery = false;
+            mShuttingDown = false;
+            mPauseMode = 0;
+            mReadonlyMode = false;
+
+            //init delegate
+            mPresentationModeDelegate = new MenuItemClickDelegate(presentationModeMenuItem_Click);
+            mPresentationModeWithoutScriptDelegate = new MenuItemClickDelegate(presentationModeWithoutScriptMenuItem_Click);
+            mNewItemDelegate = new MenuItemClickDelegate(newDocMenuItem_Click);
+            mOpenItemDelegate = new MenuItemClickDelegate(loadmstrMenuItem_Click);
+            mImportDataItemDelegate = new MenuItemClickDelegate(importDataMenuItem_Click);
+            mSaveItemDelegate = new MenuItemClickDelegate(savemstrMenuItem_Click);
+            mSaveDelegate = new SaveDelegate(save);
+            mSaveAsItemDelegate = new MenuItemClickDelegate(saveasmstrMenuItem_Click);
+            mSaveAsDelegate = new SaveDelegate(saveas);
+            mExportPDFItemDelegate = new MenuItemClickDelegate(exportToPDFItem_Click);
+            mExportIMAGEItemDelegate = new MenuItemClickDelegate(exportToIMAGEItem_Click);
+            mExitItemDelegate = new MenuItemClickDelegate(exitMenuItem_Click);
+            mOnlineHelpItemDelegate = new MenuItemClickDelegate(onlineHelpItem_Click);
+            mShowWelcomeDelegate = new MenuItemClickDelegate(showWelcomeForm);
+            mOpenWithPathDelegate = new ClickWithStringDelegate(loadmstrWithPath_Click);
+            mActivateDelegate = new ActivationResponseDelegate(activation_Click);
+            mShowNotificationDelegate = new ShowNotificationDelegate(showHelpMenuNotification);
+            mInitializeComponentDelegate = new InitializeComponentDelegate(ReInitializeComponent);
+            mImportCustomVisualizationDelegate = new ImportCustomVisualizationDelegate(importVizMenuItem_Click);
+            mMethodDelegate = new DashboardMethodDelegate(ReleaseBusy);
+            mSaveDelegate_WS = new SaveDelegate_WS(saveEvrelorForWS);
+            mSaveAsDelegate_WS = new SaveDelegate_WS(saveAsEvrelorForWS);
+
+			// Each browser gets its own FormWrapper. The main browser's wrapper is kept in a
+			// field, while the PDF browser's wrapper is only held by the registration.
+			mWebBrowserFormWrapper = new FormWrapper(this.controller, this.webBrowser, this, this.fileItem,
+			                                         this.serverItem, this.viewItem,
+			                                         this.styleItem, this.mDossierRestApi);
+
+            // RegisterJsObject exposes the object to page script as "FormWrapper". It has to be
+            // called before the page that uses it is loaded, which is why it happens here in Init.
+            CefSharp.WebBrowserExtensions.RegisterJsObject(this.webBrowserPDF, "FormWrapper",
+                new FormWrapper(controller, this.webBrowserPDF, this, this.fileItem,
+                                    this.serverItem, this.viewItem,
+                                    this.styleItem, this.mDossierRestApi));
+
+            CefSharp.WebBrowserExtensions.RegisterJsObject(this.webBrowser, "FormWrapper", this.mWebBrowserFormWrapper);
+
+            // The PDF export delegate is created last, after both browsers have their script
+            // objects registered.
+            mExportToPdfDelegate = new ExportToPdfDelegate(ExportToPDF);
+        }
+        /// <summary>
+        /// Windows sends WM_QUERYENDSESSION (0x11) when the user logs off or shuts down, and
+        /// WM_ENDSESSION (0x16) when the session actually ends. Setting Result to 1 tells Windows
+        /// this window will not block the session from ending. The message is still passed to the
+        /// base handler afterwards, so the normal Form shutdown handling runs as well.
+        /// </summary>
+        protected override void WndProc(ref Message m)
+        {
+            switch (m.Msg)
+            {
+                case 0x11: // WM_QUERYENDSESSION
+                    m.Result = (IntPtr)(1);
+                    break;
+                case 0x16: //WM_ENDSESSION
+                    m.Result = (IntPtr)(1);
+                    break;
+                default:
+                    break;
+            }
+            // This call runs for every message, including the two session messages. Returning
+            // early for those would skip the base Form processing, and the form would then not
+            // close on logoff.
+            base.WndProc(ref m);
+        }
+	}
+}

@@ -1,0 +1,17 @@
+using System.Windows;
+using Workstation.View;
+using Workstation.View.Interfaces;
+using Workstation.ViewModel;
+
+namespace Workstation.Desktop.View.PropertiesWindows
+{
+    public partial class ProjectPropertiesWindow : WorkStationWindowBase, IProjectPropertiesWindow
+    {
+        public ProjectPropertiesWindow()
+        {
+            InitializeComponent();
+            // Height is set after InitializeComponent, once the XAML content exists.
+            this.SetWindowHeight();
+        }
+    }
+}

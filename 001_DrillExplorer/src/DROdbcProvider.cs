@@ -315,9 +315,8 @@ namespace DrillExplorer
                     // We need to preserver the names so that, when we remove the column
                     // and rename it to the orignal column name, we still
                     string columnName = column.ColumnName;
-                    // A fixed temporary name: a result column already called "tmp" would make
-                    // Columns.Add throw a DuplicateNameException.
-                    string tempColumnName = "tmp";
+                    // A unique temporary name, so it cannot clash with a column of the result.
+                    string tempColumnName = Guid.NewGuid().ToString("N");
 
                     // We will mirror the column's ordinal, insert the new
                     // column and remove the old one.

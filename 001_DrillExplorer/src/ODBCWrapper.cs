@@ -252,6 +252,7 @@ namespace DrillExplorer
                     }
 
                     // A connection was made - clean up
+                    SQLDisconnect(connectionHandle);
                     SQLFreeHandle(2, connectionHandle);                        
 
                     // Free the environment handle
@@ -272,7 +273,7 @@ namespace DrillExplorer
             
             // Find the requested property for the data source specified
             Char[] szReturn = new Char[65535];            
-            nSize = SQLGetPrivateProfileStringW(dsn.ToCharArray(), property.ToCharArray(), "".ToCharArray(), szReturn, 65535, "odbc.ini".ToCharArray());
+            nSize = SQLGetPrivateProfileStringW((dsn + "\0").ToCharArray(), (property + "\0").ToCharArray(), "\0".ToCharArray(), szReturn, 65535, "odbc.ini\0".ToCharArray());
 
             if (nSize != 0)
             {                    

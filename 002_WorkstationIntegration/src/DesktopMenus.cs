@@ -119,6 +119,41 @@ namespace Workstation_Integration
     AboutDesktop,
     CheckUpdates,
     #endregion
+
+    #region Edit menu
+    Undo,
+    Redo,
+    Cut,
+    Copy,
+    Paste,
+    Delete,
+    SelectAll,
+    Find,
+    Pause,
+    #endregion
+
+    #region Page view
+    /// <summary>
+    /// Page view entries of a dossier; they are disabled in presentation mode.
+    /// </summary>
+    Zoom,
+    Fit,
+    ActualSize,
+    NextPage,
+    PreviousPage,
+    SinglePage,
+    ContinuousPage,
+    Outline,
+    Thumbnail,
+    #endregion
+
+    #region Theme lists
+    /// <summary>
+    /// Parents of the theme entries built from the palettes and from the themes used before.
+    /// </summary>
+    ThemesFromPallete,
+    ThemesFromHistory,
+    #endregion
   }
 
     /// <summary>

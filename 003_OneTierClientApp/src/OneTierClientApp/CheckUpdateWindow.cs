@@ -306,6 +306,14 @@ namespace OneTierClientApp
             return (0);
         }
 
+        public void show_status_run()
+        {
+            if (mDitotal > 0)
+            {
+                progressBar1.Value = (int)Math.Min(progressBar1.Maximum, progressBar1.Minimum + (progressBar1.Maximum - progressBar1.Minimum) * mDinow / mDitotal);
+            }
+        }
+
         public void Display_Download_Complete()
         {
             StringBuilder sb = new StringBuilder(255);

@@ -75,7 +75,7 @@ namespace OneTierClientApp
 
                 // Request workstation to enter presentation mode
                 mPresentationModeOn = true;
-                mWSDossierApi.SetDossierEditorStatus(DossierEditorStatus.EnumDEPresentationMode);
+                mWSDossierApi.SetDossierEditorStatus(DossierEditorStatus.PresentationMode);
 
                 return;
             }
@@ -86,7 +86,7 @@ namespace OneTierClientApp
 
             // Request workstation to leave presentation mode
             mPresentationModeOn = false;
-            mWSDossierApi.SetDossierEditorStatus(DossierEditorStatus.EnumDEEditing);
+            mWSDossierApi.SetDossierEditorStatus(DossierEditorStatus.Default);
 
             return;
         }

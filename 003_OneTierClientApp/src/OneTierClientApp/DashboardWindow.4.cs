@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using Datalogics.PDFL;
 using System.Text;
-using System.Windows.Controls;
 using System.Windows;
 using CefSharp;
 using CefSharp.WinForms;

@@ -18,35 +18,19 @@ using Newtonsoft.Json.Linq;
 using CefSharp;
 using CefSharp.WinForms;
 using Workstation_Integration;
-using MessageBox = System.Windows.MessageBox;
 using Size = System.Drawing.Size;
 
 namespace OneTierClientApp
 {
     public partial class DashboardWindow : System.Windows.Forms.Form, IDossierEditor, IDatasetEditor, IVisulizationEditor
     {
-        #region Delegate definations
-        public delegate void InitializeComponentDelegate();
-        public delegate void MenuItemClickDelegate(object sender, EventArgs e);
-        #endregion
-        #region exposed methods
-        public delegate void ClickWithStringDelegate(string utf8String);
-        public delegate void SaveDelegate();
-        public delegate bool SaveDelegate_WS();
-        public delegate void ActivationResponseDelegate(uint result, string productCode);
-        public delegate void ShowNotificationDelegate(string title, string notification);
-
-        public delegate void ImportCustomVisualizationDelegate(string iJasFilePath);
-
-        public delegate void ExportToPdfDelegate(string exportType);
-        #endregion 
 
         /// <summary>
         /// This builds the whole window: the controller, the browser handlers, the localized menus,
         /// the menu-id map, drag and drop, and the delegates. The iGUID argument goes to the
         /// controller, while mGuid is given a new random value.
         /// </summary>
-        protected void Init(MainAppForm iMainAppForm, ControllerManagerProxy iControllerMgr, string fileName, string iGUID, bool ibRecover)
+        protected void Init(MainAppForm iMainAppForm, ControllerManagerProxy iControllerMgr, string fileName, string iGUID, bool ibRecover = false)
         {
             InitializeComponent();
             Guid guid = Guid.NewGuid();
@@ -585,34 +569,34 @@ namespace OneTierClientApp
 
             //initial dashboard menu mapping
             mMenuMap = new Dictionary<Workstation_Integration.DesktopMenus, OneTierMenuItem>();
-            mMenuMap.Add(DesktopMenus.MENU_NEW, newItem);
-            mMenuMap.Add(DesktopMenus.MENU_OPEN, openItem);
-            mMenuMap.Add(DesktopMenus.MENU_IMPORT_EVRELOR_FILE, importEvrelorItem);
-            mMenuMap.Add(DesktopMenus.MENU_IMPORT_HEADERLESS_CSV, importDataItem);
-            mMenuMap.Add(DesktopMenus.MENU_IMPORT_VISUALIZATION, importCustomVizItem);
-            mMenuMap.Add(DesktopMenus.MENU_SAVE, saveItem);
-            mMenuMap.Add(DesktopMenus.MENU_SAVE_AS, saveAsItem);
-            mMenuMap.Add(DesktopMenus.MENU_SAVE_PROMPT_OPTIONS, savePromtOptionMenuItem);
-            mMenuMap.Add(DesktopMenus.MENU_EXPORT_TO, exportToItem);
-            mMenuMap.Add(DesktopMenus.MENU_EXPORT_TO_PDF, exportToPDFItem);
-            mMenuMap.Add(DesktopMenus.MENU_EXPORT_TO_IMAGE, exportToIMAGEItem);
-            mMenuMap.Add(DesktopMenus.MENU_DOSSIER_PROPERTIES, dashboardPropertiesItem);
-            mMenuMap.Add(DesktopMenus.MENU_DOSSIER_PREFERENCES, preferencesItem);
-            mMenuMap.Add(DesktopMenus.MENU_CLOSE, quittoItem);
-            mMenuMap.Add(DesktopMenus.MENU_TOC, mTocPanelMenuItem);
-            mMenuMap.Add(DesktopMenus.MENU_DATASET_PANEL, mDatasetPanelMenuItem);
-            mMenuMap.Add(DesktopMenus.MENU_EDIT_PANEL, mEditorPanelMenuItem);
-            mMenuMap.Add(DesktopMenus.MENU_PROPERTIES_PANEL, mPropertiesPanelMenuItem);
-            mMenuMap.Add(DesktopMenus.MENU_FILTER_PANEL, mFilterPanelMenuItem);
-            mMenuMap.Add(DesktopMenus.MENU_VIZ_GALLERY_PANEL, mGalleryPanelMenuItem);
-            mMenuMap.Add(DesktopMenus.MENU_LAYER_PANEL, mLayersPanelMenuItem);
-            mMenuMap.Add(DesktopMenus.MENU_PRESENTATION_MODE, presentationModeMenuItem);
-            mMenuMap.Add(DesktopMenus.MENU_APPLY_THEME_MG, MgMenuItem);
-            mMenuMap.Add(DesktopMenus.MENU_APPLY_THEME_OG, OgMenuItem);
-            mMenuMap.Add(DesktopMenus.MENU_APPLY_THEME_CHS, CHSMenuItem);
-            mMenuMap.Add(DesktopMenus.MENU_EDIT_CUSTOM_COLOR_PALETTE, customColorpMenuItem);
-            mMenuMap.Add(DesktopMenus.MENU_FORMAT_OBJECT, menuItemFormatObject);
-            mMenuMap.Add(DesktopMenus.MENU_FORMAT_DASHBOARD, dashboardFormattingMenuItem);
+            mMenuMap.Add(DesktopMenus.NewDashboard, newItem);
+            mMenuMap.Add(DesktopMenus.OpenDashboard, openItem);
+            mMenuMap.Add(DesktopMenus.ImportDashboard, importEvrelorItem);
+            mMenuMap.Add(DesktopMenus.AddData, importDataItem);
+            mMenuMap.Add(DesktopMenus.ImportVisualization, importCustomVizItem);
+            mMenuMap.Add(DesktopMenus.SaveDashboard, saveItem);
+            mMenuMap.Add(DesktopMenus.SaveDashboardAs, saveAsItem);
+            mMenuMap.Add(DesktopMenus.SaveDashboardPromptOption, savePromtOptionMenuItem);
+            mMenuMap.Add(DesktopMenus.Export, exportToItem);
+            mMenuMap.Add(DesktopMenus.ExportToPDF, exportToPDFItem);
+            mMenuMap.Add(DesktopMenus.ExportToImage, exportToIMAGEItem);
+            mMenuMap.Add(DesktopMenus.DashboardProperties, dashboardPropertiesItem);
+            mMenuMap.Add(DesktopMenus.Preferences, preferencesItem);
+            mMenuMap.Add(DesktopMenus.Exit, quittoItem);
+            mMenuMap.Add(DesktopMenus.TocPanel, mTocPanelMenuItem);
+            mMenuMap.Add(DesktopMenus.DatasetPanel, mDatasetPanelMenuItem);
+            mMenuMap.Add(DesktopMenus.EditorPanel, mEditorPanelMenuItem);
+            mMenuMap.Add(DesktopMenus.PropertiesPanel, mPropertiesPanelMenuItem);
+            mMenuMap.Add(DesktopMenus.FilterPanel, mFilterPanelMenuItem);
+            mMenuMap.Add(DesktopMenus.VisualizationGallery, mGalleryPanelMenuItem);
+            mMenuMap.Add(DesktopMenus.LayersPanel, mLayersPanelMenuItem);
+            mMenuMap.Add(DesktopMenus.SwitchPresentationMode, presentationModeMenuItem);
+            mMenuMap.Add(DesktopMenus.LightTheme, MgMenuItem);
+            mMenuMap.Add(DesktopMenus.DarkTheme, OgMenuItem);
+            mMenuMap.Add(DesktopMenus.DefaultTheme, CHSMenuItem);
+            mMenuMap.Add(DesktopMenus.CustomColorPalette, customColorpMenuItem);
+            mMenuMap.Add(DesktopMenus.FormatObject, menuItemFormatObject);
+            mMenuMap.Add(DesktopMenus.DashboardFormatting, dashboardFormattingMenuItem);
 
             // The main menu is attached only after all items and the map are ready.
             Menu = mMainMenu;

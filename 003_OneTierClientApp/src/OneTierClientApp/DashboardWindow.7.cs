@@ -58,6 +58,85 @@ namespace OneTierClientApp
             EnumEngineShowWaitSaving = 2,
             EnumEngineShowWaitSaved = 3,
         }
+
+        /// <summary>
+        /// Pause modes set through setPauseMode; 0 means not paused.
+        /// </summary>
+        public enum EnumDashboardWindowPauseMode
+        {
+            EnumDashboardWindowPauseModeOff = 0,
+            EnumDashboardWindowPauseModeBypassPrompt = 1,
+            EnumDashboardWindowPauseModeAllTheWay = 2
+        }
+
+        public static class EnumPauseMode
+        {
+            public const int Enum_PAUSE_MODE_BYPASS_PROMPT_DIALOG = (int)EnumDashboardWindowPauseMode.EnumDashboardWindowPauseModeBypassPrompt;
+        }
+
+        /// <summary>
+        /// PDF export ranges, as the page sends them in the "range" option.
+        /// </summary>
+        public enum EnumDashboardWindowExportPDFRange
+        {
+            EnumDashboardWindowExportPDFRangeAll = 0,
+            EnumDashboardWindowExportPDFRangeCurrent = 1,
+            EnumDashboardWindowExportPDFRangePage = 4
+        }
+
+        public enum EnExportPagesRange
+        {
+            EnumPageRangeAllPanels = EnumDashboardWindowExportPDFRange.EnumDashboardWindowExportPDFRangeAll
+        }
+
+        /// <summary>
+        /// Filter summary bits: 1 a summary page, 2 a summary bar. The last panel of a layout may
+        /// carry both, every other panel only the bar.
+        /// </summary>
+        public enum EnumFilterSummaryMode
+        {
+            EnumFilterSummaryModeNormal = 2,
+            EnumFilterSummaryModeLast = 3
+        }
+
+        /// <summary>
+        /// Object types of a binary loaded through doLoadFromBinary.
+        /// </summary>
+        public enum EnumObjectType
+        {
+            EnumObjectTypeDataset = 8,
+            EnumObjectTypeDashboard = 18
+        }
+
+        public enum EnumDossierLoadingType
+        {
+            EnumDossierLoadingViewInWebByte = EnumObjectType.EnumObjectTypeDashboard
+        }
+
+        public enum EnumActionType
+        {
+            EnumActionTypeLoad = 0,
+            EnumActionTypeInsert = 1
+        }
+    }
+
+    public class EMPTargetACG
+    {
+        /// <summary>
+        /// Access bits that the host reports through IWorkstationDossierApi.GetACG.
+        /// </summary>
+        public enum MPTACG
+        {
+            ACG_WRITE_COMMIT = DashboardWindow.EnumDSSAccessRightFlags.DssAccessRightWriteFlag
+        }
+    }
+
+    public class ErrorManagerProxy
+    {
+        public enum EnumErrorCode : uint
+        {
+            ERR_MANIPULATION_EIF_ALREADY_BEEN_PUBLISHED = 0x800440A1
+        }
     }
 
     public class ThreadParams

@@ -12,8 +12,6 @@ using Workstation_Integration;
 
 using CefSharp;
 using CefSharp.WinForms;
-using CefSharp.WinForms.Internals;
-using OneTierDashboardWindow.Properties;
 
 namespace OneTierClientApp
 {
@@ -553,7 +551,7 @@ namespace OneTierClientApp
         {
             const string bufferType = "logout";
 
-            controller.hProcessRequest(bufferType, bufferType, "{\"taskId\":\"logout\"}", "confirmLogout");
+            controller.processRequest(bufferType, bufferType, "{\"taskId\":\"logout\"}", "confirmLogout");
         }
 
 

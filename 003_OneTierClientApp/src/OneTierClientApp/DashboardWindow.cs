@@ -11,7 +11,6 @@ using CefSharp.WinForms;
 using System.Windows;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
-using System.Windows.Interop;
 using CefSharp;
 using OneTierWorkstation;
 using System.Xml.Serialization;
@@ -115,11 +114,11 @@ namespace OneTierClientApp
 				{
                     mPauseMode = 1;
                 }
-				else if (iDisplayMode == DossierEditorStatus.FullScreen)
+				else if (iDisplayMode == DossierEditorStatus.PresentationMode)
 				{
                     mPresentationModeOn = true;
                 }
-				else if (iDisplayMode == DossierEditorStatus.ReadOnly)
+				else if (iDisplayMode == DossierEditorStatus.ReadonlyMode)
 				{
 					mReadonlyMode = true;
                 }
@@ -154,11 +153,11 @@ namespace OneTierClientApp
 				{
                     mPauseMode = 1;
                 }
-				else if (iDisplayMode == DossierEditorStatus.FullScreen)
+				else if (iDisplayMode == DossierEditorStatus.PresentationMode)
 				{
                     mPresentationModeOn = true;
                 }
-				else if (iDisplayMode == DossierEditorStatus.ReadOnly)
+				else if (iDisplayMode == DossierEditorStatus.ReadonlyMode)
 				{
 					mReadonlyMode = true;
                 }
@@ -243,6 +242,29 @@ namespace OneTierClientApp
 		}
 
 		#endregion Constructors
+
+		private void InitializeClassVariables()
+		{
+			components = new System.ComponentModel.Container();
+			mIsFirstLoadingBrowser = true;
+			mFileName = "";
+			mGuid = "";
+		}
+
+		/// <summary>
+		/// True when the dotted version iVersion is at least iMinVersion, e.g. "11.2.0100" for "11.2".
+		/// </summary>
+		public static bool isSupportedVersion(string iVersion, string iMinVersion)
+		{
+			string[] version = (iVersion ?? "").Split('.'), minimum = iMinVersion.Split('.');
+			for (int i = 0; i < minimum.Length; i++)
+			{
+				int part, minimumPart = int.Parse(minimum[i]);
+				if (i >= version.Length || !int.TryParse(version[i], out part)) return false;
+				if (part != minimumPart) return part > minimumPart;
+			}
+			return true;
+		}
 
 
 
@@ -600,7 +622,7 @@ namespace OneTierClientApp
 				}
             
 				// For very large dossier the message may be empty
-				if (wsResponse.IsSuccess && ControllerProxy.IsTooLong(wsResponse.Message.Length))
+				if (wsResponse.IsSuccess && ControllerProxy.IsTooLong(wsResponse.Message.Length) != 0)
 				{
 					ShowNotificationAndClose(Workstation_Integration.Const.WSGeneralExceptions.WS_ERR_FILE_TOO_LARGE);
 					return false;

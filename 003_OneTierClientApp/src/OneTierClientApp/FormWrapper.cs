@@ -13,7 +13,6 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Runtime.Serialization.Json;
 using Newtonsoft.Json;
-using DataAccess;
 using Workstation_Integration;
 using System.Reflection;
 
@@ -678,7 +677,6 @@ namespace OneTierClientApp
 							"{\"format\":" + format + "," +
 							"\"enk\":\"" + nodeKey + "\"," +
 							"\"mode\":1" + vrInfo +
-							"}" +
 							"}" +
 							"}" +
 							"}";
@@ -1348,6 +1346,40 @@ namespace OneTierClientApp
 			mDashboardWindow.Invoke( mCloseDelegate );
 		}
 
+		/// <summary>
+		/// Sends a request of the page to the host's IDossierRestApi and returns the answer to the page.
+		/// </summary>
+		public void processLiveRequest(string requestID, string requestParameters, string ID, string callback)
+		{
+			BackgroundWorker liveBackgroundWorker = new BackgroundWorker();
+			liveBackgroundWorker.DoWork += (sender, e) =>
+			{
+				if (mDashboardWindow.IncrementBusyCount())
+				{
+					string response = "";
+					bool success = mDashboardLiveHandler.LiveServerRequest(requestID, requestParameters, ID, callback, ref response);
+					e.Result = new object[] { success, response, new string[] { requestID, requestParameters, ID, callback } };
+				}
+			};
+			liveBackgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(DIRequestBackgroundWorker_RunWorkerCompleted);
+			liveBackgroundWorker.RunWorkerAsync();
+		}
+
+		void PdfBackgroundWorker_RunWorkserCompleted(object sender, RunWorkerCompletedEventArgs e)
+		{
+			using (DashBoardScopeGuard guard = new DashBoardScopeGuard(mDashboardWindow.mMethodDelegate))
+			{
+				object[] result = (object[])e.Result;
+				mDashboardWindow.closeJSLoadProgressDialog();
+				if (result != null && (bool)result[1])
+				{
+					string[] args = (string[])result[0];
+					File.WriteAllBytes(args[3], Convert.FromBase64String(args[2]));
+					mDashboardWindow.ShowSaveSuccessDialog();
+				}
+			}
+		}
+
 		public void serverDIRequest(string requestID, string requestParameters, string ID, string callback)
 		{
 			BackgroundWorker pdfBackgroundWorker = new BackgroundWorker();
@@ -1464,11 +1496,11 @@ namespace OneTierClientApp
 		{
 			if (iMode == 1)
 			{
-				mDashboardWindow.mWSDossierApi.SetDossierEditorStatus(Workstation_Integration.DossierEditorStatus.DossierEditorStatusConfigure);
+				mDashboardWindow.mWSDossierApi.SetDossierEditorStatus(Workstation_Integration.DossierEditorStatus.ConfigMode);
 			}
 			else 
 			{
-				mDashboardWindow.mWSDossierApi.SetDossierEditorStatus(Workstation_Integration.DossierEditorStatus.DossierEditorStatusView);
+				mDashboardWindow.mWSDossierApi.SetDossierEditorStatus(Workstation_Integration.DossierEditorStatus.Default);
 			}
 		}
 
@@ -1633,11 +1665,11 @@ namespace OneTierClientApp
 			IWorkstationDossierApi workstationDossierApi = mDashboardWindow.mWSDossierApi;
 			if (iPauseMode != 0)
 			{
-				workstationDossierApi.SetDossierEditorStatus(Workstation_Integration.DossierEditorStatus.DossierEditorStatusPause);
+				workstationDossierApi.SetDossierEditorStatus(Workstation_Integration.DossierEditorStatus.PauseMode);
 			}
 			else
 			{
-				workstationDossierApi.SetDossierEditorStatus(Workstation_Integration.DossierEditorStatus.DossierEditorStatusView);
+				workstationDossierApi.SetDossierEditorStatus(Workstation_Integration.DossierEditorStatus.Default);
 			}
 		}
 

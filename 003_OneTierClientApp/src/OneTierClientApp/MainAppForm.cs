@@ -163,6 +163,72 @@ namespace OneTierClientApp
         {
         }
 
+        /// <summary>
+        /// Sets the manager, the window list and the exit delegates, builds the form and, in the
+        /// desktop program, opens the first dashboard window: the cached work of the last run when
+        /// there is some and recovery is not skipped, else a window for fileName (a new dashboard
+        /// when it is empty).
+        /// </summary>
+        private void Init(bool skipRecovery, String fileName, ControllerManagerProxy iControllerManager, bool iWorkstationMode)
+        {
+            controllerManager = iControllerManager;
+            controllerManager.SetMainForm(this);
+            mIsWorkstation = iWorkstationMode;
+            mShuttingDown = false;
+            mvDashboardWindow = new List<DashboardWindow>();
+            mExitItemDelegate = new MenuItemClickDelegate(exitMenuItem_Click);
+            mExitItemDelegateFromWelcome = new MenuItemClickDelegate(exitMenuFromWelcomeItem_Click);
+
+            InitializeComponent();
+            this.Load += new EventHandler(MainAppForm_Load);
+            this.FormClosing += new FormClosingEventHandler(form_Closing);
+            this.FormClosed += new FormClosedEventHandler(form_Closed);
+
+            if (iWorkstationMode)
+            {
+                return;
+            }
+
+            if (skipRecovery || !recoverDashboardWindows())
+            {
+                LaunchNewWindow(fileName, DashboardWindow.EnumDashboardWindowMode.EnumDashboardWindowReserved);
+            }
+            CreateHandle();
+            BeginInvoke(new MethodInvoker(run_auto_check_update));
+        }
+
+        /// <summary>
+        /// Reopens a window for each item of the engine's cached command list, then clears the
+        /// list. Returns false when there was nothing to recover.
+        /// </summary>
+        private bool recoverDashboardWindows()
+        {
+            List<AutoRecoveryEntry> entries = new List<AutoRecoveryEntry>();
+            for (UInt64 i = 0; i < controllerManager.GetCachedXMLCmdListCount(); i++)
+            {
+                entries.Add(new AutoRecoveryEntry(controllerManager.GetCachedXMLCmdListItemID(i), controllerManager.GetCachedXMLCmdListItemName(i),
+                                                  controllerManager.GetCachedXMLCmdListItemModificationTime(i)));
+            }
+            controllerManager.ClearXMLCmdList();
+
+            foreach (AutoRecoveryEntry entry in entries)
+            {
+                DashboardWindow window = new DashboardWindow(this, controllerManager, entry.getName(), entry.getGUID(), true);
+                mCurrentDashboardWindow = window;
+                mvDashboardWindow.Add(window);
+                window.EnsureControllerAndShow();
+            }
+            return entries.Count > 0;
+        }
+
+        /// <summary>
+        /// The folder the program is installed in: the folder of this executable.
+        /// </summary>
+        public string getInstallPath()
+        {
+            return Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
+        }
+
         public ControllerManagerProxy GetControllerManager()
         {
             return controllerManager;

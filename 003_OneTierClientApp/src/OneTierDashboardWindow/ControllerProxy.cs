@@ -1278,6 +1278,51 @@ namespace OneTierDashboardWindow
 
         public bool IsControllerCreated() { return mbControllerCreated; }
 
+        /// <summary>
+        /// The engine's answer to a request: handed to the page under the request's id and callback.
+        /// </summary>
+        public void returnResponse(string id, string response, [MarshalAs(UnmanagedType.U1)]bool success, string callback, string reqID)
+        {
+            wb.ExecuteScriptAsync("evrelorApp.serverResponse(" + JsonConvert.ToString(id) + "," + JsonConvert.ToString(callback) + "," + JsonConvert.ToString(reqID)
+                                  + "," + (success ? "\"success\"" : "\"error\"") + "," + escapeInvalidUnicodeCharacters(response) + ")");
+        }
+
+        /// <summary>
+        /// The engine asks the page to run the proxy auto-config function for a URL.
+        /// </summary>
+        public void returnFindProxyForUrl(string iJSFunction, string iUrl, string iHost)
+        {
+            wb.ExecuteScriptAsync(iJSFunction + "(" + JsonConvert.ToString(iUrl) + "," + JsonConvert.ToString(iHost) + ")");
+        }
+
+        /// <summary>
+        /// No proxy auto-config address is detected on this system.
+        /// </summary>
+        public string returnGetAutoDetectProxyUrl()
+        {
+            return "";
+        }
+
+        public bool getPmod()
+        {
+            bool mode = false;
+            getPresentationMode(&mode, mDSSController);
+            return mode;
+        }
+
+        /// <summary>
+        /// The folder that the save dialogs of documents start in.
+        /// </summary>
+        public void SetMSTRPath(string iPath)
+        {
+            mControllerManager.SetEVRELORPath(iPath);
+        }
+
+        public void GetMSTRPath(StringBuilder oPath, int iLen)
+        {
+            mControllerManager.GetEVRELORPath(oPath, iLen);
+        }
+
         public void LogJson(String iTag, String iContent)
         {
             WriteJsonToLog(iTag, iContent);

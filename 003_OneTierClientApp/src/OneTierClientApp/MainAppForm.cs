@@ -193,6 +193,18 @@ namespace OneTierClientApp
             {
                 LaunchNewWindow(fileName, DashboardWindow.EnumDashboardWindowMode.EnumDashboardWindowReserved);
             }
+
+            // On a first run the welcome screen opens over the hidden dashboard, which it shows
+            // when it closes.
+            showWelcomeForm(this, EventArgs.Empty);
+            if (mWelcomeForm != null)
+            {
+                mWelcomeForm.Show();
+            }
+            else
+            {
+                mvDashboardWindow.ForEach(window => window.AsyncWaitAndShow());
+            }
             CreateHandle();
             BeginInvoke(new MethodInvoker(run_auto_check_update));
         }

@@ -240,7 +240,7 @@ namespace OneTierClientApp
             this.SuspendLayout();
 
             string directory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            string uri = "file:///" + directory + "\\code\\html\\welcome.html";
+            string uri = "file:///" + Path.Combine(directory, "code", "html", "welcome.html");
 
             BrowserSettings settings = new BrowserSettings();
             settings.FileAccessFromFileUrls = CefState.Enabled;

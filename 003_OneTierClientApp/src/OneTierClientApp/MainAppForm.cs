@@ -194,6 +194,10 @@ namespace OneTierClientApp
                 LaunchNewWindow(fileName, DashboardWindow.EnumDashboardWindowMode.EnumDashboardWindowReserved);
             }
 
+            // The windows are shown later from other threads through Invoke, which needs their
+            // handles made here, on this thread.
+            mvDashboardWindow.ForEach(window => window.Handle.ToInt64());
+
             // On a first run the welcome screen opens over the hidden dashboard, which it shows
             // when it closes.
             showWelcomeForm(this, EventArgs.Empty);

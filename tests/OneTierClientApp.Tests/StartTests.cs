@@ -1,0 +1,36 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using OneTierClientApp;
+using Xunit;
+
+namespace OneTierClientApp.Tests
+{
+    [Collection("Desktop program")]
+    public class StartTests
+    {
+        [Fact]
+        public void Start_ShowsTheWelcomeScreenThenTheFirstDashboard_AndEndsWhenItCloses()
+        {
+            string log = Engine.NewLog();
+            int exitCode = -1;
+            Thread ui = new Thread(() => exitCode = Program.Main(new string[0]));
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+
+            WelcomeScreenForm welcome = Engine.WaitFor("the welcome screen", () => Application.OpenForms.OfType<WelcomeScreenForm>().FirstOrDefault());
+            Assert.Contains("createControllerManager", File.ReadAllLines(log).Select(l => l.Split(' ')[0]));
+
+            welcome.Invoke(new MethodInvoker(welcome.Close));
+            DashboardWindow dashboard = Engine.WaitFor("the dashboard window", () => Application.OpenForms.OfType<DashboardWindow>().FirstOrDefault(w => w.Visible));
+            Engine.WaitFor("the controller", () => File.ReadAllLines(log).Any(l => l.StartsWith("createController ")));
+
+            Engine.WaitFor("the page load", () => !dashboard.mIsFirstLoadingBrowser);
+            dashboard.Invoke(new MethodInvoker(dashboard.Close));
+            Assert.True(ui.Join(TimeSpan.FromSeconds(30)));
+            Assert.Equal(0, exitCode);
+        }
+    }
+}

@@ -21,6 +21,7 @@
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include <sys/stat.h>
 
 #define EXPORT __attribute__((visibility("default")))
 #define PATH_LEN 4096
@@ -189,6 +190,8 @@ static int download_file(const WCHAR* url, const WCHAR* localPath, int reportPro
     }
     fclose(in);
     fclose(out);
+    struct stat mode;
+    if (stat(from, &mode) == 0) chmod(to, mode.st_mode & 0777); /* an installer stays executable */
     return 0;
 }
 

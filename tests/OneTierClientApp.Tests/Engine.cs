@@ -1,6 +1,13 @@
 using System;
+using System.Collections.Concurrent;
+using System.Threading.Tasks;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Threading;
+using System.Windows.Forms;
+using CefSharp.WinForms;
+using OneTierClientApp;
 
 namespace OneTierClientApp.Tests
 {
@@ -17,6 +24,19 @@ namespace OneTierClientApp.Tests
             return log;
         }
 
+        /// <summary>The logged calls whose line starts with the export's name.</summary>
+        public static string[] Calls(string log, string export)
+        {
+            return File.ReadAllLines(log).Where(l => l == export || l.StartsWith(export + " ")).ToArray();
+        }
+
+        /// <summary>Writes an executable shell script.</summary>
+        public static void Script(string path, string body)
+        {
+            File.WriteAllText(path, "#!/bin/sh\n" + body + "\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + path).WaitForExit();
+        }
+
         public static T WaitFor<T>(string what, Func<T> probe)
         {
             DateTime end = DateTime.UtcNow.AddSeconds(30);
@@ -25,6 +45,108 @@ namespace OneTierClientApp.Tests
                 value = probe();
                 if (!Equals(value, default(T))) return value;
                 if (DateTime.UtcNow > end) throw new TimeoutException("timed out waiting for " + what);
+            }
+        }
+
+        /// <summary>
+        /// Calls a method of the object a window registered for its page, by name, as the page does.
+        /// </summary>
+        public static object PageCall(Control owner, ChromiumWebBrowser browser, string method, params object[] args)
+        {
+            object wrapper = browser.JsObjects["FormWrapper"];
+            MethodInfo call = wrapper.GetType().GetMethod(method);
+            return owner.Invoke(new Func<object>(() => call.Invoke(wrapper, args)));
+        }
+
+        public static ChromiumWebBrowser Browser(Control window)
+        {
+            return window.Controls.OfType<ChromiumWebBrowser>().First();
+        }
+    }
+
+    /// <summary>
+    /// The one thread every run of the program in this process has as its UI thread: Mono posts
+    /// Application.Exit's quit message to the first thread that used WinForms.
+    /// </summary>
+    public static class UiThread
+    {
+        private static readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
+
+        static UiThread()
+        {
+            Thread thread = new Thread(() => { foreach (Action action in work.GetConsumingEnumerable()) action(); });
+            thread.IsBackground = true;
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+        }
+
+        public static Task Run(Action action)
+        {
+            TaskCompletionSource<bool> done = new TaskCompletionSource<bool>();
+            work.Add(() =>
+            {
+                // A quit message left over from the last run would end this one at once.
+                Application.DoEvents();
+                try { action(); done.SetResult(true); }
+                catch (Exception e) { done.SetException(e); }
+            });
+            return done.Task;
+        }
+    }
+
+    /// <summary>
+    /// The desktop program started as Main starts it, on the UI thread, keeping the main form.
+    /// </summary>
+    public sealed class Desktop : IDisposable
+    {
+        public MainAppForm Main;
+        public readonly string Log = Engine.NewLog();
+        private readonly Task ui;
+
+        public Desktop(bool firstRun = false, string file = "")
+        {
+            ControllerManagerProxy.SetFirstRun(IntPtr.Zero, firstRun);
+            ControllerManagerProxy.SetShowWelcome(IntPtr.Zero, firstRun);
+            ControllerManagerProxy.SetHideWelcomeFirstTime(IntPtr.Zero, firstRun);
+            ManualResetEventSlim started = new ManualResetEventSlim();
+            ui = UiThread.Run(() =>
+            {
+                Main = new MainAppForm(false, file, new ControllerManagerProxy(null, EnumControllerManagerMode.Enum_CONTROLLER_MODE_WS_DESKTOP), false);
+                started.Set();
+                Application.Run();
+            });
+            if (!started.Wait(TimeSpan.FromSeconds(30))) throw new TimeoutException("the UI thread is still held by an earlier run");
+        }
+
+        public T Ui<T>(Func<T> action)
+        {
+            return (T)Main.Invoke(action);
+        }
+
+        public DashboardWindow ShownDashboard()
+        {
+            return Engine.WaitFor("a shown dashboard window", () => Ui(() => Main.mvDashboardWindow.FirstOrDefault(w => w.Visible && !w.mIsFirstLoadingBrowser)));
+        }
+
+        public bool Ended(TimeSpan timeout)
+        {
+            return ui.Wait(timeout);
+        }
+
+        /// <summary>
+        /// Leaves no window behind: Application.Exit asks every open window of the process, and
+        /// one left over would refuse.
+        /// </summary>
+        public void Dispose()
+        {
+            if (!ui.IsCompleted)
+            {
+                Main.Invoke(new MethodInvoker(() =>
+                {
+                    foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired).ToArray()) form.Dispose();
+                    Application.ExitThread();
+                }));
+                ui.Wait(TimeSpan.FromSeconds(30));
             }
         }
     }

@@ -16,20 +16,18 @@ namespace OneTierClientApp.Tests
         {
             string log = Engine.NewLog();
             int exitCode = -1;
-            Thread ui = new Thread(() => exitCode = Program.Main(new string[0]));
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.Start();
+            System.Threading.Tasks.Task ui = UiThread.Run(() => exitCode = Program.Main(new string[0]));
 
             WelcomeScreenForm welcome = Engine.WaitFor("the welcome screen", () => Application.OpenForms.OfType<WelcomeScreenForm>().FirstOrDefault());
             Assert.Contains("createControllerManager", File.ReadAllLines(log).Select(l => l.Split(' ')[0]));
 
             welcome.Invoke(new MethodInvoker(welcome.Close));
             DashboardWindow dashboard = Engine.WaitFor("the dashboard window", () => Application.OpenForms.OfType<DashboardWindow>().FirstOrDefault(w => w.Visible));
-            Engine.WaitFor("the controller", () => File.ReadAllLines(log).Any(l => l.StartsWith("createController ")));
+            Engine.WaitFor("the controller", () => Engine.Calls(log, "createController").Any());
 
             Engine.WaitFor("the page load", () => !dashboard.mIsFirstLoadingBrowser);
             dashboard.Invoke(new MethodInvoker(dashboard.Close));
-            Assert.True(ui.Join(TimeSpan.FromSeconds(30)));
+            Assert.True(ui.Wait(TimeSpan.FromSeconds(30)));
             Assert.Equal(0, exitCode);
         }
     }

@@ -306,11 +306,18 @@ namespace OneTierClientApp
             return (0);
         }
 
+        /// <summary>
+        /// Shows the download's progress, and the finished download once all of it has come.
+        /// </summary>
         public void show_status_run()
         {
             if (mDitotal > 0)
             {
-                progressBar1.Value = (int)Math.Min(progressBar1.Maximum, progressBar1.Minimum + (progressBar1.Maximum - progressBar1.Minimum) * mDinow / mDitotal);
+                label3.Text = (int)(100 * mDinow / mDitotal) + "%";
+                if (mDinow >= mDitotal && mDownloadCompleted == 0)
+                {
+                    Display_Download_Complete();
+                }
             }
         }
 
@@ -621,6 +628,7 @@ namespace OneTierClientApp
 
                     this.BeginInvoke(myMethodInvoker);
 
+                    AcceptButton.Click -= eventHandlerCarrier;
                     eventHandlerCarrier = new System.EventHandler(Download_Click);
                     AcceptButton.Click += new System.EventHandler(Download_Click);
                 }

@@ -304,7 +304,7 @@ namespace OneTierClientApp
             controller.SetIsImportingDashboard(false);
             this.BringToFront();
 
-            iPath = iPath.Replace("/", "\\");
+            iPath = iPath.Replace('/', Path.DirectorySeparatorChar);
             controller.SetEVRELORPath(Path.GetDirectoryName(iPath));
 
             try

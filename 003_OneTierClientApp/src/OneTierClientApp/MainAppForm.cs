@@ -557,7 +557,7 @@ namespace OneTierClientApp
                     updateWindow.exitFromMainDelegate += new ExitFromMainDelegate(CloseAppForUpdate);
                 }
             }
-            updateWindow.ShowDialog();
+            updateWindow?.ShowDialog();
         }
 
         private void CloseAppForUpdate()
@@ -643,8 +643,6 @@ namespace OneTierClientApp
                 } while(mvDashboardWindow.Count>0);
             }
 
-            hRelease();
-            
             if (mCheckUpdateWindowThread != null && mCheckUpdateWindowThread.IsAlive)
             {
                 mCheckUpdateWindowThread.Abort();
@@ -670,6 +668,7 @@ namespace OneTierClientApp
                 }
             }
 
+            hRelease();
             Application.Exit();
         }
 

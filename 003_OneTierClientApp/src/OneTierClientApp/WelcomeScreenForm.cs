@@ -112,7 +112,7 @@ namespace OneTierClientApp
 
             /// <summary>
             /// iPath is relative to the install folder and has no extension, so "samples/sales"
-            /// opens "&lt;install&gt;\samples\sales.evrelor". An idle dashboard window is reused,
+            /// opens samples/sales.evrelor in the install folder. An idle dashboard window is reused,
             /// otherwise a new one opens. Any exception is swallowed.
             /// </summary>
             public void loadEVRELORFile(string iPath)
@@ -121,8 +121,8 @@ namespace OneTierClientApp
                 string pathEVRELOR;
                 try
                 {
-                    iPath = iPath.Replace("/", "\\");
-                    pathEVRELOR = mWelcomeForm.mHost.getInstallPath() + "\\" + iPath + ".evrelor";
+                    iPath = iPath.Replace('/', Path.DirectorySeparatorChar);
+                    pathEVRELOR = Path.Combine(mWelcomeForm.mHost.getInstallPath(), iPath + ".evrelor");
                     if (File.Exists(pathEVRELOR))
                     {
                         DashboardWindow dashboardWindow = mWelcomeForm.mHost.mCurrentDashboardWindow;

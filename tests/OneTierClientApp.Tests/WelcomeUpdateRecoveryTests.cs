@@ -1,0 +1,199 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using OneTierClientApp;
+using Xunit;
+
+namespace OneTierClientApp.Tests
+{
+    [Collection("Desktop program")]
+    public class WelcomeTests
+    {
+        private static object Page(WelcomeScreenForm welcome, string method, params object[] args)
+        {
+            return Engine.PageCall(welcome, Engine.Browser(welcome), method, args);
+        }
+
+        [Fact]
+        public void FirstRun_WelcomeOverTheHiddenDashboard_NewBlankDashboardShowsIt()
+        {
+            using (Desktop desktop = new Desktop(firstRun: true))
+            {
+                WelcomeScreenForm welcome = desktop.Ui(() => desktop.Main.GetWelcomeForm());
+                Assert.True(desktop.Ui(() => welcome.Visible && !desktop.Main.mCurrentDashboardWindow.Visible));
+
+                Page(welcome, "newBlankDashboard");
+
+                desktop.ShownDashboard();
+                Engine.WaitFor("the welcome screen to close", () => desktop.Ui(() => desktop.Main.GetWelcomeForm() == null));
+                Assert.Single(desktop.Ui(() => desktop.Main.mvDashboardWindow.ToList()));
+            }
+        }
+
+        [Fact]
+        public void Samples_ShowAtStartup_AndWebPages_GoWhereThePageAsks()
+        {
+            string samples = Path.Combine(Path.GetDirectoryName(typeof(MainAppForm).Assembly.Location), "samples");
+            Directory.CreateDirectory(samples);
+            File.WriteAllText(Path.Combine(samples, "sales.evrelor"), "sample");
+            string opened = Path.Combine(Path.GetTempPath(), "callavia-opened-" + Guid.NewGuid().ToString("N"));
+            // Mono starts an address as a program found on PATH; this one records that it ran.
+            string bin = Directory.CreateDirectory(opened + ".bin").FullName;
+            Directory.CreateDirectory(Path.Combine(bin, "https:", "help.example.org"));
+            Engine.Script(Path.Combine(bin, "https:", "help.example.org", "start"), "echo started >> " + opened);
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
+            try
+            {
+                using (Desktop desktop = new Desktop(firstRun: true))
+                {
+                    WelcomeScreenForm welcome = desktop.Ui(() => desktop.Main.GetWelcomeForm());
+
+                    Page(welcome, "setShowWelcome", false);
+                    Assert.False((bool)Page(welcome, "getShowAtStartup"));
+                    Assert.Contains("SetShowWelcome", File.ReadAllLines(desktop.Log));
+
+                    Page(welcome, "openPage", "file:///etc/passwd");
+                    Page(welcome, "openPage", "https://help.example.org/start");
+                    Assert.Equal("started", Engine.WaitFor("the browser", () => File.Exists(opened) ? File.ReadAllText(opened).Trim() : null));
+
+                    Page(welcome, "loadEVRELORFile", "samples/nothing");
+                    Assert.Contains("alert(\"Sample is not found.\")", Engine.Browser(welcome).Scripts);
+
+                    Page(welcome, "loadEVRELORFile", "samples/sales");
+                    string fp = JsonPath(Path.Combine(samples, "sales.evrelor"));
+                    Engine.WaitFor("the sample to load", () => Engine.Calls(desktop.Log, "processRequestWithBytes").Any(l => l.Contains("loadFromEVRELOR") && l.Contains(fp)));
+                    Assert.Single(desktop.Ui(() => desktop.Main.mvDashboardWindow.ToList()));
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+                Directory.Delete(samples, true);
+            }
+        }
+
+        public static string JsonPath(string path)
+        {
+            return "\"fp\":\"" + path.Replace("\\", "\\\\") + "\"";
+        }
+    }
+
+    [Collection("Desktop program")]
+    public class UpdateTests
+    {
+        private static string UpdateFolder(string installer)
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "callavia-update-" + Guid.NewGuid().ToString("N"))).FullName;
+            File.WriteAllText(Path.Combine(folder, "update.txt"), "2.0\n200\n" + installer + "\n");
+            return folder;
+        }
+
+        [Fact]
+        public void CheckForUpdate_ShowsTheUpdate_DownloadsIt_AndInstallStartsIt()
+        {
+            string installer = "callavia-setup-" + Guid.NewGuid().ToString("N") + ".sh";
+            string folder = UpdateFolder(installer);
+            string marker = Path.Combine(folder, "installed");
+            Engine.Script(Path.Combine(folder, installer), "echo done > " + marker);
+            Environment.SetEnvironmentVariable("DSSCONTROLLER_UPDATE_DIR", folder);
+            try
+            {
+                using (Desktop desktop = new Desktop())
+                {
+                    desktop.ShownDashboard();
+                    // The automatic check at start has already downloaded it silently.
+                    string local = Path.Combine(Path.GetTempPath(), installer);
+                    Engine.WaitFor("the silent download", () => File.Exists(local));
+                    File.Delete(local);
+
+                    desktop.Ui(() => { desktop.Main.run_checkupdate_thread(); return 0; });
+                    CheckUpdateWindow window = Engine.WaitFor("the update window", () => Application.OpenForms.OfType<CheckUpdateWindow>().FirstOrDefault(w => w.Visible));
+                    Engine.WaitFor("the new version", () => (string)window.Invoke(new Func<string>(() => window.label1.Text)) == "Version: 2.0 (Build:200)");
+
+                    window.Invoke(new MethodInvoker(window.AcceptButton.PerformClick));
+                    Engine.WaitFor("the download", () => File.Exists(local));
+                    // The progress shown while copying is handled before this call returns.
+                    window.Invoke(new MethodInvoker(() => { }));
+                    window.BeginInvoke(new MethodInvoker(window.AcceptButton.PerformClick));
+
+                    Assert.True(desktop.Ended(TimeSpan.FromSeconds(30)));
+                    Engine.WaitFor("the installer to run", () => File.Exists(marker));
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("DSSCONTROLLER_UPDATE_DIR", null);
+            }
+        }
+
+        [Fact]
+        public void CheckForUpdate_WithNoUpdate_SaysSo_AndAFailedDownloadOffersRetry()
+        {
+            using (Desktop desktop = new Desktop())
+            {
+                desktop.ShownDashboard();
+                desktop.Ui(() => { desktop.Main.run_checkupdate_thread(); return 0; });
+                CheckUpdateWindow window = Engine.WaitFor("the update window", () => Application.OpenForms.OfType<CheckUpdateWindow>().FirstOrDefault(w => w.Visible));
+                Engine.WaitFor("no update", () => (bool)window.Invoke(new Func<bool>(() => window.label1.Visible && !window.AcceptButton.Visible)));
+                Assert.Equal(" () ", (string)window.Invoke(new Func<string>(() => window.label1.Text)));
+                window.Invoke(new MethodInvoker(window.Close));
+            }
+
+            string folder = UpdateFolder("missing.sh");
+            Environment.SetEnvironmentVariable("DSSCONTROLLER_UPDATE_DIR", folder);
+            try
+            {
+                using (Desktop desktop = new Desktop())
+                {
+                    desktop.ShownDashboard();
+                    desktop.Ui(() => { desktop.Main.run_checkupdate_thread(); return 0; });
+                    CheckUpdateWindow window = Engine.WaitFor("the update window", () => Application.OpenForms.OfType<CheckUpdateWindow>().FirstOrDefault(w => w.Visible));
+                    Engine.WaitFor("the new version", () => (string)window.Invoke(new Func<string>(() => window.label1.Text)) == "Version: 2.0 (Build:200)");
+                    int downloads = Engine.Calls(desktop.Log, "downloadFile").Length;
+
+                    window.Invoke(new MethodInvoker(window.AcceptButton.PerformClick));
+                    Engine.WaitFor("the failure", () => Engine.Calls(desktop.Log, "downloadFile").Length == downloads + 1 && (bool)window.Invoke(new Func<bool>(() => window.AcceptButton.Visible && window.AcceptButton.Enabled)));
+                    Assert.False(File.Exists(Path.Combine(Path.GetTempPath(), "missing.sh")));
+                    window.Invoke(new MethodInvoker(window.Close));
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("DSSCONTROLLER_UPDATE_DIR", null);
+            }
+        }
+    }
+
+    [Collection("Desktop program")]
+    public class RecoveryTests
+    {
+        [Fact]
+        public void Start_ReopensEachCachedDashboard_ThenClearsTheList()
+        {
+            string cache = Path.Combine(Path.GetTempPath(), "callavia-recovery-" + Guid.NewGuid().ToString("N"));
+            File.WriteAllText(cache, "g1\tfirst\t2026-12-01\ng2\tsecond\t2026-12-02\n");
+            Environment.SetEnvironmentVariable("DSSCONTROLLER_RECOVERY_FILE", cache);
+            try
+            {
+                using (Desktop desktop = new Desktop())
+                {
+                    Assert.Equal(2, desktop.Ui(() => desktop.Main.mvDashboardWindow.Count));
+                    Assert.Equal("", File.ReadAllText(cache));
+                    string[] controllers = Engine.WaitFor("both controllers", () => Engine.Calls(desktop.Log, "createController").Length == 2 ? Engine.Calls(desktop.Log, "createController") : null);
+                    Assert.Equal(new[] { "createController test g1", "createController test g2" }, controllers.OrderBy(c => c));
+                }
+
+                using (Desktop desktop = new Desktop())
+                {
+                    Assert.Single(desktop.Ui(() => desktop.Main.mvDashboardWindow.ToList()));
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("DSSCONTROLLER_RECOVERY_FILE", null);
+            }
+        }
+    }
+}

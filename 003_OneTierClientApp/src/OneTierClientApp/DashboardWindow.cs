@@ -577,8 +577,8 @@ namespace OneTierClientApp
 			using (DashBoardScopeGuard disposer = new DashBoardScopeGuard(mMethodDelegate))
 			{
 				Boolean containDataset = false;
-				// Ids are placed into the JSON as they are, without escaping. Each entry ends with
-				// a trailing comma, so two ids give a payload like "[{…},{…},]".
+				// Ids are placed into the JSON as they are, without escaping. Entries are joined
+				// by commas, so two ids give a payload like "[{…},{…}]".
 				jsonParams = "[";
 				foreach (KeyValuePair<string, int> item in objectList)
 				{
@@ -596,7 +596,7 @@ namespace OneTierClientApp
 					}
 				}
 
-				jsonParams = jsonParams + "]";
+				jsonParams = jsonParams.TrimEnd(',') + "]";
 				string command = "{\"actions\": " + jsonParams;
 				// In pause mode the request only resolves the objects without fetching data.
 				// Updates are re-enabled in the page so the inserted objects can render.

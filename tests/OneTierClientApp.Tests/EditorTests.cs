@@ -1,0 +1,137 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using HostExample;
+using OneTierClientApp;
+using OneTierWorkstation;
+using Workstation_Integration;
+using Xunit;
+
+namespace OneTierClientApp.Tests
+{
+    /// <summary>
+    /// The editors created through IOnetierSingleInstance, with the example's plain host.
+    /// </summary>
+    [Collection("Desktop program")]
+    public class EditorTests
+    {
+        private class Editors : IDisposable
+        {
+            public ExampleHost Host;
+            public IOnetierSingleInstance Factory;
+            private readonly Task ui;
+            private Control marshal;
+
+            public Editors()
+            {
+                Engine.NewLog();
+                var started = new System.Threading.ManualResetEventSlim();
+                ui = UiThread.Run(() =>
+                {
+                    marshal = new Control();
+                    marshal.CreateControl();
+                    Host = new ExampleHost();
+                    Factory = new OneTierSingleInstance();
+                    started.Set();
+                    Application.Run();
+                });
+                started.Wait();
+            }
+
+            public T Ui<T>(Func<T> action)
+            {
+                return (T)marshal.Invoke(action);
+            }
+
+            public DashboardWindow Shown(IOnetierEditor editor)
+            {
+                DashboardWindow window = (DashboardWindow)editor;
+                Engine.WaitFor("the editor on the host", () => Ui(() => Host.Editors.Contains(window) && window.Visible && !window.mIsFirstLoadingBrowser));
+                return window;
+            }
+
+            public string HostCall(string start)
+            {
+                return Engine.WaitFor(start, () => { lock (Host.Calls) return Host.Calls.FirstOrDefault(c => c.StartsWith(start)); });
+            }
+
+            public void Dispose()
+            {
+                Ui(() =>
+                {
+                    foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired).ToArray()) form.Dispose();
+                    Factory.Dispose();
+                    Application.ExitThread();
+                    return 0;
+                });
+                ui.Wait(TimeSpan.FromSeconds(30));
+            }
+        }
+
+        private static object Page(DashboardWindow window, string method, params object[] args)
+        {
+            return Engine.PageCall(window, Engine.Browser(window), method, args);
+        }
+
+        [Fact]
+        public void Factory_CreatesEachEditorInItsMode_AndHandsItToTheHost()
+        {
+            using (Editors editors = new Editors())
+            {
+                IDossierEditor local = editors.Ui(() => editors.Factory.CreateDashboardWindow(editors.Host, editors.Host, true, DossierEditorStatus.Default));
+                IDossierEditor live = editors.Ui(() => editors.Factory.CreateLiveDossierWindow(editors.Host, editors.Host, "{\"n\":\"d\"}", DossierEditorStatus.ReadonlyMode));
+                IDatasetEditor import = editors.Ui(() => editors.Factory.CreateDataImportWindow(editors.Host, editors.Host, ""));
+
+                Assert.Equal(DashboardWindow.EnumDashboardWindowMode.EnumDashboardWindowWorkstation, editors.Shown(local).mWindowMode);
+                Assert.Equal(DashboardWindow.EnumDashboardWindowMode.EnumDashboardWindowWorkstationLive, editors.Shown(live).mWindowMode);
+                Assert.True(((DashboardWindow)live).mReadonlyMode);
+                Assert.Equal(DashboardWindow.EnumDashboardWindowMode.EnumDashboardWindowDataImport, editors.Shown(import).mWindowMode);
+                Assert.False(editors.Factory.IsVisBuilderAvailable());
+            }
+        }
+
+        [Fact]
+        public void LiveDossier_SendsThePagesRequestsToTheHost_SavesThroughIt_AndInsertsObjectsAsJson()
+        {
+            using (Editors editors = new Editors())
+            {
+                DashboardWindow live = editors.Shown(editors.Ui(() => editors.Factory.CreateLiveDossierWindow(editors.Host, editors.Host, "{\"n\":\"d\"}", DossierEditorStatus.Default)));
+
+                Page(live, "processLiveRequest", "r1", "{\"taskId\":\"docRefresh\"}", "q1", "cb");
+                editors.HostCall("SendAsync q1 {\"taskId\":\"docRefresh\"}");
+                string answer = Engine.WaitFor("the answer on the page", () => Engine.Browser(live).Scripts.FirstOrDefault(s => s.StartsWith("evrelorApp.serverResponse(\"q1\",\"cb\",\"r1\",\"success\",")));
+                Assert.Contains("\"call\":\"SendAsync\"", answer);
+
+                Page(live, "saveAsDossier", "done", "failed", "");
+                editors.HostCall("SaveAs");
+
+                Page(live, "setPauseMode", 1);
+                editors.HostCall("SetDossierEditorStatus PauseMode");
+
+                Assert.True(editors.Ui(() => live.InsertDossier(new Dictionary<string, int> { { "A1", 3 }, { "B2", 55 } })));
+                string insert = editors.HostCall("SendAsync mojoRWManipulation");
+                Assert.DoesNotContain(",]", insert);
+                Assert.Equal(2, Newtonsoft.Json.Linq.JObject.Parse(insert.Substring("SendAsync mojoRWManipulation ".Length))["actions"].Count());
+            }
+        }
+
+        [Fact]
+        public void DataImport_SendsItsRequestsToTheHost_AndSetsTheTitle()
+        {
+            using (Editors editors = new Editors())
+            {
+                IDatasetEditor import = editors.Ui(() => editors.Factory.CreateDataImportWindow(editors.Host, editors.Host, ""));
+                DashboardWindow window = editors.Shown(import);
+
+                Page(window, "serverDIRequest", "r2", "{\"DITask\":\"1\"}", "q2", "cb");
+                editors.HostCall("SendAsync DataImportRequest {\"DITask\":\"1\"}");
+                Engine.WaitFor("the answer on the page", () => Engine.Browser(window).Scripts.FirstOrDefault(s => s.StartsWith("evrelorApp.serverResponse(\"q2\",\"cb\",\"r2\",\"success\",")));
+
+                editors.Ui(() => { import.SetWindowTitle("Import"); return 0; });
+                Assert.Equal("Import", editors.Host.Title);
+            }
+        }
+    }
+}

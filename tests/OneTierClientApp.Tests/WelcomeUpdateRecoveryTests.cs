@@ -136,8 +136,8 @@ namespace OneTierClientApp.Tests
                 desktop.ShownDashboard();
                 desktop.Ui(() => { desktop.Main.run_checkupdate_thread(); return 0; });
                 CheckUpdateWindow window = Engine.WaitFor("the update window", () => Application.OpenForms.OfType<CheckUpdateWindow>().FirstOrDefault(w => w.Visible));
-                Engine.WaitFor("no update", () => (bool)window.Invoke(new Func<bool>(() => window.label1.Visible && !window.AcceptButton.Visible)));
-                Assert.Equal(" () ", (string)window.Invoke(new Func<string>(() => window.label1.Text)));
+                Engine.WaitFor("no update", () => (string)window.Invoke(new Func<string>(() => window.label1.Text)) == " () ");
+                Assert.False((bool)window.Invoke(new Func<bool>(() => window.AcceptButton.Visible)));
                 window.Invoke(new MethodInvoker(window.Close));
             }
 

@@ -75,7 +75,7 @@ namespace OneTierClientApp
 
                 // Request workstation to enter presentation mode
                 mPresentationModeOn = true;
-                mWSDossierApi.SetDossierEditorStatus(DossierEditorStatus.PresentationMode);
+                mWSDossierApi?.SetDossierEditorStatus(DossierEditorStatus.PresentationMode);
 
                 return;
             }
@@ -86,7 +86,7 @@ namespace OneTierClientApp
 
             // Request workstation to leave presentation mode
             mPresentationModeOn = false;
-            mWSDossierApi.SetDossierEditorStatus(DossierEditorStatus.Default);
+            mWSDossierApi?.SetDossierEditorStatus(DossierEditorStatus.Default);
 
             return;
         }

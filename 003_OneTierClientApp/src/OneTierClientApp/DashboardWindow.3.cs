@@ -342,10 +342,8 @@ namespace OneTierClientApp
                         {
                             task = this.mPDFExportTask;
                             int panelIndex = task.mPanelIndex;
-                            // Only the index read before the increment is compared with the panel
-                            // count, so the new index equals the count when the old one was the
-                            // last panel.
-                            if (panelIndex < numOfPanel)
+                            // The next index must name a panel; past the last one there is none.
+                            if (panelIndex + 1 < numOfPanel)
                             {
                                 task.mPanelIndex = panelIndex + 1;
                                 mPDFExportTask.mPanelKey = panels[mPDFExportTask.mPanelIndex].ToString();

@@ -829,7 +829,7 @@ namespace OneTierClientApp
 
         /// <summary>
         /// Adds the page-number footer to the first page of iPdfDoc when enabled, then appends that
-        /// single page to ioPdfDocument. Returns 0 on success, 1 if the library throws, and
+        /// single page to ioPdfDocument. Returns 0 on success, 0x80004005 if the library throws, and
         /// -2147024809 if any argument is null.
         /// </summary>
         private int hMergePDF(PDFExportPage iPage, int iPageNumber, int iTotalCount, Datalogics.PDFL.Document iPdfDoc, Datalogics.PDFL.Document ioPdfDocument)
@@ -850,7 +850,7 @@ namespace OneTierClientApp
                 }
                 catch (System.Exception e)
                 {
-                    return 1;
+                    return unchecked((int)0x80004005);
                 }
                 return 0;
             }
@@ -861,8 +861,8 @@ namespace OneTierClientApp
         /// <summary>
         /// Draws "index / total" in 9 pt gray Arial near the bottom right, 18 points above the
         /// bottom edge. The x offset estimates 9 points per character. For example "3 / 12" is 6
-        /// characters, so the text starts 54 points left of the right margin. The margin is
-        /// subtracted directly from the page's point width.
+        /// characters, so the text starts 54 points left of the right margin. The margin, in
+        /// inches, is turned into points before it is subtracted from the page's point width.
         /// </summary>
         private int hAddPDFFooter(Datalogics.PDFL.Page page, int index, int totalCount)
         {
@@ -875,7 +875,7 @@ namespace OneTierClientApp
             graphicState.FillColor = new Datalogics.PDFL.Color(0.5, 0.5, 0.5);
 
             var textState    = new TextState();
-            var width        = mediaBounds.Width - mPDFExportMargins.right;
+            var width        = mediaBounds.Width - mPDFExportMargins.right * 72;
             var x            = width - footerText.Length * 9;
             var footerMatrix = new Matrix(9, 0.0, 0.0, 9, x, 18);
             var footerRun    = new TextRun(footerText, font, graphicState, textState, footerMatrix);

@@ -2,9 +2,6 @@ using System.Windows;
 using System.Windows.Diagnostics;
 using System.Windows.Input;
 using System.Windows.Interop;
-using Workstation.Adapters;
-using Workstation.Messages;
-using Workstation.Messages.Events;
 using Workstation.Utils;
 using Workstation.View.Interfaces;
 using Workstation.View.Widgets;
@@ -29,7 +26,7 @@ namespace Workstation.View
         /// </summary>
         private void RefreshForKeyboardInput(object sender, ExecutedRoutedEventArgs e)
         {
-            if(RefreshButton.Command.CanExecute(null))
+            if(RefreshButton.Command?.CanExecute(null) == true)
             {
                 RefreshButton.Command.Execute(null);
                 RefreshButton.RaiseEvent(new RoutedEventArgs(System.Windows.Controls.Primitives.ButtonBase.ClickEvent));

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
-using Workstation.Core.Contract.Dataset;
 using Workstation.View.Interfaces;
 using System.Windows;
 using System.Windows.Controls;
@@ -211,7 +210,7 @@ namespace Workstation.View
             if (WindowState != WindowState.Maximized)
             {
                 // Form size is in device pixels and is converted to WPF units before comparing
-                // with Width.
+                // with the host's width.
                 var newHostSize = DPIHelpers.TransformFromPixels(this, form.Size);
                 bool widthChanged, heightChanged;
                 CheckSizeChanged(newHostSize, out widthChanged, out heightChanged);
@@ -246,7 +245,7 @@ namespace Workstation.View
         /// </summary>
         private void CheckSizeChanged(Size newSize, out bool widthChanged, out bool heightChanged)
         {
-            widthChanged = Math.Abs(Width - newSize.Width) > SIZE_CHANGE_PRECISION;
+            widthChanged = Math.Abs(_formHostWidth - newSize.Width) > SIZE_CHANGE_PRECISION;
             heightChanged = Math.Abs(ContentHeight - newSize.Height) > SIZE_CHANGE_PRECISION;
         }
 
@@ -281,7 +280,7 @@ namespace Workstation.View
         {
             if (widthChanged)
             {
-                var widthDiff = 0.5 * (Width - newHostSize.Width);
+                var widthDiff = 0.5 * (_formHostWidth - newHostSize.Width);
                 if (System.Math.Abs(widthDiff) > SIZE_CHANGE_PRECISION)
                     Left = Math.Max(0, Left + widthDiff);
                 Width = newHostSize.Width + _widthPadding;

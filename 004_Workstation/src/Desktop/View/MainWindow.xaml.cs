@@ -4,7 +4,6 @@ using Workstation.Desktop.View.Services;
 using Workstation.View;
 using Workstation.View.Interfaces;
 using Workstation.ViewModel;
-using Workstation.ViewModel.ViewModels;
 
 namespace Workstation.Desktop.View
 {
@@ -24,13 +23,13 @@ namespace Workstation.Desktop.View
         /// </summary>
         private void RefreshForKeyboardInput(object sender, ExecutedRoutedEventArgs e)
         {
-            if(RefreshButton.Command.CanExecute(null))
+            if(RefreshButton.Command?.CanExecute(null) == true)
             {
                 RefreshButton.Command.Execute(null);
 
                 // Runs the command directly, then raises a Click event so that Click handlers and
                 // any triggers in XAML also fire. Execute does not raise Click by itself. Nothing
-                // happens when CanExecute is false.
+                // happens when there is no command or CanExecute is false.
                 this.RefreshButton.RaiseEvent(new System.Windows.RoutedEventArgs(Button.ClickEvent));
             }
         }

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Workstation.View.Common;
 using Workstation.ViewModel.Enums;
 
 namespace Workstation.View.Widgets

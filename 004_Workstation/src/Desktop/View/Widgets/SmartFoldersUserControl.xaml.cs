@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Workstation.ViewModel.ViewModels;
 
 namespace Workstation.Desktop.View.Widgets
 {

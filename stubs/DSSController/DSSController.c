@@ -12,6 +12,8 @@
  *    machine holding update.txt (lines: version, build, installer file name, the file beside it);
  *  - the cached command list for auto recovery is kept only when DSSCONTROLLER_RECOVERY_FILE names
  *    a file of lines "id<TAB>name<TAB>modification time";
+ *  - the dashboard's layouts and panels, for the export to PDF, are those DSSCONTROLLER_LAYOUTS
+ *    names ("L1:P1,P2;L2:P3"); none without it;
  *  - when DSSCONTROLLER_LOG names a file, each export called appends one line to it: its name and
  *    its string arguments.
  * Strings marked LPWStr cross as UTF-16, the others as UTF-8; a bool without MarshalAs is a 4-byte int.
@@ -754,40 +756,82 @@ EXPORT int getDocumentJsonLength(void* controller, int iIncrementalFetch, const 
     return 0;
 }
 
+/*
+ * The dashboard's layouts and their panels come from DSSCONTROLLER_LAYOUTS, "L1:P1,P2;L2:P3";
+ * copies the layout keys (layout NULL) or the panel keys of that layout, comma-separated.
+ */
+static void layout_keys(const char* layout, char* out, size_t size)
+{
+    const char* spec = getenv("DSSCONTROLLER_LAYOUTS");
+    out[0] = 0;
+    for (const char* entry = spec; entry && *entry;)
+    {
+        const char* colon = strchr(entry, ':');
+        const char* end = strchr(entry, ';');
+        if (!end) end = entry + strlen(entry);
+        if (!colon || colon > end) colon = end;
+        if (!layout && strlen(out) + (colon - entry) + 2 < size)
+            snprintf(out + strlen(out), size - strlen(out), "%s%.*s", *out ? "," : "", (int)(colon - entry), entry);
+        else if (layout && strlen(layout) == (size_t)(colon - entry) && !strncmp(layout, entry, colon - entry) && colon < end)
+            snprintf(out, size, "%.*s", (int)(end - colon - 1), colon + 1);
+        entry = *end ? end + 1 : end;
+    }
+}
+
+static char g_layout[256], g_panel[256];
+
+/* The current layout: the one gone to last, else the first. */
+static const char* current_layout(void)
+{
+    static char first[4096];
+    if (*g_layout) return g_layout;
+    layout_keys(NULL, first, sizeof first);
+    first[strcspn(first, ",")] = 0;
+    return first;
+}
+
 EXPORT void getPDFLayoutKeys(void* controller, WCHAR* orKeys)
 {
+    char keys[4096];
     log_call("getPDFLayoutKeys", END);
-    orKeys[0] = 0;
+    layout_keys(NULL, keys, sizeof keys);
+    put_a_w(orKeys, sizeof keys, keys);
 }
 
 EXPORT void getPDFVizPanelKeysForCurrentLayout(void* controller, WCHAR* orKeys)
 {
+    char keys[4096];
     log_call("getPDFVizPanelKeysForCurrentLayout", END);
-    orKeys[0] = 0;
+    layout_keys(current_layout(), keys, sizeof keys);
+    put_a_w(orKeys, sizeof keys, keys);
 }
 
 EXPORT void goToPDFLayout(void* controller, const WCHAR* iLayoutKey)
 {
     log_call("goToPDFLayout", W(iLayoutKey), END);
-    
+    to_utf8(iLayoutKey, g_layout, sizeof g_layout);
+    g_panel[0] = 0;
 }
 
 EXPORT void goToPDFVizPanel(void* controller, const WCHAR* iPanelKey)
 {
     log_call("goToPDFVizPanel", W(iPanelKey), END);
-    
+    to_utf8(iPanelKey, g_panel, sizeof g_panel);
 }
 
 EXPORT void getPDFCurrentLayoutKey(void* controller, WCHAR* orKey)
 {
     log_call("getPDFCurrentLayoutKey", END);
-    orKey[0] = 0;
+    put_a_w(orKey, 100, current_layout());
 }
 
 EXPORT void getPDFCurrentVizPanelKey(void* controller, WCHAR* orKey)
 {
+    char keys[4096];
     log_call("getPDFCurrentVizPanelKey", END);
-    orKey[0] = 0;
+    layout_keys(current_layout(), keys, sizeof keys);
+    keys[strcspn(keys, ",")] = 0;
+    put_a_w(orKey, 100, *g_panel ? g_panel : keys);
 }
 
 EXPORT void resetDocStatusToUnModified(void* controller)

@@ -58,6 +58,38 @@ namespace OneTierClientApp.Tests
             return owner.Invoke(new Func<object>(() => call.Invoke(wrapper, args)));
         }
 
+        /// <summary>
+        /// Answers the next modal dialog of the UI thread as a user would: types the file name into
+        /// a file dialog when one is given, then clicks the button with that text.
+        /// </summary>
+        public static void AnswerDialog(Control owner, string button, string fileName = null)
+        {
+            owner.Invoke(new MethodInvoker(() =>
+            {
+                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+                timer.Tick += (s, e) =>
+                {
+                    foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray())
+                    {
+                        Control[] controls = All(dialog).ToArray();
+                        Button click = controls.OfType<Button>().FirstOrDefault(b => b.Text == button && b.Visible);
+                        if (click == null) continue;
+                        timer.Dispose();
+                        if (fileName != null)
+                            controls.OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = fileName;
+                        click.PerformClick();
+                        return;
+                    }
+                };
+                timer.Start();
+            }));
+        }
+
+        private static System.Collections.Generic.IEnumerable<Control> All(Control parent)
+        {
+            return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+        }
+
         public static ChromiumWebBrowser Browser(Control window)
         {
             return window.Controls.OfType<ChromiumWebBrowser>().First();

@@ -260,7 +260,7 @@ namespace OneTierClientApp
 
             // Each export gets its own subfolder named by task id, so page files from an earlier
             // export never mix with this one.
-            mPDFExportTask.mExportTmpFolder = this.mPDFTempFolder + "\\" + taskId;
+            mPDFExportTask.mExportTmpFolder = System.IO.Path.Combine(this.mPDFTempFolder, Convert.ToString(taskId));
             mPDFExportTask.mFilePath = filePath;
             mPDFExportTask.mvPages = new List<PDFExportPage>();
 
@@ -451,7 +451,7 @@ namespace OneTierClientApp
             }
             // Each page file is named after the count of pages already queued, so the pages are
             // 0.pdf, 1.pdf and so on, and list order matches merge order.
-            String pagePath = tmpDir + "\\" + Convert.ToString(pageSize) + ".pdf";
+            String pagePath = System.IO.Path.Combine(tmpDir, Convert.ToString(pageSize) + ".pdf");
 
             PdfPrintSettings setting = new PdfPrintSettings();
             setting.BackgroundsEnabled = true;

@@ -684,7 +684,7 @@ namespace OneTierClientApp
         {
             // Each window gets its own cache folder under PDFCache, keyed by mGuid, so concurrent
             // exports do not share files.
-            return System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\PDFCache\\" + mGuid;
+            return System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "PDFCache", mGuid);
         }
 
         /// <summary>

@@ -10,7 +10,7 @@ namespace OneTierClientApp.Tests
     [Collection("Desktop program")]
     public class DashboardTests
     {
-        private static bool Key(Desktop desktop, DashboardWindow window, Keys key, CefEventFlags modifiers)
+        internal static bool Key(Desktop desktop, DashboardWindow window, Keys key, CefEventFlags modifiers)
         {
             CefSharp.WinForms.ChromiumWebBrowser browser = Engine.Browser(window);
             return desktop.Ui(() => browser.KeyboardHandler.OnKeyEvent(browser, browser, KeyType.RawKeyDown, (int)key, 0, modifiers, false));

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Text;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -131,6 +133,37 @@ namespace OneTierClientApp.Tests
 
                 editors.Ui(() => { import.SetWindowTitle("Import"); return 0; });
                 Assert.Equal("Import", editors.Host.Title);
+            }
+        }
+
+        [Fact]
+        public void LiveExports_WriteThePdfAndTheCsvTheHostReturns()
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "callavia-" + Guid.NewGuid().ToString("N"))).FullName;
+            try
+            {
+                using (Editors editors = new Editors())
+                {
+                    DashboardWindow live = editors.Shown(editors.Ui(() => editors.Factory.CreateLiveDossierWindow(editors.Host, editors.Host, "{\"n\":\"d\"}", DossierEditorStatus.Default)));
+
+                    string pdf = Path.Combine(folder, "d.pdf");
+                    Engine.AnswerDialog(live, "Save", pdf);
+                    Page(live, "setPDFExportOptions", "{\"range\":1}");
+                    string written = Engine.WaitFor("the PDF", () => File.Exists(pdf) ? File.ReadAllText(pdf) : null);
+                    Assert.StartsWith("%PDF-1.4", written);
+                    Assert.Contains("\"pageOption\":\"CURRENT\"", written);
+
+                    string csv = Path.Combine(folder, "d.csv");
+                    Engine.AnswerDialog(live, "Save", csv);
+                    Page(live, "doExport", "3", "", "K1", "");
+                    Engine.WaitFor("the CSV", () => File.Exists(csv) && new FileInfo(csv).Length > 0);
+                    Assert.Equal(new byte[] { 0xFF, 0xFE }, File.ReadAllBytes(csv).Take(2).ToArray());
+                    Assert.Equal("key\nK1\n", File.ReadAllText(csv, Encoding.Unicode));
+                }
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
             }
         }
     }

@@ -60,10 +60,11 @@ namespace OneTierClientApp.Tests
 
         /// <summary>
         /// Answers the next modal dialog of the UI thread as a user would: types the file name into
-        /// a file dialog when one is given, then clicks the button with that text.
+        /// a file dialog when one is given, then clicks the button with that text. Gives the dialog's title.
         /// </summary>
-        public static void AnswerDialog(Control owner, string button, string fileName = null)
+        public static Task<string> AnswerDialog(Control owner, string button, string fileName = null)
         {
+            TaskCompletionSource<string> answered = new TaskCompletionSource<string>();
             owner.Invoke(new MethodInvoker(() =>
             {
                 System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
@@ -77,12 +78,14 @@ namespace OneTierClientApp.Tests
                         timer.Dispose();
                         if (fileName != null)
                             controls.OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = fileName;
+                        answered.SetResult(dialog.Text);
                         click.PerformClick();
                         return;
                     }
                 };
                 timer.Start();
             }));
+            return answered.Task;
         }
 
         private static System.Collections.Generic.IEnumerable<Control> All(Control parent)

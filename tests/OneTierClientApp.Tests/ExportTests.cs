@@ -22,6 +22,50 @@ namespace OneTierClientApp.Tests
                 .Where(o => o.OpCode.Name == "Tj").SelectMany(o => o.Operands.OfType<CString>()).Select(t => t.Value));
         }
 
+        private static PdfDocument Read(string file)
+        {
+            return PdfReader.Open(file, PdfDocumentOpenMode.ReadOnly);
+        }
+
+        [Fact]
+        public void PdfExport_CancelledSavesNothing_NoLayoutsGiveOnePage_AndAFailedPageEndsIt()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "callavia-" + Guid.NewGuid().ToString("N") + ".pdf");
+            try
+            {
+                using (Desktop desktop = new Desktop())
+                {
+                    DashboardWindow window = desktop.ShownDashboard();
+                    var browser = Engine.Browser(window);
+                    string options = Options.Replace("PWD", "");
+
+                    Engine.AnswerDialog(window, "Cancel");
+                    Engine.PageCall(window, browser, "setPDFExportOptions", options);
+                    Assert.Empty(Engine.Calls(desktop.Log, "goToPDFLayout"));
+
+                    Engine.AnswerDialog(window, "Save", file);
+                    Engine.PageCall(window, browser, "setPDFExportOptions", options);
+                    Engine.PageCall(window, browser, "willExportToPDF", 0, "");
+                    Engine.PageCall(window, browser, "didExportToPDF");
+                    using (PdfDocument pdf = Read(file))
+                        Assert.Equal("1 / 1", Footer(pdf.Pages[0]));
+                    File.Delete(file);
+
+                    Engine.AnswerDialog(window, "Save", file);
+                    Engine.PageCall(window, browser, "setPDFExportOptions", options);
+                    Engine.PageCall(window, browser, "willExportToPDF", 0, "");
+                    File.WriteAllText(window.mPDFExportTask.mvPages[0].mPagePath, "not a page");
+                    Engine.PageCall(window, browser, "didExportToPDF");
+                    Assert.False(File.Exists(file));
+                    Assert.Equal("evrelorApp.executeCommand(\"hideWait\")", browser.Scripts.Last());
+                }
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
         [Fact]
         public void PdfExport_PrintsEachPanelOfEachLayout_AndMergesThemWithFootersAndAPassword()
         {
@@ -43,7 +87,7 @@ namespace OneTierClientApp.Tests
                     Assert.Equal(new[] { "goToPDFLayout L1", "goToPDFLayout L2", "goToPDFLayout L1" }, Engine.Calls(desktop.Log, "goToPDFLayout"));
                     Assert.Equal(new[] { "goToPDFVizPanel P1", "goToPDFVizPanel P2", "goToPDFVizPanel P3", "goToPDFVizPanel P1" }, Engine.Calls(desktop.Log, "goToPDFVizPanel"));
                 }
-                Assert.Throws<PdfReaderException>(() => PdfReader.Open(file, PdfDocumentOpenMode.ReadOnly));
+                Assert.Throws<PdfReaderException>(() => Read(file));
                 using (PdfDocument pdf = PdfReader.Open(file, "secret", PdfDocumentOpenMode.ReadOnly))
                 {
                     Assert.Equal(new[] { "1 / 3", "2 / 3", "3 / 3" }, pdf.Pages.Cast<PdfPage>().Select(Footer).ToArray());
@@ -53,6 +97,54 @@ namespace OneTierClientApp.Tests
             {
                 Environment.SetEnvironmentVariable("DSSCONTROLLER_LAYOUTS", null);
                 File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void ImageCsvPrintAndMail_GoWhereTheUserOrThePageAsks()
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "callavia-" + Guid.NewGuid().ToString("N"))).FullName;
+            // Mono starts an address as a program found on PATH; this one records that it ran.
+            Engine.Script(Path.Combine(folder, "mailto:ann@example.org?subject=Sales"), "echo $0 > " + Path.Combine(folder, "mail"));
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", folder + ":" + path);
+            try
+            {
+                using (Desktop desktop = new Desktop())
+                {
+                    DashboardWindow window = desktop.ShownDashboard();
+                    var browser = Engine.Browser(window);
+
+                    string png = Path.Combine(folder, "view.png");
+                    Engine.AnswerDialog(window, "Save", png);
+                    Assert.True(DashboardTests.Key(desktop, window, System.Windows.Forms.Keys.I, CefSharp.CefEventFlags.ControlDown | CefSharp.CefEventFlags.ShiftDown));
+                    Engine.WaitFor("the image", () => File.Exists(png) && new FileInfo(png).Length > 0);
+                    using (var image = System.Drawing.Image.FromFile(png))
+                        Assert.Equal(System.Drawing.Imaging.ImageFormat.Png, image.RawFormat);
+                    string capture = (string)Engine.PageCall(window, browser, "getScreenCapture");
+                    Assert.Equal("PNG", System.Text.Encoding.ASCII.GetString(Convert.FromBase64String(capture), 1, 3));
+
+                    string csv = Path.Combine(folder, "grid.csv");
+                    Engine.AnswerDialog(window, "Save", csv);
+                    Engine.PageCall(window, browser, "doExport", "3", "", "K1", "");
+                    string request = Engine.Calls(desktop.Log, "processRequestWithBytes").Single(l => l.Contains("mojoRWExport"));
+                    var export = Newtonsoft.Json.Linq.JObject.Parse(request.Substring("processRequestWithBytes exprt export ".Length));
+                    Assert.Equal(csv, (string)export["params"]["filename"]);
+                    Assert.Equal("K1", (string)export["params"]["options"]["enk"]);
+
+                    var print = Engine.AnswerDialog(window, "Cancel");
+                    Engine.PageCall(window, browser, "print", capture);
+                    Assert.Equal("Print", Engine.WaitFor("the print dialog", () => print.IsCompleted ? print.Result : null));
+
+                    Engine.PageCall(window, browser, "mailService", "https://example.org/");
+                    Engine.PageCall(window, browser, "mailService", "mailto:ann@example.org?subject=Sales");
+                    Assert.EndsWith("mailto:ann@example.org?subject=Sales", Engine.WaitFor("the mail program", () => File.Exists(Path.Combine(folder, "mail")) ? File.ReadAllText(Path.Combine(folder, "mail")).Trim() : null));
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+                Directory.Delete(folder, true);
             }
         }
     }

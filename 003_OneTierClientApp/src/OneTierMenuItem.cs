@@ -107,9 +107,8 @@ public class OneTierMenuItem : MenuItem, Workstation_Integration.IDesktopMenu
     }
 
     /// <summary>
-    /// Copies the dynamic items whose Tag text equals the given type into dynamicItem; Name and
-    /// Text are swapped on purpose of the copy as the code stands, so the copy shows the source's
-    /// Name.
+    /// Copies the dynamic items whose Tag text equals the given type into dynamicItem, each with
+    /// the source's Name (its ID) and Text.
     /// </summary>
     public void getDynamicItem (OneTierMenuItem dynamicItem, int type)
     {
@@ -121,8 +120,8 @@ public class OneTierMenuItem : MenuItem, Workstation_Integration.IDesktopMenu
             {
                 OneTierMenuItem lDynamicItem = new OneTierMenuItem();
 
-                lDynamicItem.Name = this.MenuItems[mDynamicItemsStringIndex + index].Text;
-                lDynamicItem.Text = this.MenuItems[mDynamicItemsStringIndex + index].Name;
+                lDynamicItem.Name = this.MenuItems[mDynamicItemsStringIndex + index].Name;
+                lDynamicItem.Text = this.MenuItems[mDynamicItemsStringIndex + index].Text;
                 lDynamicItem.Checked = this.MenuItems[mDynamicItemsStringIndex + index].Checked;
                 lDynamicItem.mDynamicItemString = this.MenuItems[mDynamicItemsStringIndex + index].ToString();
                 lDynamicItem.Click += mEventHandler;

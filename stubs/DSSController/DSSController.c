@@ -12,12 +12,17 @@
  *    machine holding update.txt (lines: version, build, installer file name, the file beside it);
  *  - the cached command list for auto recovery is kept only when DSSCONTROLLER_RECOVERY_FILE names
  *    a file of lines "id<TAB>name<TAB>modification time";
+ *  - the panels shown are the IDs DSSCONTROLLER_PANELS lists ("0,5"); the colour palettes are the
+ *    text DSSCONTROLLER_PALETTES gives, in the engine's "name#id#type#C_colours" items;
+ *  - each dashboard window's controller counts the dashboards loaded into it; while
+ *    DSSCONTROLLER_CHANGED is set, its dashboard counts as changed until it is saved;
  *  - the dashboard's layouts and panels, for the export to PDF, are those DSSCONTROLLER_LAYOUTS
  *    names ("L1:P1,P2;L2:P3"); none without it;
  *  - when DSSCONTROLLER_LOG names a file, each export called appends one line to it: its name and
  *    its string arguments.
  * Strings marked LPWStr cross as UTF-16, the others as UTF-8; a bool without MarshalAs is a 4-byte int.
  */
+#define _GNU_SOURCE
 #include <stdarg.h>
 #include <stdint.h>
 #include <stdio.h>
@@ -36,7 +41,10 @@ typedef uint16_t WCHAR;
 typedef void (*response_fn)(const char* id, const char* response, unsigned char success, const char* callback, const char* reqId);
 typedef int (*progress_fn)(double dltotal, double dlnow, double ultotal, double ulnow);
 
-static int g_manager, g_controller;
+static int g_manager;
+
+/* One per dashboard window: the commands applied to its document (each dashboard loaded is one). */
+struct controller { unsigned long long applied; int saved; };
 static int g_mode;
 static int g_firstRun = 1, g_showWelcome = 1, g_hideWelcomeFirstTime;
 static int g_windowState, g_windowWidth, g_windowHeight, g_windowLeft, g_windowRight;
@@ -434,7 +442,7 @@ EXPORT void setDownloadProcessCallback(void* returnDownloadProcessStatus)
 EXPORT void* createController(const char* istrConstructorParams, int iDefaultLocaleForLanguage, int iDefaultLocaleForFormat, void* controllerMgr, const char* iGUID)
 {
     log_call("createController", A(istrConstructorParams), A(iGUID), END);
-    return &g_controller;
+    return calloc(1, sizeof(struct controller));
 }
 
 EXPORT void setCallback(void* controller, void* returnResponseCallback)
@@ -500,6 +508,8 @@ EXPORT void processServerRequest(void* controller, const char* id, const char* r
 EXPORT void processRequestWithBytes(void* controller, const char* id, const char* reqId, const unsigned char* jsonRequest, const char* callback, int isAsync)
 {
     log_call("processRequestWithBytes", A(id), A(reqId), J(jsonRequest), A(callback), END);
+    if (controller && memmem(jsonRequest, json_length(jsonRequest), "\"loadFromEVRELOR\"", 17)) ((struct controller*)controller)->applied++;
+    if (controller && memmem(jsonRequest, json_length(jsonRequest), "\"saveToEVRELOR\"", 15)) ((struct controller*)controller)->saved = 1;
     respond(id, reqId, callback);
 }
 
@@ -535,8 +545,14 @@ EXPORT int checkActivation(void* controller, const char* jsonInfo)
 
 EXPORT int IsPanelVisible(void* controller, int iID)
 {
+    const char* shown = getenv("DSSCONTROLLER_PANELS");
+    char id[16];
     log_call("IsPanelVisible", END);
-    return 0;
+    snprintf(id, sizeof id, ",%d,", iID);
+    if (!shown) return 0;
+    char list[1024];
+    snprintf(list, sizeof list, ",%s,", shown);
+    return strstr(list, id) != NULL;
 }
 
 EXPORT void ExportScreenshotToPDF(void* ipController, unsigned char* iImageBuffer, const char* iOutputPath, const char* id, const char* reqId, const char* callback)
@@ -548,7 +564,7 @@ EXPORT void ExportScreenshotToPDF(void* ipController, unsigned char* iImageBuffe
 EXPORT int DocumentChanged(void* controller)
 {
     log_call("DocumentChanged", END);
-    return 0;
+    return getenv("DSSCONTROLLER_CHANGED") && controller && !((struct controller*)controller)->saved;
 }
 
 EXPORT void WriteToLog(const char* lTag, const char* lContent)
@@ -559,8 +575,10 @@ EXPORT void WriteToLog(const char* lTag, const char* lContent)
 
 EXPORT unsigned long long GetStringByType(void* controller, int iType, WCHAR* oString, int len)
 {
+    const char* palettes = iType == 6 ? getenv("DSSCONTROLLER_PALETTES") : NULL;
     log_call("GetStringByType", END);
-    oString[0] = 0; return 0;
+    put_a_w(oString, len, palettes);
+    return palettes ? strlen(palettes) : 0;
 }
 
 EXPORT void LoadToStringCache(void* controller, int iType)
@@ -705,7 +723,7 @@ EXPORT void SetIsImportingDashboard(void* controller, int ibImportingDashboard)
 EXPORT unsigned long long GetAppliedXMLCmdListCount(void* controller)
 {
     log_call("GetAppliedXMLCmdListCount", END);
-    return 0;
+    return controller ? ((struct controller*)controller)->applied : 0;
 }
 
 EXPORT void InitProxyInUserRuntime(void* controller)

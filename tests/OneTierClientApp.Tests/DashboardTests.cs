@@ -1,8 +1,11 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using CefSharp;
 using OneTierClientApp;
+using Workstation_Integration;
 using Xunit;
 
 namespace OneTierClientApp.Tests
@@ -36,6 +39,161 @@ namespace OneTierClientApp.Tests
                 Assert.Single(Engine.Calls(desktop.Log, "SetWindowState"));
                 Assert.Single(Engine.Calls(desktop.Log, "SetWindowLocation"));
             }
+        }
+
+        private static void Menu(Desktop desktop, DashboardWindow window, DesktopMenus menu)
+        {
+            desktop.Ui(() => { window.GetMenuItem(menu).PerformClick(); return 0; });
+        }
+
+        private static string[] Requests(Desktop desktop, string task)
+        {
+            return Engine.Calls(desktop.Log, "processRequestWithBytes").Where(l => l.Contains("\"" + task + "\"")).ToArray();
+        }
+
+        private static string TempFile(string extension)
+        {
+            string file = Path.Combine(Path.GetTempPath(), "callavia-" + Guid.NewGuid().ToString("N") + extension);
+            File.WriteAllText(file, "dashboard");
+            return file;
+        }
+
+        [Fact]
+        public void Open_LoadsTheChosenFileInAnEmptyWindow_ElseInANewOne_AsDoDroppedRecentAndSampleFiles()
+        {
+            string file = TempFile(".evrelor");
+            using (Desktop desktop = new Desktop())
+            {
+                DashboardWindow window = desktop.ShownDashboard();
+
+                Engine.AnswerDialog(window, "Cancel");
+                Menu(desktop, window, DesktopMenus.OpenDashboard);
+                Assert.Empty(Requests(desktop, "loadFromEVRELOR"));
+
+                Engine.AnswerDialog(window, "Open", file);
+                Menu(desktop, window, DesktopMenus.OpenDashboard);
+                Assert.Contains(file, Requests(desktop, "loadFromEVRELOR").Single());
+                Assert.Single(desktop.Ui(() => desktop.Main.mvDashboardWindow.ToList()));
+
+                Engine.AnswerDialog(window, "Open", file);
+                Assert.True(Key(desktop, window, Keys.O, CefEventFlags.ControlDown));
+                Engine.WaitFor("the dashboard in a new window", () => Requests(desktop, "loadFromEVRELOR").Length == 2);
+                Assert.Equal(2, desktop.Ui(() => desktop.Main.mvDashboardWindow.Count));
+                Assert.Single(Requests(desktop, "createDocInstance").Where(l => l.Contains("\"istup\"") == false));
+
+                desktop.Ui(() =>
+                {
+                    var drop = new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { file }), 0, 0, 0, DragDropEffects.Link, DragDropEffects.Link);
+                    typeof(Control).GetMethod("OnDragDrop", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(window, new object[] { drop });
+                    return 0;
+                });
+                Assert.Equal(3, Requests(desktop, "loadFromEVRELOR").Length);
+
+                var browser = Engine.Browser(window);
+                Assert.True((bool)Engine.PageCall(window, browser, "loadRecentEVRELORFile", file));
+                Assert.False((bool)Engine.PageCall(window, browser, "loadRecentEVRELORFile", file + ".gone"));
+                Assert.Equal(4, Requests(desktop, "loadFromEVRELOR").Length);
+
+                string sample = Path.Combine(Path.GetDirectoryName(typeof(MainAppForm).Assembly.Location), "samples", "open-test.evrelor");
+                Directory.CreateDirectory(Path.GetDirectoryName(sample));
+                File.Copy(file, sample, true);
+                Assert.True((bool)Engine.PageCall(window, browser, "loadSampleEVRELORFile", "samples/open-test"));
+                File.Delete(sample);
+                Assert.Contains(sample, Requests(desktop, "loadFromEVRELOR").Last());
+            }
+            File.Delete(file);
+        }
+
+        [Fact]
+        public void Save_FromMenuKeysAndPage_SavesThroughTheEngineToTheChosenPath_AndTheClosePromptOffersIt()
+        {
+            string saved = Path.Combine(Path.GetTempPath(), "callavia-" + Guid.NewGuid().ToString("N") + ".mstr");
+            string prompted = Path.ChangeExtension(saved, ".prompted.mstr");
+            Environment.SetEnvironmentVariable("DSSCONTROLLER_CHANGED", "1");
+            try
+            {
+                using (Desktop desktop = new Desktop())
+                {
+                    DashboardWindow window = desktop.ShownDashboard();
+                    var browser = Engine.Browser(window);
+
+                    Assert.True(Key(desktop, window, Keys.S, CefEventFlags.ControlDown));
+                    Assert.Contains("evrelorApp.executeCommand(\"dSave\")", browser.Scripts);
+                    Engine.AnswerDialog(window, "Save", saved);
+                    Engine.PageCall(window, browser, "save", false);
+                    Assert.Contains(saved, Requests(desktop, "saveToEVRELOR").Single());
+
+                    Assert.True(Key(desktop, window, Keys.S, CefEventFlags.ControlDown | CefEventFlags.ShiftDown));
+                    Assert.Contains("evrelorApp.executeCommand(\"save\")", browser.Scripts);
+                    Engine.AnswerDialog(window, "Cancel");
+                    Engine.PageCall(window, browser, "saveas", false);
+                    Assert.Single(Requests(desktop, "saveToEVRELOR"));
+
+                    Menu(desktop, window, DesktopMenus.NewDashboard);
+                    Menu(desktop, window, DesktopMenus.NewDashboard);
+                    DashboardWindow[] changed = Engine.WaitFor("two new windows", () => desktop.Ui(() => desktop.Main.mvDashboardWindow.Count(w => w.Visible && !w.mIsFirstLoadingBrowser) == 3 ? desktop.Main.mvDashboardWindow.Skip(1).ToArray() : null));
+
+                    Engine.AnswerDialog(window, "No");
+                    desktop.Ui(() => { changed[0].Close(); return 0; });
+                    Assert.Single(Requests(desktop, "saveToEVRELOR"));
+
+                    Engine.AnswerDialog(window, "Yes");
+                    Engine.AnswerDialog(window, "Save", prompted);
+                    desktop.Ui(() => { changed[1].Close(); return 0; });
+                    Assert.Contains(prompted, Requests(desktop, "saveToEVRELOR").Last());
+                    Assert.Single(desktop.Ui(() => desktop.Main.mvDashboardWindow.ToList()));
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("DSSCONTROLLER_CHANGED", null);
+            }
+        }
+
+        [Fact]
+        public void Menus_ShowThePanelsTheEngineReports_AndThemesPalettesAndFilesGoByTheirIds()
+        {
+            Environment.SetEnvironmentVariable("DSSCONTROLLER_PANELS", "5,1");
+            Environment.SetEnvironmentVariable("DSSCONTROLLER_PALETTES", "Ocean#P1#1#C_0\\nSunset#P2#2#C_1");
+            string file = TempFile(".csv");
+            try
+            {
+                using (Desktop desktop = new Desktop())
+                {
+                    DashboardWindow window = desktop.ShownDashboard();
+                    var browser = Engine.Browser(window);
+
+                    MenuItem view = desktop.Ui(() => window.Menu.MenuItems[2]);
+                    desktop.Ui(() => typeof(MenuItem).GetMethod("OnPopup", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(view, new object[] { EventArgs.Empty }));
+                    Assert.Equal(new[] { true, false, true }, desktop.Ui(() => view.MenuItems.Cast<MenuItem>().Take(3).Select(m => m.Checked).ToArray()));
+                    Menu(desktop, window, DesktopMenus.DatasetPanel);
+                    Assert.Contains("evrelorApp.togglePanel(\"datasetsPanel\")", browser.Scripts);
+
+                    Menu(desktop, window, DesktopMenus.DarkTheme);
+                    Assert.EndsWith(",\"F1FED8AC42B57AC1B0E9518FED0F89D6\")", browser.Scripts.Last());
+                    IDesktopMenu palette = desktop.Ui(() => window.GetMenuItems(DesktopMenus.ThemesFromPallete).Single());
+                    desktop.Ui(() => { palette.PerformClick(); return 0; });
+                    Assert.Equal("evrelorApp.setPalette(\"P1\")", browser.Scripts.Last());
+
+                    var chosen = new List<string>();
+                    Engine.AnswerDialog(window, "Open", file);
+                    desktop.Ui(() => browser.DialogHandler.OnFileDialog(browser, null, CefFileDialogMode.Open, CefFileDialogFlags.None, "", "", new List<string> { ".csv" }, 0, new Chosen(chosen)));
+                    Assert.Equal(new[] { file }, chosen);
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("DSSCONTROLLER_PANELS", null);
+                Environment.SetEnvironmentVariable("DSSCONTROLLER_PALETTES", null);
+                File.Delete(file);
+            }
+        }
+
+        private class Chosen : IFileDialogCallback
+        {
+            private readonly List<string> chosen;
+            public Chosen(List<string> chosen) { this.chosen = chosen; }
+            public void Continue(int selectedAcceptFilter, List<string> filePaths) { chosen.AddRange(filePaths); }
         }
     }
 }

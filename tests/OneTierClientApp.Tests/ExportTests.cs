@@ -86,6 +86,7 @@ namespace OneTierClientApp.Tests
                     }
                     Assert.Equal(new[] { "goToPDFLayout L1", "goToPDFLayout L2", "goToPDFLayout L1" }, Engine.Calls(desktop.Log, "goToPDFLayout"));
                     Assert.Equal(new[] { "goToPDFVizPanel P1", "goToPDFVizPanel P2", "goToPDFVizPanel P3", "goToPDFVizPanel P1" }, Engine.Calls(desktop.Log, "goToPDFVizPanel"));
+                    Assert.False(Directory.Exists(window.mPDFExportTask.mExportTmpFolder));
                 }
                 Assert.Throws<PdfReaderException>(() => Read(file));
                 using (PdfDocument pdf = PdfReader.Open(file, "secret", PdfDocumentOpenMode.ReadOnly))
@@ -118,7 +119,8 @@ namespace OneTierClientApp.Tests
                     string png = Path.Combine(folder, "view.png");
                     Engine.AnswerDialog(window, "Save", png);
                     Assert.True(DashboardTests.Key(desktop, window, System.Windows.Forms.Keys.I, CefSharp.CefEventFlags.ControlDown | CefSharp.CefEventFlags.ShiftDown));
-                    Engine.WaitFor("the image", () => File.Exists(png) && new FileInfo(png).Length > 0);
+                    Engine.WaitFor("the image", () => File.Exists(png));
+                    desktop.Ui(() => 0);
                     using (var image = System.Drawing.Image.FromFile(png))
                         Assert.Equal(System.Drawing.Imaging.ImageFormat.Png, image.RawFormat);
                     string capture = (string)Engine.PageCall(window, browser, "getScreenCapture");

@@ -516,7 +516,12 @@ namespace OneTierClientApp
 				strClose = "false";
 			}
 
-			if (mDashboardWindow.mWindowMode == DashboardWindow.EnumDashboardWindowMode.EnumDashboardWindowWorkstationLive ||
+			if (mDashboardWindow.mWSDossierApi == null)
+			{
+				// The desktop program saves through the engine, to the path the user chooses.
+				mDashboardWindow.Invoke(mDashboardWindow.mSaveDelegate);
+			}
+			else if (mDashboardWindow.mWindowMode == DashboardWindow.EnumDashboardWindowMode.EnumDashboardWindowWorkstationLive ||
 			   controller.GetWaitingForSaving() == 0)
 			{
 				mDashboardWindow.Invoke(mDashboardWindow.mSaveDelegate_WS, new object[] { "", "", "", strClose });
@@ -543,7 +548,10 @@ namespace OneTierClientApp
 			{
 				strClose = "false";
 			}
-			mDashboardWindow.Invoke(mDashboardWindow.mSaveAsDelegate_WS, new object[] { "", "", "", strClose });
+			if (mDashboardWindow.mWSDossierApi == null)
+				mDashboardWindow.Invoke(mDashboardWindow.mSaveAsDelegate);
+			else
+				mDashboardWindow.Invoke(mDashboardWindow.mSaveAsDelegate_WS, new object[] { "", "", "", strClose });
 		}
 
 		public void doExport( string format, string vr, string nodeKey, string options )
@@ -945,7 +953,7 @@ namespace OneTierClientApp
 			}
 			try
 			{
-				string filePath = mDashboardWindow.getInstallPath() + "\\" + iPaht + ".evrelor";
+				string filePath = Path.Combine(mDashboardWindow.getInstallPath(), iPaht + ".evrelor");
 				if (File.Exists(filePath))
 				{
 					object[] args = { mDashboardWindow, null, filePath };

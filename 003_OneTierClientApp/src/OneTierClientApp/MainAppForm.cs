@@ -403,6 +403,14 @@ namespace OneTierClientApp
                 mvDashboardWindow.Add(iDashboardWindow);
 
                 mCurrentDashboardWindow.EnsureControllerAndShow();
+                if (!mIsWorkstation && IsHandleCreated)
+                {
+                    // No host shows the desktop program's window: once the program has started
+                    // (Init shows its first windows itself), a new one is shown when its
+                    // controller exists, through the handle made on this thread.
+                    iDashboardWindow.Handle.ToInt64();
+                    iDashboardWindow.AsyncWaitAndShow();
+                }
                 return mCurrentDashboardWindow;
             }
         }

@@ -20,7 +20,7 @@ namespace OneTierClientApp.Tests
         }
 
         [Fact]
-        public void Keys_OpenANewDashboard_AndSwitchPresentationMode_AndClosingAWindowKeepsItsPlacement()
+        public void Keys_OpenANewDashboard_FollowPresentationAndPauseModes_AndClosingAWindowKeepsItsPlacement()
         {
             using (Desktop desktop = new Desktop())
             {
@@ -33,6 +33,11 @@ namespace OneTierClientApp.Tests
                 Assert.True(first.mPresentationModeOn);
                 Assert.True(Key(desktop, first, Keys.Escape, CefEventFlags.None));
                 Assert.False(first.mPresentationModeOn);
+
+                Engine.PageCall(first, Engine.Browser(first), "setPauseMode", 1);
+                Assert.False(Key(desktop, first, Keys.P, CefEventFlags.ControlDown | CefEventFlags.ShiftDown));
+                Engine.PageCall(first, Engine.Browser(first), "setPauseMode", 0);
+                Assert.True(Key(desktop, first, Keys.P, CefEventFlags.ControlDown | CefEventFlags.ShiftDown));
 
                 desktop.Ui(() => { first.Close(); return 0; });
                 Assert.DoesNotContain(first, desktop.Ui(() => desktop.Main.mvDashboardWindow.ToList()));
@@ -179,6 +184,7 @@ namespace OneTierClientApp.Tests
                     Engine.AnswerDialog(window, "Open", file);
                     desktop.Ui(() => browser.DialogHandler.OnFileDialog(browser, null, CefFileDialogMode.Open, CefFileDialogFlags.None, "", "", new List<string> { ".csv" }, 0, new Chosen(chosen)));
                     Assert.Equal(new[] { file }, chosen);
+                    Assert.False(browser.MenuHandler.RunContextMenu(browser, null, null, null, null, null));
                 }
             }
             finally

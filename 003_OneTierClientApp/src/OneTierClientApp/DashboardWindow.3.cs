@@ -655,7 +655,7 @@ namespace OneTierClientApp
         // Read the delay time from the tools config, the default delay time is 0.
         public int readHtmlDelayFromFile()
         {
-            string dir = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\";
+            string dir = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + System.IO.Path.DirectorySeparatorChar;
             string filepath = dir + "WS_config.txt";
             int htmlDelayTime = 0;
             if (System.IO.File.Exists(filepath))

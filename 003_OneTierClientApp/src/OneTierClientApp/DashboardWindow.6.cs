@@ -27,12 +27,12 @@ namespace OneTierClientApp
         private string getVisBuilderHtmlPath()
         {
             string location = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            string path = location + "\\code\\plugins\\_VisBuilder\\html\\index.html";
+            string path = Path.Combine(location, "code", "plugins", "_VisBuilder", "html", "index.html");
             // Removing the plugin segment makes the base point at code\html\index.html; the
             // original path is still what gets read.
-            string cephPath = path.Replace("\\plugins\\_VisBuilder", "");
+            string cephPath = path.Replace(Path.DirectorySeparatorChar + Path.Combine("plugins", "_VisBuilder"), "");
             string baseStr = "\n<base href= \"" + cephPath + "\" ></base>\n";
-            string newFile = location + "\\code\\plugins\\_VisBuilder\\html\\indexTemp.html";
+            string newFile = Path.Combine(location, "code", "plugins", "_VisBuilder", "html", "indexTemp.html");
             string[] lines = null;
             try
             {

@@ -112,7 +112,7 @@ namespace OneTierClientApp
 			{
 				string strCusName = null;
 
-				string strPluginFolderPath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\code\\plugins";
+				string strPluginFolderPath = Path.Combine(System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "code", "plugins");
 				List<string> childFilePath = new List<string>(Directory.EnumerateDirectories(strPluginFolderPath));
 
 				for(int index = 0; index < childFilePath.Count; ++index)
@@ -138,7 +138,7 @@ namespace OneTierClientApp
         {
             try
             {
-                string confFile = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\code\\config\\customThresholds.json";
+                string confFile = Path.Combine(System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "code", "config", "customThresholds.json");
                 FileStream fs = new FileStream(confFile, FileMode.Open);
                 StreamReader sr = new StreamReader(fs);
                 string thrStr = sr.ReadToEnd();
@@ -1246,7 +1246,7 @@ namespace OneTierClientApp
 					try
 					{
 						// Get the Directory for the plugin.
-						string sPluginDir = mDashboardWindow.getInstallPath()+"\\code\\plugins";
+						string sPluginDir = Path.Combine(mDashboardWindow.getInstallPath(), "code", "plugins");
 						string sPluginPath = Path.Combine( sPluginDir, pluginName );
 						mDashboardWindow.deleteDirectory(sPluginPath, true);
 					}
@@ -1673,11 +1673,11 @@ namespace OneTierClientApp
 			IWorkstationDossierApi workstationDossierApi = mDashboardWindow.mWSDossierApi;
 			if (iPauseMode != 0)
 			{
-				workstationDossierApi.SetDossierEditorStatus(Workstation_Integration.DossierEditorStatus.PauseMode);
+				workstationDossierApi?.SetDossierEditorStatus(Workstation_Integration.DossierEditorStatus.PauseMode);
 			}
 			else
 			{
-				workstationDossierApi.SetDossierEditorStatus(Workstation_Integration.DossierEditorStatus.Default);
+				workstationDossierApi?.SetDossierEditorStatus(Workstation_Integration.DossierEditorStatus.Default);
 			}
 		}
 

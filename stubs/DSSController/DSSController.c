@@ -14,6 +14,8 @@
  *    a file of lines "id<TAB>name<TAB>modification time";
  *  - the panels shown are the IDs DSSCONTROLLER_PANELS lists ("0,5"); the colour palettes are the
  *    text DSSCONTROLLER_PALETTES gives, in the engine's "name#id#type#C_colours" items;
+ *  - each dashboard window's controller keeps the binary given to it to load and gives it back as
+ *    its dashboard's binary; DSSCONTROLLER_MAX_LENGTH sets the longest document it takes (256 MB);
  *  - each dashboard window's controller counts the dashboards loaded into it; while
  *    DSSCONTROLLER_CHANGED is set, its dashboard counts as changed until it is saved;
  *  - the dashboard's layouts and panels, for the export to PDF, are those DSSCONTROLLER_LAYOUTS
@@ -44,7 +46,7 @@ typedef int (*progress_fn)(double dltotal, double dlnow, double ultotal, double 
 static int g_manager;
 
 /* One per dashboard window: the commands applied to its document (each dashboard loaded is one). */
-struct controller { unsigned long long applied; int saved; };
+struct controller { unsigned long long applied; int saved; char* binary; };
 static int g_mode;
 static int g_firstRun = 1, g_showWelcome = 1, g_hideWelcomeFirstTime;
 static int g_windowState, g_windowWidth, g_windowHeight, g_windowLeft, g_windowRight;
@@ -740,14 +742,18 @@ EXPORT void getPresentationMode(unsigned char* imode, void* controller)
 
 EXPORT void SetBinaryToBeLoaded(void* controller, const char* iBinaryStr)
 {
+    struct controller* c = controller;
     log_call("SetBinaryToBeLoaded", A(iBinaryStr), END);
-    
+    if (!c) return;
+    free(c->binary);
+    c->binary = strdup(iBinaryStr ? iBinaryStr : "");
 }
 
 EXPORT void* GetDashboardBinary(void* controller, const WCHAR* iDashboardName, int iExportCredential)
 {
+    struct controller* c = controller;
     log_call("GetDashboardBinary", W(iDashboardName), END);
-    static const WCHAR empty[1] = { 0 }; return (void*)empty;
+    return c && c->binary ? c->binary : "";
 }
 
 EXPORT void ReleaseDashboardBinary(void* controller)
@@ -896,8 +902,9 @@ EXPORT int getProjectAEVersion(void* controller)
 
 EXPORT int IsTooLong(int iSize)
 {
+    const char* max = getenv("DSSCONTROLLER_MAX_LENGTH");
     log_call("IsTooLong", END);
-    return iSize > (256 << 20);
+    return iSize > (max ? atoi(max) : (256 << 20));
 }
 
 EXPORT void* createOAuth(void* returnOAuthResponseCallback)

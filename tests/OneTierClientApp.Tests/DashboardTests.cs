@@ -195,6 +195,41 @@ namespace OneTierClientApp.Tests
             }
         }
 
+        [Fact]
+        public void CustomVisualisations_AreImportedExportedAndRemoved()
+        {
+            string viz = TempFile(".zip");
+            string exported = Path.ChangeExtension(viz, ".exported.zip");
+            string plugin = Path.Combine(Path.GetDirectoryName(typeof(MainAppForm).Assembly.Location), "code", "plugins", "Sankey");
+            Directory.CreateDirectory(plugin);
+            try
+            {
+                using (Desktop desktop = new Desktop())
+                {
+                    DashboardWindow window = desktop.ShownDashboard();
+                    var browser = Engine.Browser(window);
+
+                    Engine.AnswerDialog(window, "Open", viz);
+                    Engine.AnswerDialog(window, "OK");
+                    Menu(desktop, window, DesktopMenus.ImportVisualization);
+                    Assert.Contains("ImportVisualization " + viz, File.ReadAllLines(desktop.Log));
+
+                    Engine.AnswerDialog(window, "Save", exported);
+                    Engine.PageCall(window, browser, "doVisExport", "plugins.viz.Sankey");
+                    Engine.WaitFor("the export", () => Requests(desktop, "VisExport").Any(l => l.Contains(exported)));
+
+                    Engine.AnswerDialog(window, "OK");
+                    Engine.PageCall(window, browser, "doVisRemove", "Sankey", "Sankey");
+                    Assert.False(Directory.Exists(plugin));
+                }
+            }
+            finally
+            {
+                File.Delete(viz);
+                if (Directory.Exists(plugin)) Directory.Delete(plugin);
+            }
+        }
+
         private class Chosen : IFileDialogCallback
         {
             private readonly List<string> chosen;

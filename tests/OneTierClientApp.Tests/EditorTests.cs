@@ -5,7 +5,6 @@ using System.Text;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using HostExample;
 using OneTierClientApp;
 using OneTierWorkstation;
 using Workstation_Integration;
@@ -14,27 +13,27 @@ using Xunit;
 namespace OneTierClientApp.Tests
 {
     /// <summary>
-    /// The editors created through IOnetierSingleInstance, with the example's plain host.
+    /// The editors created through IOnetierSingleInstance, with the tests' own plain host.
     /// </summary>
     [Collection("Desktop program")]
     public class EditorTests
     {
         private class Editors : IDisposable
         {
-            public ExampleHost Host;
+            public Host Host;
+            public readonly string Log = Engine.NewLog();
             public IOnetierSingleInstance Factory;
             private readonly Task ui;
             private Control marshal;
 
             public Editors()
             {
-                Engine.NewLog();
                 var started = new System.Threading.ManualResetEventSlim();
                 ui = UiThread.Run(() =>
                 {
                     marshal = new Control();
                     marshal.CreateControl();
-                    Host = new ExampleHost();
+                    Host = new Host();
                     Factory = new OneTierSingleInstance();
                     started.Set();
                     Application.Run();
@@ -56,7 +55,7 @@ namespace OneTierClientApp.Tests
 
             public string HostCall(string start)
             {
-                return Engine.WaitFor(start, () => { lock (Host.Calls) return Host.Calls.FirstOrDefault(c => c.StartsWith(start)); });
+                return Engine.WaitFor(start, () => Host.Calls.FirstOrDefault(c => c.StartsWith(start)));
             }
 
             public void Dispose()
@@ -104,7 +103,7 @@ namespace OneTierClientApp.Tests
                 Page(live, "processLiveRequest", "r1", "{\"taskId\":\"docRefresh\"}", "q1", "cb");
                 editors.HostCall("SendAsync q1 {\"taskId\":\"docRefresh\"}");
                 string answer = Engine.WaitFor("the answer on the page", () => Engine.Browser(live).Scripts.FirstOrDefault(s => s.StartsWith("evrelorApp.serverResponse(\"q1\",\"cb\",\"r1\",\"success\",")));
-                Assert.Contains("\"call\":\"SendAsync\"", answer);
+                Assert.Contains("\"call\":\"SendAsync q1", answer);
 
                 Page(live, "saveAsDossier", "done", "failed", "");
                 editors.HostCall("SaveAs");
@@ -120,7 +119,7 @@ namespace OneTierClientApp.Tests
         }
 
         [Fact]
-        public void DataImport_SendsItsRequestsToTheHost_AndSetsTheTitle()
+        public void DataImport_SendsItsRequestsToTheHost_OpensItsNativeWindows_AndSetsTheTitle()
         {
             using (Editors editors = new Editors())
             {
@@ -131,8 +130,15 @@ namespace OneTierClientApp.Tests
                 editors.HostCall("SendAsync DataImportRequest {\"DITask\":\"1\"}");
                 Engine.WaitFor("the answer on the page", () => Engine.Browser(window).Scripts.FirstOrDefault(s => s.StartsWith("evrelorApp.serverResponse(\"q2\",\"cb\",\"r2\",\"success\",")));
 
+                Page(window, "openNativeWindow", "{\"did\":\"D1\"}", 2, "r3", "q3");
+                editors.HostCall("OpenDBRoleACLWindow D1");
+                Page(window, "openNativeWindow", "", 1, "r4", "q4");
+                Page(window, "openNativeWindow", "", 3, "r5", "q5");
+                Assert.Equal(new[] { "{result:\"1\"})", "{\"merged\":1})", "{\"saved\":1})" },
+                    Engine.Browser(window).Scripts.Where(s => s.Contains(",\"response\",")).Select(s => s.Substring(s.LastIndexOf(',') + 1)).ToArray());
+
                 editors.Ui(() => { import.SetWindowTitle("Import"); return 0; });
-                Assert.Equal("Import", editors.Host.Title);
+                editors.HostCall("SetWindowTitle Import");
             }
         }
 
@@ -164,6 +170,77 @@ namespace OneTierClientApp.Tests
             finally
             {
                 Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void LocalDossier_BinaryGoesThroughTheEngine_AndADossierTooLargeIsRefused()
+        {
+            using (Editors editors = new Editors())
+            {
+                IDossierEditor local = editors.Ui(() => editors.Factory.CreateDashboardWindow(editors.Host, editors.Host, true, DossierEditorStatus.Default));
+                DashboardWindow window = editors.Shown(local);
+
+                editors.Ui(() => { local.ReloadWindow("BIN123", false); return 0; });
+                Assert.Contains("SetBinaryToBeLoaded BIN123", File.ReadAllLines(editors.Log));
+                Assert.Contains(Engine.Calls(editors.Log, "processRequestWithBytes"), l => l.Contains("\"loadFromBinary\""));
+                Assert.Equal("BIN123", editors.Ui(() => local.GetDossierBinary("d", false)));
+
+                Environment.SetEnvironmentVariable("DSSCONTROLLER_MAX_LENGTH", "10");
+                try
+                {
+                    editors.Ui(() => { local.ReloadWindow("{\"n\":\"a long dossier\"}", true); return 0; });
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("DSSCONTROLLER_MAX_LENGTH", null);
+                }
+                Assert.Contains(Engine.Browser(window).Scripts, s => s.Contains("showNotification") && s.Contains("exitApp"));
+                Assert.Equal(DashboardWindow.EnumDashboardWindowMode.EnumDashboardWindowWorkstation, window.mWindowMode);
+            }
+        }
+
+        [Fact]
+        public void LiveRequests_AFailedAnswerReachesThePageAsAnError_AndNoHostMeansNoSave()
+        {
+            using (Editors editors = new Editors())
+            {
+                DashboardWindow live = editors.Shown(editors.Ui(() => editors.Factory.CreateLiveDossierWindow(editors.Host, editors.Host, "{\"n\":\"d\"}", DossierEditorStatus.Default)));
+                editors.Host.ErrorCode = -2147440605;
+                Page(live, "processLiveRequest", "r1", "{}", "q1", "cb");
+                Engine.WaitFor("the error on the page", () => Engine.Browser(live).Scripts.FirstOrDefault(s => s.StartsWith("evrelorApp.serverResponse(\"q1\",\"cb\",\"r1\",\"error\"")));
+
+                IDossierEditor orphan = editors.Ui(() => editors.Factory.CreateDashboardWindow(null, null, true, DossierEditorStatus.Default));
+                editors.Ui(() => { orphan.GetForm().Show(); return 0; });
+                DashboardWindow window = (DashboardWindow)orphan;
+                Engine.WaitFor("the page", () => editors.Ui(() => !window.mIsFirstLoadingBrowser));
+                Page(window, "save", false);
+                Page(window, "setPauseMode", 1);
+                Assert.Equal(1, window.mPauseMode);
+                Assert.Empty(Engine.Calls(editors.Log, "processRequestWithBytes").Where(l => l.Contains("saveToEVRELOR")));
+            }
+        }
+
+        [Fact]
+        public void VisBuilder_OpensTheBuilderPageWithItsBase_WhenThePlugInIsThere()
+        {
+            string html = Path.Combine(Path.GetDirectoryName(typeof(MainAppForm).Assembly.Location), "code", "plugins", "_VisBuilder", "html");
+            Directory.CreateDirectory(html);
+            File.WriteAllLines(Path.Combine(html, "index.html"), new[] { "<html>", "<head>", "<title>builder</title>", "</head>", "</html>" });
+            try
+            {
+                using (Editors editors = new Editors())
+                {
+                    Assert.True(editors.Factory.IsVisBuilderAvailable());
+                    var builder = (DashboardWindow)editors.Ui(() => editors.Factory.CreateVisBuilderWindow(editors.Host));
+                    Assert.Equal(DashboardWindow.EnumDashboardWindowMode.EnumDashboardWindowVisBuilder, builder.mWindowMode);
+                    Assert.EndsWith("indexTemp.html", Engine.Browser(builder).Address);
+                    Assert.Contains("<base href=", File.ReadAllText(Path.Combine(html, "indexTemp.html")));
+                }
+            }
+            finally
+            {
+                Directory.Delete(Path.GetDirectoryName(html), true);
             }
         }
     }

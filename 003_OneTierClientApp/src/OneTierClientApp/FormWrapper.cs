@@ -516,7 +516,7 @@ namespace OneTierClientApp
 				strClose = "false";
 			}
 
-			if (mDashboardWindow.mWSDossierApi == null)
+			if (ControllerManagerProxy.GetControllerManagerMode() == EnumControllerManagerMode.Enum_CONTROLLER_MODE_WS_DESKTOP)
 			{
 				// The desktop program saves through the engine, to the path the user chooses.
 				mDashboardWindow.Invoke(mDashboardWindow.mSaveDelegate);
@@ -548,7 +548,7 @@ namespace OneTierClientApp
 			{
 				strClose = "false";
 			}
-			if (mDashboardWindow.mWSDossierApi == null)
+			if (ControllerManagerProxy.GetControllerManagerMode() == EnumControllerManagerMode.Enum_CONTROLLER_MODE_WS_DESKTOP)
 				mDashboardWindow.Invoke(mDashboardWindow.mSaveAsDelegate);
 			else
 				mDashboardWindow.Invoke(mDashboardWindow.mSaveAsDelegate_WS, new object[] { "", "", "", strClose });

@@ -1279,12 +1279,13 @@ namespace OneTierDashboardWindow
         public bool IsControllerCreated() { return mbControllerCreated; }
 
         /// <summary>
-        /// The engine's answer to a request: handed to the page under the request's id and callback.
+        /// The engine's answer to a request: handed to the page under the request's id and callback
+        /// (null when a failed answer carries no text).
         /// </summary>
         public void returnResponse(string id, string response, [MarshalAs(UnmanagedType.U1)]bool success, string callback, string reqID)
         {
             wb.ExecuteScriptAsync("evrelorApp.serverResponse(" + JsonConvert.ToString(id) + "," + JsonConvert.ToString(callback) + "," + JsonConvert.ToString(reqID)
-                                  + "," + (success ? "\"success\"" : "\"error\"") + "," + escapeInvalidUnicodeCharacters(response) + ")");
+                                  + "," + (success ? "\"success\"" : "\"error\"") + "," + escapeInvalidUnicodeCharacters(response ?? "null") + ")");
         }
 
         /// <summary>

@@ -185,6 +185,8 @@ namespace OneTierClientApp.Tests
                 Assert.Contains("SetBinaryToBeLoaded BIN123", File.ReadAllLines(editors.Log));
                 Assert.Contains(Engine.Calls(editors.Log, "processRequestWithBytes"), l => l.Contains("\"loadFromBinary\""));
                 Assert.Equal("BIN123", editors.Ui(() => local.GetDossierBinary("d", false)));
+                Assert.True(editors.Ui(() => local.InsertDossier(3, "DS1")));
+                Assert.Contains(Engine.Calls(editors.Log, "processRequestWithBytes"), l => l.Contains("\"dataset\"") && l.Contains("\"insert\":1"));
 
                 Environment.SetEnvironmentVariable("DSSCONTROLLER_MAX_LENGTH", "10");
                 try

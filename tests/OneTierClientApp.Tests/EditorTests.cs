@@ -110,6 +110,9 @@ namespace OneTierClientApp.Tests
 
                 Page(live, "setPauseMode", 1);
                 editors.HostCall("SetDossierEditorStatus PauseMode");
+                var browser = Engine.Browser(live);
+                editors.Ui(() => browser.KeyboardHandler.OnKeyEvent(browser, browser, CefSharp.KeyType.RawKeyDown, (int)Keys.F5, 0, CefSharp.CefEventFlags.ShiftDown, false));
+                editors.HostCall("SetDossierEditorStatus PresentationMode");
 
                 Assert.True(editors.Ui(() => live.InsertDossier(new Dictionary<string, int> { { "A1", 3 }, { "B2", 55 } })));
                 string insert = editors.HostCall("SendAsync mojoRWManipulation");

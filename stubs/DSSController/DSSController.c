@@ -45,7 +45,7 @@ typedef int (*progress_fn)(double dltotal, double dlnow, double ultotal, double 
 
 static int g_manager;
 
-/* One per dashboard window: the commands applied to its document (each dashboard loaded is one). */
+/* One per dashboard window: the dashboards loaded into it, whether it was saved, the binary to load. */
 struct controller { unsigned long long applied; int saved; char* binary; };
 static int g_mode;
 static int g_firstRun = 1, g_showWelcome = 1, g_hideWelcomeFirstTime;

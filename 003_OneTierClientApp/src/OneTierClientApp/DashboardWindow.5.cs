@@ -548,7 +548,7 @@ namespace OneTierClientApp
 
             // The developer menu is shown only when the VisBuilder plugin folder exists under the
             // install path. The check runs once here and is not repeated.
-            if (Directory.Exists(Path.Combine(getInstallPath(), "code", "plugins", "_VisBuilder")))
+            if (mMainAppForm.isVisBuilderAvailable())
             {
                 developerItem.Visible = true;
             }

@@ -245,6 +245,14 @@ namespace OneTierClientApp
             return Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
         }
 
+        /// <summary>
+        /// The vis builder can be opened when its plug-in folder is in the install folder.
+        /// </summary>
+        public bool isVisBuilderAvailable()
+        {
+            return Directory.Exists(Path.Combine(getInstallPath(), "code", "plugins", "_VisBuilder"));
+        }
+
         public ControllerManagerProxy GetControllerManager()
         {
             return controllerManager;

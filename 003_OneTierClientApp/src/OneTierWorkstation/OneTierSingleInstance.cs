@@ -46,7 +46,7 @@ namespace OneTierWorkstation
         /// </summary>
         public bool IsVisBuilderAvailable()
         {
-            return Directory.Exists(Path.Combine(MainForm.getInstallPath(), "code", "plugins", "_VisBuilder"));
+            return MainForm.isVisBuilderAvailable();
         }
 
         public IVisulizationEditor CreateVisBuilderWindow(IWorkstationDossierApi workstationAPI)

@@ -51,14 +51,9 @@ namespace OneTierClientApp.Tests
             desktop.Ui(() => { window.GetMenuItem(menu).PerformClick(); return 0; });
         }
 
-        private static string[] Requests(Desktop desktop, string task)
-        {
-            return Engine.Calls(desktop.Log, "processRequestWithBytes").Where(l => l.Contains("\"" + task + "\"")).ToArray();
-        }
-
         private static string TempFile(string extension)
         {
-            string file = Path.Combine(Path.GetTempPath(), "callavia-" + Guid.NewGuid().ToString("N") + extension);
+            string file = Engine.TempPath(extension);
             File.WriteAllText(file, "dashboard");
             return file;
         }
@@ -73,18 +68,18 @@ namespace OneTierClientApp.Tests
 
                 Engine.AnswerDialog(window, "Cancel");
                 Menu(desktop, window, DesktopMenus.OpenDashboard);
-                Assert.Empty(Requests(desktop, "loadFromEVRELOR"));
+                Assert.Empty(Engine.Requests(desktop.Log, "loadFromEVRELOR"));
 
                 Engine.AnswerDialog(window, "Open", file);
                 Menu(desktop, window, DesktopMenus.OpenDashboard);
-                Assert.Contains(file, Requests(desktop, "loadFromEVRELOR").Single());
+                Assert.Contains(file, Engine.Requests(desktop.Log, "loadFromEVRELOR").Single());
                 Assert.Single(desktop.Ui(() => desktop.Main.mvDashboardWindow.ToList()));
 
                 Engine.AnswerDialog(window, "Open", file);
                 Assert.True(Key(desktop, window, Keys.O, CefEventFlags.ControlDown));
-                Engine.WaitFor("the dashboard in a new window", () => Requests(desktop, "loadFromEVRELOR").Length == 2);
+                Engine.WaitFor("the dashboard in a new window", () => Engine.Requests(desktop.Log, "loadFromEVRELOR").Length == 2);
                 Assert.Equal(2, desktop.Ui(() => desktop.Main.mvDashboardWindow.Count));
-                Assert.Single(Requests(desktop, "createDocInstance").Where(l => l.Contains("\"istup\"") == false));
+                Assert.Single(Engine.Requests(desktop.Log, "createDocInstance").Where(l => l.Contains("\"istup\"") == false));
 
                 desktop.Ui(() =>
                 {
@@ -92,19 +87,19 @@ namespace OneTierClientApp.Tests
                     typeof(Control).GetMethod("OnDragDrop", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(window, new object[] { drop });
                     return 0;
                 });
-                Assert.Equal(3, Requests(desktop, "loadFromEVRELOR").Length);
+                Assert.Equal(3, Engine.Requests(desktop.Log, "loadFromEVRELOR").Length);
 
                 var browser = Engine.Browser(window);
                 Assert.True((bool)Engine.PageCall(window, browser, "loadRecentEVRELORFile", file));
                 Assert.False((bool)Engine.PageCall(window, browser, "loadRecentEVRELORFile", file + ".gone"));
-                Assert.Equal(4, Requests(desktop, "loadFromEVRELOR").Length);
+                Assert.Equal(4, Engine.Requests(desktop.Log, "loadFromEVRELOR").Length);
 
                 string sample = Path.Combine(Path.GetDirectoryName(typeof(MainAppForm).Assembly.Location), "samples", "open-test.evrelor");
                 Directory.CreateDirectory(Path.GetDirectoryName(sample));
                 File.Copy(file, sample, true);
                 Assert.True((bool)Engine.PageCall(window, browser, "loadSampleEVRELORFile", "samples/open-test"));
                 File.Delete(sample);
-                Assert.Contains(sample, Requests(desktop, "loadFromEVRELOR").Last());
+                Assert.Contains(sample, Engine.Requests(desktop.Log, "loadFromEVRELOR").Last());
             }
             File.Delete(file);
         }
@@ -112,7 +107,7 @@ namespace OneTierClientApp.Tests
         [Fact]
         public void Save_FromMenuKeysAndPage_SavesThroughTheEngineToTheChosenPath_AndTheClosePromptOffersIt()
         {
-            string saved = Path.Combine(Path.GetTempPath(), "callavia-" + Guid.NewGuid().ToString("N") + ".mstr");
+            string saved = Engine.TempPath(".mstr");
             string prompted = Path.ChangeExtension(saved, ".prompted.mstr");
             Environment.SetEnvironmentVariable("DSSCONTROLLER_CHANGED", "1");
             try
@@ -126,13 +121,13 @@ namespace OneTierClientApp.Tests
                     Assert.Contains("evrelorApp.executeCommand(\"dSave\")", browser.Scripts);
                     Engine.AnswerDialog(window, "Save", saved);
                     Engine.PageCall(window, browser, "save", false);
-                    Assert.Contains(saved, Requests(desktop, "saveToEVRELOR").Single());
+                    Assert.Contains(saved, Engine.Requests(desktop.Log, "saveToEVRELOR").Single());
 
                     Assert.True(Key(desktop, window, Keys.S, CefEventFlags.ControlDown | CefEventFlags.ShiftDown));
                     Assert.Contains("evrelorApp.executeCommand(\"save\")", browser.Scripts);
                     Engine.AnswerDialog(window, "Cancel");
                     Engine.PageCall(window, browser, "saveas", false);
-                    Assert.Single(Requests(desktop, "saveToEVRELOR"));
+                    Assert.Single(Engine.Requests(desktop.Log, "saveToEVRELOR"));
 
                     Menu(desktop, window, DesktopMenus.NewDashboard);
                     Menu(desktop, window, DesktopMenus.NewDashboard);
@@ -140,12 +135,12 @@ namespace OneTierClientApp.Tests
 
                     Engine.AnswerDialog(window, "No");
                     desktop.Ui(() => { changed[0].Close(); return 0; });
-                    Assert.Single(Requests(desktop, "saveToEVRELOR"));
+                    Assert.Single(Engine.Requests(desktop.Log, "saveToEVRELOR"));
 
                     Engine.AnswerDialog(window, "Yes");
                     Engine.AnswerDialog(window, "Save", prompted);
                     desktop.Ui(() => { changed[1].Close(); return 0; });
-                    Assert.Contains(prompted, Requests(desktop, "saveToEVRELOR").Last());
+                    Assert.Contains(prompted, Engine.Requests(desktop.Log, "saveToEVRELOR").Last());
                     Assert.Single(desktop.Ui(() => desktop.Main.mvDashboardWindow.ToList()));
                 }
             }
@@ -216,7 +211,7 @@ namespace OneTierClientApp.Tests
 
                     Engine.AnswerDialog(window, "Save", exported);
                     Engine.PageCall(window, browser, "doVisExport", "plugins.viz.Sankey");
-                    Engine.WaitFor("the export", () => Requests(desktop, "VisExport").Any(l => l.Contains(exported)));
+                    Engine.WaitFor("the export", () => Engine.Requests(desktop.Log, "VisExport").Any(l => l.Contains(exported)));
 
                     Engine.AnswerDialog(window, "OK");
                     Engine.PageCall(window, browser, "doVisRemove", "Sankey", "Sankey");

@@ -148,7 +148,7 @@ namespace OneTierClientApp.Tests
         [Fact]
         public void LiveExports_WriteThePdfAndTheCsvTheHostReturns()
         {
-            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "callavia-" + Guid.NewGuid().ToString("N"))).FullName;
+            string folder = Directory.CreateDirectory(Engine.TempPath()).FullName;
             try
             {
                 using (Editors editors = new Editors())
@@ -186,10 +186,10 @@ namespace OneTierClientApp.Tests
 
                 editors.Ui(() => { local.ReloadWindow("BIN123", false); return 0; });
                 Assert.Contains("SetBinaryToBeLoaded BIN123", File.ReadAllLines(editors.Log));
-                Assert.Contains(Engine.Calls(editors.Log, "processRequestWithBytes"), l => l.Contains("\"loadFromBinary\""));
+                Assert.NotEmpty(Engine.Requests(editors.Log, "loadFromBinary"));
                 Assert.Equal("BIN123", editors.Ui(() => local.GetDossierBinary("d", false)));
                 Assert.True(editors.Ui(() => local.InsertDossier(3, "DS1")));
-                Assert.Contains(Engine.Calls(editors.Log, "processRequestWithBytes"), l => l.Contains("\"dataset\"") && l.Contains("\"insert\":1"));
+                Assert.Contains(Engine.Requests(editors.Log, "loadFromBinary"), l => l.Contains("\"dataset\"") && l.Contains("\"insert\":1"));
 
                 Environment.SetEnvironmentVariable("DSSCONTROLLER_MAX_LENGTH", "10");
                 try
@@ -222,7 +222,7 @@ namespace OneTierClientApp.Tests
                 Page(window, "save", false);
                 Page(window, "setPauseMode", 1);
                 Assert.Equal(1, window.mPauseMode);
-                Assert.Empty(Engine.Calls(editors.Log, "processRequestWithBytes").Where(l => l.Contains("saveToEVRELOR")));
+                Assert.Empty(Engine.Requests(editors.Log, "saveToEVRELOR"));
             }
         }
 

@@ -18,10 +18,22 @@ namespace OneTierClientApp.Tests
     {
         public static string NewLog()
         {
-            string log = Path.Combine(Path.GetTempPath(), "callavia-engine-" + Guid.NewGuid().ToString("N") + ".log");
+            string log = TempPath(".log");
             File.WriteAllText(log, "");
             Environment.SetEnvironmentVariable("DSSCONTROLLER_LOG", log);
             return log;
+        }
+
+        /// <summary>A new path in the temporary folder, ending in suffix.</summary>
+        public static string TempPath(string suffix = "")
+        {
+            return Path.Combine(Path.GetTempPath(), "callavia-" + Guid.NewGuid().ToString("N") + suffix);
+        }
+
+        /// <summary>The requests for the engine's task of that name.</summary>
+        public static string[] Requests(string log, string task)
+        {
+            return Calls(log, "processRequestWithBytes").Where(l => l.Contains("\"" + task + "\"")).ToArray();
         }
 
         /// <summary>The logged calls whose line starts with the export's name.</summary>

@@ -30,7 +30,7 @@ namespace OneTierClientApp.Tests
         [Fact]
         public void PdfExport_CancelledSavesNothing_NoLayoutsGiveOnePage_AndAFailedPageEndsIt()
         {
-            string file = Path.Combine(Path.GetTempPath(), "callavia-" + Guid.NewGuid().ToString("N") + ".pdf");
+            string file = Engine.TempPath(".pdf");
             try
             {
                 using (Desktop desktop = new Desktop())
@@ -70,7 +70,7 @@ namespace OneTierClientApp.Tests
         public void PdfExport_PrintsEachPanelOfEachLayout_AndMergesThemWithFootersAndAPassword()
         {
             Environment.SetEnvironmentVariable("DSSCONTROLLER_LAYOUTS", "L1:P1,P2;L2:P3");
-            string file = Path.Combine(Path.GetTempPath(), "callavia-" + Guid.NewGuid().ToString("N") + ".pdf");
+            string file = Engine.TempPath(".pdf");
             try
             {
                 using (Desktop desktop = new Desktop())
@@ -104,7 +104,7 @@ namespace OneTierClientApp.Tests
         [Fact]
         public void ImageCsvPrintAndMail_GoWhereTheUserOrThePageAsks()
         {
-            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "callavia-" + Guid.NewGuid().ToString("N"))).FullName;
+            string folder = Directory.CreateDirectory(Engine.TempPath()).FullName;
             // Mono starts an address as a program found on PATH; this one records that it ran.
             Engine.Script(Path.Combine(folder, "mailto:ann@example.org?subject=Sales"), "echo $0 > " + Path.Combine(folder, "mail"));
             string path = Environment.GetEnvironmentVariable("PATH");
@@ -129,7 +129,7 @@ namespace OneTierClientApp.Tests
                     string csv = Path.Combine(folder, "grid.csv");
                     Engine.AnswerDialog(window, "Save", csv);
                     Engine.PageCall(window, browser, "doExport", "3", "", "K1", "");
-                    string request = Engine.Calls(desktop.Log, "processRequestWithBytes").Single(l => l.Contains("mojoRWExport"));
+                    string request = Engine.Requests(desktop.Log, "mojoRWExport").Single();
                     var export = Newtonsoft.Json.Linq.JObject.Parse(request.Substring("processRequestWithBytes exprt export ".Length));
                     Assert.Equal(csv, (string)export["params"]["filename"]);
                     Assert.Equal("K1", (string)export["params"]["options"]["enk"]);

@@ -37,7 +37,7 @@ namespace OneTierClientApp.Tests
             string samples = Path.Combine(Path.GetDirectoryName(typeof(MainAppForm).Assembly.Location), "samples");
             Directory.CreateDirectory(samples);
             File.WriteAllText(Path.Combine(samples, "sales.evrelor"), "sample");
-            string opened = Path.Combine(Path.GetTempPath(), "callavia-opened-" + Guid.NewGuid().ToString("N"));
+            string opened = Engine.TempPath();
             // Mono starts an address as a program found on PATH; this one records that it ran.
             string bin = Directory.CreateDirectory(opened + ".bin").FullName;
             Directory.CreateDirectory(Path.Combine(bin, "https:", "help.example.org"));
@@ -63,7 +63,7 @@ namespace OneTierClientApp.Tests
 
                     Page(welcome, "loadEVRELORFile", "samples/sales");
                     string fp = JsonPath(Path.Combine(samples, "sales.evrelor"));
-                    Engine.WaitFor("the sample to load", () => Engine.Calls(desktop.Log, "processRequestWithBytes").Any(l => l.Contains("loadFromEVRELOR") && l.Contains(fp)));
+                    Engine.WaitFor("the sample to load", () => Engine.Requests(desktop.Log, "loadFromEVRELOR").Any(l => l.Contains(fp)));
                     Assert.Single(desktop.Ui(() => desktop.Main.mvDashboardWindow.ToList()));
                 }
             }
@@ -85,7 +85,7 @@ namespace OneTierClientApp.Tests
     {
         private static string UpdateFolder(string installer)
         {
-            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "callavia-update-" + Guid.NewGuid().ToString("N"))).FullName;
+            string folder = Directory.CreateDirectory(Engine.TempPath()).FullName;
             File.WriteAllText(Path.Combine(folder, "update.txt"), "2.0\n200\n" + installer + "\n");
             return folder;
         }
@@ -172,7 +172,7 @@ namespace OneTierClientApp.Tests
         [Fact]
         public void Start_ReopensEachCachedDashboard_ThenClearsTheList()
         {
-            string cache = Path.Combine(Path.GetTempPath(), "callavia-recovery-" + Guid.NewGuid().ToString("N"));
+            string cache = Engine.TempPath();
             File.WriteAllText(cache, "g1\tfirst\t2026-12-01\ng2\tsecond\t2026-12-02\n");
             Environment.SetEnvironmentVariable("DSSCONTROLLER_RECOVERY_FILE", cache);
             try

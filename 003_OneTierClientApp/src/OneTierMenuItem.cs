@@ -57,6 +57,8 @@ public class OneTierMenuItem : MenuItem, Workstation_Integration.IDesktopMenu
         // Without OwnerDraw the OnMeasureItem and OnDrawItem overrides are never called and
         // swatches would not appear.
         OwnerDraw = true;
+        // Mono measures an owner-drawn item (through OnMeasureItem) only when a handler is attached.
+        MeasureItem += delegate { };
     }
 
     public void SetIcon(System.Drawing.Image iIcon)

@@ -4,9 +4,12 @@
  * program run:
  *  - setters keep their values and getters give them back (paths, window state, size and place,
  *    the first-run and welcome flags, the manager's mode);
- *  - string look-ups by ID give empty text;
- *  - each request is answered through the registered response callback with its id and an empty
- *    JSON object as success;
+ *  - the show-at-startup choice is kept in $HOME/.callavia, read when the manager is created and
+ *    written then and when it changes; a run is the first when that file does not exist yet;
+ *  - a string looked up by ID is the ID itself, without the high flag bit ("S40512"): the engine's
+ *    string table cannot be had;
+ *  - each request is answered through the response callback of the controller it was made on,
+ *    with its id and an empty JSON object as success;
  *  - activation and licence calls always refuse;
  *  - the update check answers "no update" unless DSSCONTROLLER_UPDATE_DIR names a folder of this
  *    machine holding update.txt (lines: version, build, installer file name, the file beside it);
@@ -45,14 +48,16 @@ typedef int (*progress_fn)(double dltotal, double dlnow, double ultotal, double 
 
 static int g_manager;
 
-/* One per dashboard window: the dashboards loaded into it, whether it was saved, the binary to load. */
-struct controller { unsigned long long applied; int saved; char* binary; };
+/*
+ * One per dashboard window: the dashboards loaded into it, whether it was saved, the binary to load,
+ * its response callback and the layout and panel that the export to PDF has gone to.
+ */
+struct controller { unsigned long long applied; int saved; char* binary; response_fn response; char layout[256], panel[256]; };
 static int g_mode;
 static int g_firstRun = 1, g_showWelcome = 1, g_hideWelcomeFirstTime;
 static int g_windowState, g_windowWidth, g_windowHeight, g_windowLeft, g_windowRight;
 static int g_waitingForSaving;
 static WCHAR g_evrelorPath[PATH_LEN], g_pdfPath[PATH_LEN], g_imgPath[PATH_LEN];
-static response_fn g_response;
 static progress_fn g_progress;
 
 static void to_utf8(const WCHAR* s, char* out, size_t size)
@@ -127,9 +132,22 @@ static void put_a_w(WCHAR* out, int len, const char* s)
     if (out && len > 0) out[n] = 0;
 }
 
-static void respond(const char* id, const char* reqId, const char* callback)
+static void respond(struct controller* c, const char* id, const char* reqId, const char* callback)
 {
-    if (g_response) g_response(id, "{}", 1, callback, reqId);
+    if (c && c->response) c->response(id, "{}", 1, callback, reqId);
+}
+
+static void preferences_path(char* out, size_t size)
+{
+    snprintf(out, size, "%s/.callavia", getenv("HOME") ? getenv("HOME") : ".");
+}
+
+static void preferences_write(void)
+{
+    char path[PATH_LEN];
+    preferences_path(path, sizeof path);
+    FILE* file = fopen(path, "w");
+    if (file) { fprintf(file, "%d\n", g_showWelcome); fclose(file); }
 }
 
 /* With index < 0 gives the number of items; else copies field (0 id, 1 name, 2 time) of that item. */
@@ -209,14 +227,23 @@ static int download_file(const WCHAR* url, const WCHAR* localPath, int reportPro
 
 EXPORT void* createControllerManager(const char* istrConstructorParams, int iDefaultLocaleForLanguage, int iDefaultLocaleForFormat, int iMode)
 {
+    char path[PATH_LEN];
     log_call("createControllerManager", A(istrConstructorParams), END);
+    preferences_path(path, sizeof path);
+    FILE* file = fopen(path, "r");
+    g_firstRun = !file;
+    g_showWelcome = 1;
+    if (file) { if (fscanf(file, "%d", &g_showWelcome) != 1) g_showWelcome = 1; fclose(file); }
+    preferences_write();
     g_mode = iMode; return &g_manager;
 }
 
 EXPORT void getLocaledString(void* ipControllerManager, unsigned int iID, WCHAR* oString, int len)
 {
+    char id[16];
     log_call("getLocaledString", END);
-    put_w(oString, len, 0);
+    snprintf(id, sizeof id, "S%u", iID & ~0x40000000u);
+    put_a_w(oString, len, id);
 }
 
 EXPORT int getLastUpdateTime(void* ipControllerManager, WCHAR* oLastUpdate, int len)
@@ -247,6 +274,7 @@ EXPORT void SetShowWelcome(void* ipControllerManager, int ibShowWelcome)
 {
     log_call("SetShowWelcome", END);
     g_showWelcome = ibShowWelcome;
+    preferences_write();
 }
 
 EXPORT int ShowWelcome(void* ipControllerManager)
@@ -417,12 +445,6 @@ EXPORT int updateLocalCoverPage(const WCHAR* iPath, const WCHAR* iCoverPageURL, 
     oResult[0] = 0; return 0;
 }
 
-EXPORT void free(void* ptr)
-{
-    log_call("free", END);
-    
-}
-
 EXPORT int checkUpdate(void* ipController, WCHAR* oVersion, WCHAR* oBuild, WCHAR* oURL, WCHAR* oFileName, int len)
 {
     log_call("checkUpdate", END);
@@ -450,7 +472,7 @@ EXPORT void* createController(const char* istrConstructorParams, int iDefaultLoc
 EXPORT void setCallback(void* controller, void* returnResponseCallback)
 {
     log_call("setCallback", END);
-    g_response = (response_fn)returnResponseCallback;
+    if (controller) ((struct controller*)controller)->response = (response_fn)returnResponseCallback;
 }
 
 EXPORT void setFindProxyForUrlCallback(void* controller, void* returnFindProxyForUrlCallback)
@@ -491,20 +513,22 @@ EXPORT void setControllerRestApiCallback(void* controller, void* controllerRestA
 
 EXPORT void destroyController(void* ipController)
 {
+    struct controller* c = ipController;
     log_call("destroyController", END);
-    
+    if (c) free(c->binary);
+    free(c);
 }
 
 EXPORT void processRequest(void* controller, const char* id, const char* reqId, const char* jsonRequest, const char* callback)
 {
     log_call("processRequest", A(id), A(reqId), A(jsonRequest), A(callback), END);
-    respond(id, reqId, callback);
+    respond(controller, id, reqId, callback);
 }
 
 EXPORT void processServerRequest(void* controller, const char* id, const char* reqId, const char* jsonRequest, const char* callback)
 {
     log_call("processServerRequest", A(id), A(reqId), A(jsonRequest), A(callback), END);
-    respond(id, reqId, callback);
+    respond(controller, id, reqId, callback);
 }
 
 EXPORT void processRequestWithBytes(void* controller, const char* id, const char* reqId, const unsigned char* jsonRequest, const char* callback, int isAsync)
@@ -512,13 +536,13 @@ EXPORT void processRequestWithBytes(void* controller, const char* id, const char
     log_call("processRequestWithBytes", A(id), A(reqId), J(jsonRequest), A(callback), END);
     if (controller && memmem(jsonRequest, json_length(jsonRequest), "\"loadFromEVRELOR\"", 17)) ((struct controller*)controller)->applied++;
     if (controller && memmem(jsonRequest, json_length(jsonRequest), "\"saveToEVRELOR\"", 15)) ((struct controller*)controller)->saved = 1;
-    respond(id, reqId, callback);
+    respond(controller, id, reqId, callback);
 }
 
 EXPORT void processSimpleRequest(void* controller, const char* id, const char* callback, const char* iAction)
 {
     log_call("processSimpleRequest", A(id), A(callback), A(iAction), END);
-    respond(id, id, callback);
+    respond(controller, id, id, callback);
 }
 
 EXPORT int getLocaleMessage(void* controller, WCHAR* oString, int len)
@@ -802,13 +826,11 @@ static void layout_keys(const char* layout, char* out, size_t size)
     }
 }
 
-static char g_layout[256], g_panel[256];
-
-/* The current layout: the one gone to last, else the first. */
-static const char* current_layout(void)
+/* The current layout of the controller: the one gone to last, else the first. */
+static const char* current_layout(struct controller* c)
 {
     static char first[4096];
-    if (*g_layout) return g_layout;
+    if (*c->layout) return c->layout;
     layout_keys(NULL, first, sizeof first);
     first[strcspn(first, ",")] = 0;
     return first;
@@ -826,36 +848,39 @@ EXPORT void getPDFVizPanelKeysForCurrentLayout(void* controller, WCHAR* orKeys)
 {
     char keys[4096];
     log_call("getPDFVizPanelKeysForCurrentLayout", END);
-    layout_keys(current_layout(), keys, sizeof keys);
+    layout_keys(current_layout(controller), keys, sizeof keys);
     put_a_w(orKeys, sizeof keys, keys);
 }
 
 EXPORT void goToPDFLayout(void* controller, const WCHAR* iLayoutKey)
 {
+    struct controller* c = controller;
     log_call("goToPDFLayout", W(iLayoutKey), END);
-    to_utf8(iLayoutKey, g_layout, sizeof g_layout);
-    g_panel[0] = 0;
+    to_utf8(iLayoutKey, c->layout, sizeof c->layout);
+    c->panel[0] = 0;
 }
 
 EXPORT void goToPDFVizPanel(void* controller, const WCHAR* iPanelKey)
 {
+    struct controller* c = controller;
     log_call("goToPDFVizPanel", W(iPanelKey), END);
-    to_utf8(iPanelKey, g_panel, sizeof g_panel);
+    to_utf8(iPanelKey, c->panel, sizeof c->panel);
 }
 
 EXPORT void getPDFCurrentLayoutKey(void* controller, WCHAR* orKey)
 {
     log_call("getPDFCurrentLayoutKey", END);
-    put_a_w(orKey, 100, current_layout());
+    put_a_w(orKey, 100, current_layout(controller));
 }
 
 EXPORT void getPDFCurrentVizPanelKey(void* controller, WCHAR* orKey)
 {
+    struct controller* c = controller;
     char keys[4096];
     log_call("getPDFCurrentVizPanelKey", END);
-    layout_keys(current_layout(), keys, sizeof keys);
+    layout_keys(current_layout(c), keys, sizeof keys);
     keys[strcspn(keys, ",")] = 0;
-    put_a_w(orKey, 100, *g_panel ? g_panel : keys);
+    put_a_w(orKey, 100, *c->panel ? c->panel : keys);
 }
 
 EXPORT void resetDocStatusToUnModified(void* controller)

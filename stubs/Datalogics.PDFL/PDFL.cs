@@ -1,12 +1,13 @@
 // Stand-in for the Datalogics PDF library, which is not to be had here. It holds only the members that
 // the PDF export of OneTierClientApp calls and hands the work on to PdfSharpCore: documents are opened,
-// merged page by page, given a text footer, secured with a user password and saved.
+// merged page by page, given a text footer, secured with a user password and permissions, and saved.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using PdfSharpCore.Drawing;
 using PdfSharpCore.Pdf;
 using PdfSharpCore.Pdf.IO;
+using PdfSharpCore.Pdf.Security;
 
 namespace Datalogics.PDFL
 {
@@ -54,8 +55,12 @@ namespace Datalogics.PDFL
 
         public void Secure(PermissionFlags permissions, string ownerPassword, string userPassword)
         {
-            pdf.SecuritySettings.UserPassword = userPassword;
-            pdf.SecuritySettings.OwnerPassword = ownerPassword ?? userPassword;
+            PdfSecuritySettings settings = pdf.SecuritySettings;
+            settings.UserPassword = userPassword;
+            settings.OwnerPassword = ownerPassword ?? userPassword;
+            settings.PermitPrint = settings.PermitFullQualityPrint = settings.PermitModifyDocument = settings.PermitAssembleDocument =
+                settings.PermitExtractContent = settings.PermitAccessibilityExtractContent = settings.PermitAnnotations =
+                settings.PermitFormsFill = permissions == PermissionFlags.All;
         }
 
         public void Save(SaveFlags flags, string path) { pdf.Save(path); }

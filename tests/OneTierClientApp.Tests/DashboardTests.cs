@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using CefSharp;
 using OneTierClientApp;
@@ -107,8 +109,9 @@ namespace OneTierClientApp.Tests
         [Fact]
         public void Save_FromMenuKeysAndPage_SavesThroughTheEngineToTheChosenPath_AndTheClosePromptOffersIt()
         {
-            string saved = Engine.TempPath(".mstr");
-            string prompted = Path.ChangeExtension(saved, ".prompted.mstr");
+            // Typed without an extension: the dialog adds the one that Open reads.
+            string saved = Engine.TempPath();
+            string prompted = Engine.TempPath();
             Environment.SetEnvironmentVariable("DSSCONTROLLER_CHANGED", "1");
             try
             {
@@ -121,7 +124,7 @@ namespace OneTierClientApp.Tests
                     Assert.Contains("evrelorApp.executeCommand(\"dSave\")", browser.Scripts);
                     Engine.AnswerDialog(window, "Save", saved);
                     Engine.PageCall(window, browser, "save", false);
-                    Assert.Contains(saved, Engine.Requests(desktop.Log, "saveToEVRELOR").Single());
+                    Assert.Contains(saved + ".evrelor\"", Engine.Requests(desktop.Log, "saveToEVRELOR").Single());
 
                     Assert.True(Key(desktop, window, Keys.S, CefEventFlags.ControlDown | CefEventFlags.ShiftDown));
                     Assert.Contains("evrelorApp.executeCommand(\"save\")", browser.Scripts);
@@ -140,13 +143,51 @@ namespace OneTierClientApp.Tests
                     Engine.AnswerDialog(window, "Yes");
                     Engine.AnswerDialog(window, "Save", prompted);
                     desktop.Ui(() => { changed[1].Close(); return 0; });
-                    Assert.Contains(prompted, Engine.Requests(desktop.Log, "saveToEVRELOR").Last());
+                    Assert.Contains(prompted + ".evrelor\"", Engine.Requests(desktop.Log, "saveToEVRELOR").Last());
                     Assert.Single(desktop.Ui(() => desktop.Main.mvDashboardWindow.ToList()));
                 }
             }
             finally
             {
                 Environment.SetEnvironmentVariable("DSSCONTROLLER_CHANGED", null);
+            }
+        }
+
+        private static int LoadAnswers(DashboardWindow window)
+        {
+            return Engine.Browser(window).Scripts.Count(script => script.StartsWith("evrelorApp.serverResponse(\"load\",\"evrelorApp.start\""));
+        }
+
+        [Fact]
+        public void TwoWindows_EachGetsTheAnswersToItsOwnRequests()
+        {
+            string file = TempFile(".evrelor");
+            using (Desktop desktop = new Desktop())
+            {
+                DashboardWindow first = desktop.ShownDashboard();
+                Menu(desktop, first, DesktopMenus.NewDashboard);
+                DashboardWindow second = Engine.WaitFor("the second window", () => desktop.Ui(() => desktop.Main.mvDashboardWindow.FirstOrDefault(w => w != first && w.Visible && !w.mIsFirstLoadingBrowser)));
+
+                foreach (DashboardWindow asking in new[] { first, second })
+                {
+                    int[] before = { LoadAnswers(first), LoadAnswers(second) };
+                    Assert.True((bool)Engine.PageCall(asking, Engine.Browser(asking), "loadRecentEVRELORFile", file));
+                    Assert.Equal(new[] { before[0] + (asking == first ? 1 : 0), before[1] + (asking == second ? 1 : 0) }, new[] { LoadAnswers(first), LoadAnswers(second) });
+                }
+            }
+            File.Delete(file);
+        }
+
+        /// <summary>Measures and paints a menu's popup as Mono's popup window does when it opens.</summary>
+        private static void DrawPopup(Menu menu)
+        {
+            object theme = typeof(Form).Assembly.GetType("System.Windows.Forms.ThemeEngine").GetProperty("Current", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null);
+            using (Bitmap bitmap = new Bitmap(800, 800))
+            using (Graphics graphics = Graphics.FromImage(bitmap))
+            {
+                Rectangle area = new Rectangle(Point.Empty, bitmap.Size);
+                theme.GetType().GetMethod("CalcPopupMenuSize").Invoke(theme, new object[] { graphics, menu });
+                theme.GetType().GetMethod("DrawPopupMenu").Invoke(theme, new object[] { graphics, menu, area, area });
             }
         }
 
@@ -168,6 +209,7 @@ namespace OneTierClientApp.Tests
                     Assert.Equal(new[] { true, false, true }, desktop.Ui(() => view.MenuItems.Cast<MenuItem>().Take(3).Select(m => m.Checked).ToArray()));
                     Menu(desktop, window, DesktopMenus.DatasetPanel);
                     Assert.Contains("evrelorApp.togglePanel(\"datasetsPanel\")", browser.Scripts);
+                    desktop.Ui(() => { foreach (MenuItem menu in window.Menu.MenuItems) DrawPopup(menu); return 0; });
 
                     Menu(desktop, window, DesktopMenus.DarkTheme);
                     Assert.EndsWith(",\"F1FED8AC42B57AC1B0E9518FED0F89D6\")", browser.Scripts.Last());

@@ -24,6 +24,7 @@ namespace OneTierClientApp.Tests
             public readonly string Log = Engine.NewLog();
             public IOnetierSingleInstance Factory;
             private readonly Task ui;
+            private readonly TestHome home = new TestHome(Engine.NewHome());
             private Control marshal;
 
             public Editors()
@@ -68,6 +69,7 @@ namespace OneTierClientApp.Tests
                     return 0;
                 });
                 ui.Wait(TimeSpan.FromSeconds(30));
+                home.Dispose();
             }
         }
 
@@ -107,6 +109,8 @@ namespace OneTierClientApp.Tests
 
                 Page(live, "saveAsDossier", "done", "failed", "");
                 editors.HostCall("SaveAs");
+                Engine.WaitFor("the saved answer", () => Engine.Browser(live).Scripts.Contains("evrelorApp.executeCommand(\"done\", \"\")"));
+                Assert.Contains("evrelorApp.executeCommand(\"resetUndoStack\")", Engine.Browser(live).Scripts);
 
                 Page(live, "setPauseMode", 1);
                 editors.HostCall("SetDossierEditorStatus PauseMode");

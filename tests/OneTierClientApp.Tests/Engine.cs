@@ -24,6 +24,12 @@ namespace OneTierClientApp.Tests
             return log;
         }
 
+        /// <summary>A new empty folder, a home where the program has never run.</summary>
+        public static string NewHome()
+        {
+            return Directory.CreateDirectory(TempPath()).FullName;
+        }
+
         /// <summary>A new path in the temporary folder, ending in suffix.</summary>
         public static string TempPath(string suffix = "")
         {
@@ -77,6 +83,9 @@ namespace OneTierClientApp.Tests
         public static Task<string> AnswerDialog(Control owner, string button, string fileName = null)
         {
             TaskCompletionSource<string> answered = new TaskCompletionSource<string>();
+            // Mono's file dialog opens in the desktop folder when its last folder is gone, and
+            // refuses to save while the folder it shows does not exist.
+            Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory));
             owner.Invoke(new MethodInvoker(() =>
             {
                 System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
@@ -141,6 +150,22 @@ namespace OneTierClientApp.Tests
         }
     }
 
+    /// <summary>The home of one run of the program; the user's own comes back after it.</summary>
+    public sealed class TestHome : IDisposable
+    {
+        private readonly string userHome = Environment.GetEnvironmentVariable("HOME");
+
+        public TestHome(string home)
+        {
+            Environment.SetEnvironmentVariable("HOME", home);
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("HOME", userHome);
+        }
+    }
+
     /// <summary>
     /// The desktop program started as Main starts it, on the UI thread, keeping the main form.
     /// </summary>
@@ -149,16 +174,25 @@ namespace OneTierClientApp.Tests
         public MainAppForm Main;
         public readonly string Log = Engine.NewLog();
         private readonly Task ui;
+        private readonly TestHome testHome;
 
-        public Desktop(bool firstRun = false, string file = "")
+        /// <summary>
+        /// Starts the program in that home as it stands; with none, in a new home where it has run
+        /// before and the welcome screen is not shown at start-up.
+        /// </summary>
+        public Desktop(string file = "", string home = null)
         {
-            ControllerManagerProxy.SetFirstRun(IntPtr.Zero, firstRun);
-            ControllerManagerProxy.SetShowWelcome(IntPtr.Zero, firstRun);
-            ControllerManagerProxy.SetHideWelcomeFirstTime(IntPtr.Zero, firstRun);
+            testHome = new TestHome(home ?? Engine.NewHome());
             ManualResetEventSlim started = new ManualResetEventSlim();
             ui = UiThread.Run(() =>
             {
-                Main = new MainAppForm(false, file, new ControllerManagerProxy(null, EnumControllerManagerMode.Enum_CONTROLLER_MODE_WS_DESKTOP), false);
+                ControllerManagerProxy manager = new ControllerManagerProxy(null, EnumControllerManagerMode.Enum_CONTROLLER_MODE_WS_DESKTOP);
+                if (home == null)
+                {
+                    manager.SetFirstRun(false);
+                    manager.SetShowWelcome(false);
+                }
+                Main = new MainAppForm(false, file, manager, false);
                 started.Set();
                 Application.Run();
             });
@@ -195,6 +229,7 @@ namespace OneTierClientApp.Tests
                 }));
                 ui.Wait(TimeSpan.FromSeconds(30));
             }
+            testHome.Dispose();
         }
     }
 }

@@ -117,12 +117,16 @@ namespace OneTierClientApp.Tests
                     var browser = Engine.Browser(window);
 
                     string png = Path.Combine(folder, "view.png");
+                    // The dialog opens in this folder, not in one whose pictures Mono's dialog would make thumbnails of.
+                    desktop.Main.GetControllerManager().SetIMGPath(folder);
                     Engine.AnswerDialog(window, "Save", png);
                     Assert.True(DashboardTests.Key(desktop, window, System.Windows.Forms.Keys.I, CefSharp.CefEventFlags.ControlDown | CefSharp.CefEventFlags.ShiftDown));
                     Engine.WaitFor("the image", () => File.Exists(png));
                     desktop.Ui(() => 0);
                     using (var image = System.Drawing.Image.FromFile(png))
                         Assert.Equal(System.Drawing.Imaging.ImageFormat.Png, image.RawFormat);
+                    // Mono's next file dialog would make its thumbnail on a thread that waits on the closing dialog.
+                    File.Delete(png);
                     string capture = (string)Engine.PageCall(window, browser, "getScreenCapture");
                     Assert.Equal("PNG", System.Text.Encoding.ASCII.GetString(Convert.FromBase64String(capture), 1, 3));
 
@@ -140,7 +144,7 @@ namespace OneTierClientApp.Tests
 
                     Engine.PageCall(window, browser, "mailService", "https://example.org/");
                     Engine.PageCall(window, browser, "mailService", "mailto:ann@example.org?subject=Sales");
-                    Assert.EndsWith("mailto:ann@example.org?subject=Sales", Engine.WaitFor("the mail program", () => File.Exists(Path.Combine(folder, "mail")) ? File.ReadAllText(Path.Combine(folder, "mail")).Trim() : null));
+                    Assert.EndsWith("mailto:ann@example.org?subject=Sales", Engine.WaitFor("the mail program", () => File.Exists(Path.Combine(folder, "mail")) && File.ReadAllText(Path.Combine(folder, "mail")).Contains("mailto") ? File.ReadAllText(Path.Combine(folder, "mail")).Trim() : null));
                 }
             }
             finally

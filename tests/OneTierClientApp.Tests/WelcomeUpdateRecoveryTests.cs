@@ -18,7 +18,7 @@ namespace OneTierClientApp.Tests
         [Fact]
         public void FirstRun_WelcomeOverTheHiddenDashboard_NewBlankDashboardShowsIt()
         {
-            using (Desktop desktop = new Desktop(firstRun: true))
+            using (Desktop desktop = new Desktop(home: Engine.NewHome()))
             {
                 WelcomeScreenForm welcome = desktop.Ui(() => desktop.Main.GetWelcomeForm());
                 Assert.True(desktop.Ui(() => welcome.Visible && !desktop.Main.mCurrentDashboardWindow.Visible));
@@ -42,11 +42,14 @@ namespace OneTierClientApp.Tests
             string bin = Directory.CreateDirectory(opened + ".bin").FullName;
             Directory.CreateDirectory(Path.Combine(bin, "https:", "help.example.org"));
             Engine.Script(Path.Combine(bin, "https:", "help.example.org", "start"), "echo started >> " + opened);
+            Directory.CreateDirectory(Path.Combine(bin, "file:", "etc"));
+            Engine.Script(Path.Combine(bin, "file:", "etc", "passwd"), "echo passwd >> " + opened);
+            string home = Engine.NewHome();
             string path = Environment.GetEnvironmentVariable("PATH");
             Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
             try
             {
-                using (Desktop desktop = new Desktop(firstRun: true))
+                using (Desktop desktop = new Desktop(home: home))
                 {
                     WelcomeScreenForm welcome = desktop.Ui(() => desktop.Main.GetWelcomeForm());
 
@@ -56,7 +59,7 @@ namespace OneTierClientApp.Tests
 
                     Page(welcome, "openPage", "file:///etc/passwd");
                     Page(welcome, "openPage", "https://help.example.org/start");
-                    Assert.Equal("started", Engine.WaitFor("the browser", () => File.Exists(opened) ? File.ReadAllText(opened).Trim() : null));
+                    Assert.Equal("started", Engine.WaitFor("the browser", () => File.Exists(opened) && File.ReadAllText(opened).Contains("started") ? File.ReadAllText(opened).Trim() : null));
 
                     Page(welcome, "loadEVRELORFile", "samples/nothing");
                     Assert.Contains("alert(\"Sample is not found.\")", Engine.Browser(welcome).Scripts);
@@ -65,6 +68,13 @@ namespace OneTierClientApp.Tests
                     string fp = JsonPath(Path.Combine(samples, "sales.evrelor"));
                     Engine.WaitFor("the sample to load", () => Engine.Requests(desktop.Log, "loadFromEVRELOR").Any(l => l.Contains(fp)));
                     Assert.Single(desktop.Ui(() => desktop.Main.mvDashboardWindow.ToList()));
+                }
+
+                // The next start in the same home is no first run and keeps the choice.
+                using (Desktop desktop = new Desktop(home: home))
+                {
+                    desktop.ShownDashboard();
+                    Assert.Null(desktop.Ui(() => desktop.Main.GetWelcomeForm()));
                 }
             }
             finally
@@ -107,6 +117,8 @@ namespace OneTierClientApp.Tests
                     string local = Path.Combine(Path.GetTempPath(), installer);
                     Engine.WaitFor("the silent download", () => File.Exists(local));
                     File.Delete(local);
+                    Form balloon = Engine.WaitFor("the tray balloon", () => desktop.Ui(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "BalloonWindow")));
+                    Assert.False(desktop.Ui(() => balloon.InvokeRequired));
 
                     desktop.Ui(() => { desktop.Main.run_checkupdate_thread(); return 0; });
                     CheckUpdateWindow window = Engine.WaitFor("the update window", () => Application.OpenForms.OfType<CheckUpdateWindow>().FirstOrDefault(w => w.Visible));
@@ -136,7 +148,7 @@ namespace OneTierClientApp.Tests
                 desktop.ShownDashboard();
                 desktop.Ui(() => { desktop.Main.run_checkupdate_thread(); return 0; });
                 CheckUpdateWindow window = Engine.WaitFor("the update window", () => Application.OpenForms.OfType<CheckUpdateWindow>().FirstOrDefault(w => w.Visible));
-                Engine.WaitFor("no update", () => (string)window.Invoke(new Func<string>(() => window.label1.Text)) == " () ");
+                Engine.WaitFor("no update", () => (string)window.Invoke(new Func<string>(() => window.label1.Text)) == " () S41053");
                 Assert.False((bool)window.Invoke(new Func<bool>(() => window.AcceptButton.Visible)));
                 window.Invoke(new MethodInvoker(window.Close));
             }
@@ -177,12 +189,16 @@ namespace OneTierClientApp.Tests
             Environment.SetEnvironmentVariable("DSSCONTROLLER_RECOVERY_FILE", cache);
             try
             {
-                using (Desktop desktop = new Desktop())
+                using (Desktop desktop = new Desktop(home: Engine.NewHome()))
                 {
                     Assert.Equal(2, desktop.Ui(() => desktop.Main.mvDashboardWindow.Count));
                     Assert.Equal("", File.ReadAllText(cache));
                     string[] controllers = Engine.WaitFor("both controllers", () => Engine.Calls(desktop.Log, "createController").Length == 2 ? Engine.Calls(desktop.Log, "createController") : null);
                     Assert.Equal(new[] { "createController test g1", "createController test g2" }, controllers.OrderBy(c => c));
+
+                    // The welcome screen of the first run hides them until it closes.
+                    desktop.Ui(() => { desktop.Main.GetWelcomeForm().Close(); return 0; });
+                    Engine.WaitFor("both windows shown", () => desktop.Ui(() => desktop.Main.mvDashboardWindow.All(w => w.Visible)));
                 }
 
                 using (Desktop desktop = new Desktop())

@@ -39,7 +39,7 @@ namespace OneTierClientApp
                 {
                     // The undo stack is cleared only after a successful save, so the editor cannot
                     // undo past the state that was written to disk.
-                    webBrowser.ExecuteScriptAsync("mstrApp.executeCommand(\"resetUndoStack\")");
+                    webBrowser.ExecuteScriptAsync("evrelorApp.executeCommand(\"resetUndoStack\")");
                     ShowJSWaitDialog(EnumEngineShowWait.EnumEngineShowWaitSaved);
                 }
                 // The load progress dialog is closed whether the save succeeded or failed, but
@@ -71,12 +71,12 @@ namespace OneTierClientApp
                         // An empty command name means nothing follows a success; only a non-empty
                         // name is sent to the page.
                         if (result[1].Length > 0)
-                            js = string.Format("mstrApp.executeCommand(\"{0}\", \"{1}\")", result[1], result[3]);
+                            js = string.Format("evrelorApp.executeCommand(\"{0}\", \"{1}\")", result[1], result[3]);
                     }
                     else
                     {
                         if (result[2].Length > 0)
-                            js = string.Format("mstrApp.executeCommand(\"{0}\", \"{1}\")", result[2], result[3]);
+                            js = string.Format("evrelorApp.executeCommand(\"{0}\", \"{1}\")", result[2], result[3]);
                     }
 
                     if (js != null && js.Length > 0)
@@ -392,15 +392,15 @@ namespace OneTierClientApp
         }
         public virtual void ShowImportDataWindow()
         {
-            webBrowser.ExecuteScriptAsync("mstrApp.executeCommand(\"importFile\")");
+            webBrowser.ExecuteScriptAsync("evrelorApp.executeCommand(\"importFile\")");
         }
         public virtual void ShowReportEditor()
         {
-            webBrowser.ExecuteScriptAsync("mstrApp.executeCommand(\"createDataset\")");
+            webBrowser.ExecuteScriptAsync("evrelorApp.executeCommand(\"createDataset\")");
         }
         public virtual void AddDatasetMenuItemAction()
         {
-            webBrowser.ExecuteScriptAsync("mstrApp.executeCommand(\"addDataset\")");
+            webBrowser.ExecuteScriptAsync("evrelorApp.executeCommand(\"addDataset\")");
         }
         public void SetWindowToWS()
         {
@@ -483,16 +483,16 @@ namespace OneTierClientApp
             if (ibClose)
             {
                 if (ibSaveAs)
-                    webBrowser.ExecuteScriptAsync("mstrApp.executeCommand(\"saveAndClose\", true)");
+                    webBrowser.ExecuteScriptAsync("evrelorApp.executeCommand(\"saveAndClose\", true)");
                 else
-                    webBrowser.ExecuteScriptAsync("mstrApp.executeCommand(\"saveAndClose\", false)");
+                    webBrowser.ExecuteScriptAsync("evrelorApp.executeCommand(\"saveAndClose\", false)");
             }
             else
             {
                 if (ibSaveAs)
-                    webBrowser.ExecuteScriptAsync("mstrApp.executeCommand(\"save\")");
+                    webBrowser.ExecuteScriptAsync("evrelorApp.executeCommand(\"save\")");
                 else
-                    webBrowser.ExecuteScriptAsync("mstrApp.executeCommand(\"dSave\")");
+                    webBrowser.ExecuteScriptAsync("evrelorApp.executeCommand(\"dSave\")");
             }
         }
         public void SetDocJson(String docJson, int iPromptState)
@@ -842,13 +842,13 @@ namespace OneTierClientApp
                     string filename = strDocPath.ToString();
 
                     SaveFileDialog saveFileDialog1 = new SaveFileDialog();
-                    saveFileDialog1.Filter = "CallaVia Files (*.mstr)|*.mstr";
+                    saveFileDialog1.Filter = "CallaVia Files (*.evrelor)|*.evrelor";
                     // With only one filter, an index of 2 is out of range for the dialog's list of
                     // filters.
-                    saveFileDialog1.FilterIndex = 2; //.mstr
+                    saveFileDialog1.FilterIndex = 2; //.evrelor
                     saveFileDialog1.RestoreDirectory = true;
 
-                    saveFileDialog1.FileName = filename + ".mstr";
+                    saveFileDialog1.FileName = filename + ".evrelor";
 
                     strDocPath.Clear();
                     controller.getLocaledString(0x40009E32, strDocPath, (int)strDocPath.Capacity);//saveAsDialogTitle "Save As"
@@ -856,7 +856,7 @@ namespace OneTierClientApp
                     saveFileDialog1.Title = strDocPath.ToString();
 
                     controller.GetMSTRPath(strDocPath, (int)strDocPath.Capacity);
-                    //save file directory as .mstr default folder
+                    //save file directory as .evrelor default folder
                     string strFolderPath = strDocPath.ToString();
                     if (!string.IsNullOrEmpty(strFolderPath))
                     {
@@ -949,14 +949,14 @@ namespace OneTierClientApp
             StringBuilder docName = new StringBuilder(4096);
             controller.GetStringByType(3, docName, (int)docName.Capacity);//iThreeTypeDocumentName
             string filename = docName.ToString();
-            //save document to local .mstr format
+            //save document to local .evrelor format
             SaveFileDialog saveFileDialog1 = new SaveFileDialog();
 
-            saveFileDialog1.Filter = "CallaVia Files (*.mstr)|*.mstr";
-            saveFileDialog1.FilterIndex = 2; //.mstr
+            saveFileDialog1.Filter = "CallaVia Files (*.evrelor)|*.evrelor";
+            saveFileDialog1.FilterIndex = 2; //.evrelor
             saveFileDialog1.RestoreDirectory = true;
 
-            saveFileDialog1.FileName = filename + ".mstr";
+            saveFileDialog1.FileName = filename + ".evrelor";
 
             docName.Clear();
             controller.getLocaledString(0x40009E32, docName, (int)docName.Capacity);//saveAsDialogTitle "Save As"
@@ -964,7 +964,7 @@ namespace OneTierClientApp
             saveFileDialog1.Title = docName.ToString();
 
             controller.GetMSTRPath(docName, (int)docName.Capacity);
-            //save file directory as .mstr default folder
+            //save file directory as .evrelor default folder
             string strFolderPath = docName.ToString();
             if (!string.IsNullOrEmpty(strFolderPath))
             {

@@ -198,11 +198,14 @@ namespace OneTierClientApp
             // handles made here, on this thread.
             mvDashboardWindow.ForEach(window => window.Handle.ToInt64());
 
-            // On a first run the welcome screen opens over the hidden dashboard, which it shows
-            // when it closes.
+            // On a first run the welcome screen opens over the hidden dashboards: it shows the
+            // current one when it closes or asks for a new blank one, and the others with it.
             showWelcomeForm(this, EventArgs.Empty);
             if (mWelcomeForm != null)
             {
+                controllerManager.SetHideWelcomeFirstTime(true);
+                List<DashboardWindow> hidden = new List<DashboardWindow>(mvDashboardWindow);
+                mWelcomeForm.FormClosed += (sender, e) => hidden.FindAll(mvDashboardWindow.Contains).ForEach(window => window.AsyncWaitAndShow());
                 mWelcomeForm.Show();
             }
             else
@@ -595,6 +598,11 @@ namespace OneTierClientApp
         }
         private void showNotifyIcon(int iTime, string title, string desc)
         {
+            if (this.InvokeRequired)
+            {
+                this.BeginInvoke(new ShowNotifyIconDelegate(showNotifyIcon), iTime, title, desc);
+                return;
+            }
             notifyIcon1.Visible = true;
             notifyIcon1.ShowBalloonTip(iTime, title, desc, ToolTipIcon.Info);
             notifyIcon1.Visible = true;

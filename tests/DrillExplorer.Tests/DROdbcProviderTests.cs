@@ -73,6 +73,7 @@ namespace DrillExplorer.Tests
 
             string ini = Path.Combine(Path.GetTempPath(), "callavia-odbc-" + Guid.NewGuid().ToString("N") + ".ini");
             File.WriteAllText(ini, "[CallaViaTest]\nDriver=MariaDB Unicode\nServer=dbhost\n");
+            string userIni = Environment.GetEnvironmentVariable("ODBCINI");
             Environment.SetEnvironmentVariable("ODBCINI", ini);
             try
             {
@@ -81,6 +82,7 @@ namespace DrillExplorer.Tests
             }
             finally
             {
+                Environment.SetEnvironmentVariable("ODBCINI", userIni);
                 File.Delete(ini);
             }
         }

@@ -41,10 +41,11 @@ namespace OneTierClientApp.Tests
                 Engine.PageCall(first, Engine.Browser(first), "setPauseMode", 0);
                 Assert.True(Key(desktop, first, Keys.P, CefEventFlags.ControlDown | CefEventFlags.ShiftDown));
 
+                int[] placement = desktop.Ui(() => new[] { (int)first.WindowState, first.ClientSize.Width, first.ClientSize.Height, first.Left, first.Top });
                 desktop.Ui(() => { first.Close(); return 0; });
                 Assert.DoesNotContain(first, desktop.Ui(() => desktop.Main.mvDashboardWindow.ToList()));
-                Assert.Single(Engine.Calls(desktop.Log, "SetWindowState"));
-                Assert.Single(Engine.Calls(desktop.Log, "SetWindowLocation"));
+                ControllerManagerProxy engine = desktop.Main.GetControllerManager();
+                Assert.Equal(placement, new[] { engine.GetWindowState(), engine.GetWindowWidth(), engine.GetWindowHeight(), engine.GetWindowLeft(), engine.GetWindowRight() });
             }
         }
 

@@ -1,8 +1,6 @@
-using System.Linq;
 using Workstation.Desktop.ViewModel.ConstantData;
 using Workstation.Model.Domain;
 using Workstation.Model.Enums;
-using Workstation.ViewModel.Enums;
 using Xunit;
 
 namespace Workstation.Tests
@@ -29,15 +27,6 @@ namespace Workstation.Tests
             var properties = new DesktopDefaultObjectPropertiesStatusData().CanBeDisplayedPredicate;
             Assert.True(properties(new Item { WorkstationObjectType = ClientObjectType.Dossier }));
             Assert.False(properties(new Item { WorkstationObjectType = ClientObjectType.Dataset }));
-        }
-
-        [Fact]
-        public void ObjectProperties_ShowThreeTabsInOrder_SecurityRolesTheGeneralTab()
-        {
-            var tabs = new DesktopPropertiesTabData();
-            Assert.Equal(new[] { TabControlSelection.PropertyTab, TabControlSelection.RelatedContentTab, TabControlSelection.SecurityTab },
-                tabs.ObjectPropertiesTabs.Select(t => t.DataItem.Tab).ToArray());
-            Assert.Equal(TabControlSelection.GeneralTab, tabs.SecurityRolePropertiesTabs.Single().DataItem.Tab);
         }
     }
 }

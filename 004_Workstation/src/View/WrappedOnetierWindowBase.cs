@@ -34,6 +34,12 @@ namespace Workstation.View
                 }
             };
             Loaded += (s, e) => OnWindowLoaded();
+
+            // The place for the form: a DockPanel whose last child, the host, fills it. A form set
+            // before the host is loaded is put in it then.
+            WindowsFormsHost host = new WindowsFormsHost();
+            host.Loaded += ReloadEditorForm;
+            Content = new DockPanel { Children = { host } };
         }
 
         /// <summary>
@@ -182,6 +188,13 @@ namespace Workstation.View
                 return Width - _widthPadding;
             }
         }
+        private double _formHostHeight
+        {
+            get
+            {
+                return ContentHeight - _heightPadding;
+            }
+        }
         private bool _isResizingToFitForm = false;
         private const double SIZE_CHANGE_PRECISION = 0.1;
         /// <summary>
@@ -246,7 +259,7 @@ namespace Workstation.View
         private void CheckSizeChanged(Size newSize, out bool widthChanged, out bool heightChanged)
         {
             widthChanged = Math.Abs(_formHostWidth - newSize.Width) > SIZE_CHANGE_PRECISION;
-            heightChanged = Math.Abs(ContentHeight - newSize.Height) > SIZE_CHANGE_PRECISION;
+            heightChanged = Math.Abs(_formHostHeight - newSize.Height) > SIZE_CHANGE_PRECISION;
         }
 
         private void ResizeToFitScaledForm(System.Windows.Forms.Form form)
@@ -287,7 +300,7 @@ namespace Workstation.View
             }
             if (heightChanged)
             {
-                var heightDiff = 0.5 * (ContentHeight - newHostSize.Height);
+                var heightDiff = 0.5 * (_formHostHeight - newHostSize.Height);
                 if (System.Math.Abs(heightDiff) > SIZE_CHANGE_PRECISION)
                     Top = Math.Max(0, Top + heightDiff);
                 ContentHeight = newHostSize.Height + _heightPadding;
@@ -308,7 +321,7 @@ namespace Workstation.View
         private Size GetHostContainerSize()
         {
             var width = _formHostWidth;
-            var height = ContentHeight;
+            var height = _formHostHeight;
             return new Size(width, height);
         }
 

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using OneTierClientApp;
 using Xunit;
@@ -137,6 +139,40 @@ namespace OneTierClientApp.Tests
             finally
             {
                 Environment.SetEnvironmentVariable("DSSCONTROLLER_UPDATE_DIR", null);
+            }
+        }
+
+        [Fact]
+        public void Main_ClosingTheLastWindow_WhileTheBalloonShows_DisposesTheTrayIcon()
+        {
+            string installer = "callavia-setup-" + Guid.NewGuid().ToString("N") + ".sh";
+            string folder = UpdateFolder(installer);
+            Engine.Script(Path.Combine(folder, installer), "true");
+            string home = Engine.NewHome();
+            File.WriteAllText(Path.Combine(home, ".callavia"), "0");
+            Environment.SetEnvironmentVariable("DSSCONTROLLER_UPDATE_DIR", folder);
+            Engine.NewLog();
+            try
+            {
+                using (new TestHome(home))
+                {
+                    Task main = UiThread.Run(() => Program.Main(new string[0]));
+                    DashboardWindow window = Engine.WaitFor("a shown dashboard window", () => Application.OpenForms.OfType<DashboardWindow>().FirstOrDefault(w => w.Visible));
+                    object mainForm = typeof(DashboardWindow).GetField("mMainAppForm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window);
+                    NotifyIcon tray = (NotifyIcon)typeof(MainAppForm).GetField("notifyIcon1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mainForm);
+                    bool trayDisposed = false;
+                    tray.Disposed += delegate { trayDisposed = true; };
+                    Engine.WaitFor("the tray balloon", () => Application.OpenForms.Cast<Form>().Any(f => f.GetType().Name == "BalloonWindow"));
+
+                    window.Invoke(new MethodInvoker(window.Close));
+                    Assert.True(main.Wait(TimeSpan.FromSeconds(30)));
+                    Assert.True(trayDisposed);
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("DSSCONTROLLER_UPDATE_DIR", null);
+                File.Delete(Path.Combine(Path.GetTempPath(), installer));
             }
         }
 

@@ -112,6 +112,7 @@ namespace OneTierClientApp
             StringBuilder iScratchBuff = new StringBuilder(255);
             components = new System.ComponentModel.Container();
             this.notifyIcon1 = new NotifyIcon(components);
+            components.Add(notifyIcon1);
 
             notifyIcon1.BalloonTipIcon = ToolTipIcon.Info;
             notifyIcon1.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));

@@ -103,7 +103,7 @@ namespace OneTierClientApp.Tests
         }
 
         [Fact]
-        public void CheckForUpdate_ShowsTheUpdate_DownloadsIt_AndInstallStartsIt()
+        public void ClickingTheTrayBalloon_ShowsTheUpdate_DownloadsIt_AndInstallStartsIt()
         {
             string installer = "callavia-setup-" + Guid.NewGuid().ToString("N") + ".sh";
             string folder = UpdateFolder(installer);
@@ -122,7 +122,16 @@ namespace OneTierClientApp.Tests
                     Form balloon = Engine.WaitFor("the tray balloon", () => desktop.Ui(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "BalloonWindow")));
                     Assert.False(desktop.Ui(() => balloon.InvokeRequired));
 
-                    desktop.Ui(() => { desktop.Main.run_checkupdate_thread(); return 0; });
+                    // A click on the balloon closes it; the update window's thread starts only after that.
+                    FieldInfo updateThread = typeof(MainAppForm).GetField("mCheckUpdateWindowThread", BindingFlags.NonPublic | BindingFlags.Instance);
+                    bool startedBeforeClose = true;
+                    desktop.Ui(() =>
+                    {
+                        balloon.FormClosed += delegate { startedBeforeClose = updateThread.GetValue(desktop.Main) != null; };
+                        typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(balloon, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) });
+                        return 0;
+                    });
+                    Assert.False(startedBeforeClose);
                     CheckUpdateWindow window = Engine.WaitFor("the update window", () => Application.OpenForms.OfType<CheckUpdateWindow>().FirstOrDefault(w => w.Visible));
                     Engine.WaitFor("the new version", () => (string)window.Invoke(new Func<string>(() => window.label1.Text)) == "Version: 2.0 (Build:200)");
 

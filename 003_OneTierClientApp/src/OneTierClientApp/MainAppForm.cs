@@ -595,7 +595,9 @@ namespace OneTierClientApp
 
         private void notifyIcon_Click(object sender, EventArgs e)
         {
-            run_checkupdate_thread();
+            // A clicked balloon closes after this returns; the update window's thread starts
+            // once it has, as its ShowDialog goes through the open forms.
+            this.BeginInvoke(new MethodInvoker(run_checkupdate_thread));
         }
         private void showNotifyIcon(int iTime, string title, string desc)
         {

@@ -102,6 +102,12 @@ namespace OneTierClientApp.Tests
             return folder;
         }
 
+        /// <summary>Mono's tray balloon, a window of its own while it shows.</summary>
+        private static Form Balloon()
+        {
+            return Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "BalloonWindow");
+        }
+
         [Fact]
         public void ClickingTheTrayBalloon_ShowsTheUpdate_DownloadsIt_AndInstallStartsIt()
         {
@@ -119,7 +125,7 @@ namespace OneTierClientApp.Tests
                     string local = Path.Combine(Path.GetTempPath(), installer);
                     Engine.WaitFor("the silent download", () => File.Exists(local));
                     File.Delete(local);
-                    Form balloon = Engine.WaitFor("the tray balloon", () => desktop.Ui(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "BalloonWindow")));
+                    Form balloon = Engine.WaitFor("the tray balloon", () => desktop.Ui(Balloon));
                     Assert.False(desktop.Ui(() => balloon.InvokeRequired));
 
                     // A click on the balloon closes it; the update window's thread starts only after that.
@@ -171,7 +177,7 @@ namespace OneTierClientApp.Tests
                     NotifyIcon tray = (NotifyIcon)typeof(MainAppForm).GetField("notifyIcon1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mainForm);
                     bool trayDisposed = false;
                     tray.Disposed += delegate { trayDisposed = true; };
-                    Engine.WaitFor("the tray balloon", () => Application.OpenForms.Cast<Form>().Any(f => f.GetType().Name == "BalloonWindow"));
+                    Engine.WaitFor("the tray balloon", Balloon);
 
                     window.Invoke(new MethodInvoker(window.Close));
                     Assert.True(main.Wait(TimeSpan.FromSeconds(30)));

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Data.Odbc;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 
@@ -292,10 +293,20 @@ namespace DrillExplorer
         /// <returns></returns>
         public DROdbcResult ShowFiles(string schema, string path)
         {
-            // Schema goes in unquoted. The path is prefixed with "./" and placed inside backticks,
-            // which are not escaped.
-            string query_str = String.Format(DRConstants.ShowFilesQuery, schema, "./" + path);
+            // Each dotted part of the schema goes inside its own backticks, as Drill reads dfs.tmp
+            // as `dfs`.`tmp`; the path is prefixed with "./" and placed inside backticks. Backticks
+            // in either are doubled, so neither can end its name early.
+            string quotedSchema = "`" + String.Join("`.`", schema.Split('.').Select(EscapeIdentifier)) + "`";
+            string query_str = String.Format(DRConstants.ShowFilesQuery, quotedSchema, "./" + EscapeIdentifier(path));
             return this.Query(query_str);
+        }
+
+        /// <summary>
+        /// Escapes a name placed inside backticks
+        /// </summary>
+        private static string EscapeIdentifier(string value)
+        {
+            return value.Replace("`", "``");
         }
 
         /// <summary>

@@ -35,10 +35,9 @@ namespace DrillExplorer
             {
                 // This check verifies whether file extionsion is really .view.drill
                 // because pathWithoutExtension now contains path/to/file.view.
-                string formattedViewRegex = @".*\.view";
+                string formattedViewRegex = @".*\.view$";
 
-                // The pattern is not anchored at the end, so any ".view" before ".drill" in the
-                // path also matches.
+                // Anchored at the end, so a ".view" in a folder name does not count.
                 match = Regex.Match(pathWithoutExtension, formattedViewRegex);
 
                 // This is a view

@@ -66,10 +66,20 @@ namespace DrillExplorer.Tests
             Assert.Equal(new[] { "b", "a" }, columns.Cast<DataRow>().Select(r => (string)r["COLUMN_NAME"]));
         }
 
+        private int Sessions()
+        {
+            return Convert.ToInt32(Rows(provider.Query("SELECT COUNT(*) AS n FROM information_schema.PROCESSLIST WHERE USER = 'callavia'"))[0]["n"]);
+        }
+
         [Fact]
-        public void OdbcSources_ListTheDriver_AndReadAKeyOfADsn()
+        public void OdbcSources_ListTheDriver_CompleteAConnection_AndReadAKeyOfADsn()
         {
             Assert.Contains("MariaDB Unicode", ODBCWrapper.GetODBCDrivers());
+
+            // The completed connection string comes back, and the connection made for it is closed.
+            int sessions = Sessions();
+            Assert.Contains("Database=callavia", ODBCWrapper.showDataSourceDialog(IntPtr.Zero, Connection), StringComparison.OrdinalIgnoreCase);
+            Assert.Equal(sessions, Sessions());
 
             string ini = Path.Combine(Path.GetTempPath(), "callavia-odbc-" + Guid.NewGuid().ToString("N") + ".ini");
             File.WriteAllText(ini, "[CallaViaTest]\nDriver=MariaDB Unicode\nServer=dbhost\n");

@@ -17,6 +17,11 @@ namespace Workstation.View.Widgets
         /// </summary>
         private IInputElement _previouslyFocusedElement;
 
+        /// <summary>
+        /// Window whose activation re-focuses the edit box while renaming.
+        /// </summary>
+        private Window _activationWindow;
+
         #region Dependency Properties
 
         /// <summary>
@@ -116,14 +121,16 @@ namespace Workstation.View.Widgets
                     // away and back keeps the user in the rename box.
                     var window = Window.GetWindow(owner);
                     // A control not yet in a window gets no activation handler, so focus is then
-                    // only restored by the Loaded path.
+                    // only restored by the Loaded path. The window is kept, so the handler can be
+                    // unhooked even after the control has left it.
+                    owner._activationWindow = window;
                     if (window != null) window.Activated += owner.Focus_WhileContainer_Activated;
                 }
                 else
                 {
                     // Must unhook here, otherwise every later activation would keep pulling focus
                     // into this control.
-                    var window = Window.GetWindow(owner);
+                    var window = Interlocked.Exchange(ref owner._activationWindow, null);
                     if (window != null) window.Activated -= owner.Focus_WhileContainer_Activated;
 
                     // Restore focus
@@ -136,7 +143,7 @@ namespace Workstation.View.Widgets
             }
         }
 
-        private void Focus_WhileContainer_Activated(object sender, System.EventArgs e) { FocusToRenameTextBox(this); }
+        private void Focus_WhileContainer_Activated(object sender, System.EventArgs e) { FocusToRenameTextBox(this, false); }
 
         /// <summary>
         /// Handles the case where IsRenaming became true before the control was rendered.
@@ -155,19 +162,19 @@ namespace Workstation.View.Widgets
         /// Does nothing unless still renaming, because a Loaded or Activated event may arrive after
         /// renaming was cancelled.
         /// </summary>
-        private static void FocusToRenameTextBox(RenameTextBlock userControl)
+        private static void FocusToRenameTextBox(RenameTextBlock userControl, bool startEdit = true)
         {
             if (userControl.IsRenaming)
             {
-                // Every time focus enters the box, the edit restarts from the original name,
-                // discarding partial edits.
-                userControl.EditingText = userControl.OriginalText;
+                // When renaming starts, the edit starts from the original name; when the window is
+                // activated again, what the user has typed stays.
+                if (startEdit) userControl.EditingText = userControl.OriginalText;
 
                 TextBox renameTextBox = userControl.RenameTextBox;
 
                 renameTextBox.Visibility = Visibility.Visible;
                 // Selecting all first lets the user type straight over the old name.
-                renameTextBox.SelectAll();
+                if (startEdit) renameTextBox.SelectAll();
                 renameTextBox.Focus();
                 // Both logical and keyboard focus are set so typing goes to the box even when
                 // focus scopes differ.

@@ -72,8 +72,8 @@ public class DashboardWindowLiveHandler : IDisposable
         }
         catch (Exception e)
         {
+            return false;
         }
-        // Always true, even when GetDossierServerURL throws and oResponse keeps its old value.
         return true;
 
 

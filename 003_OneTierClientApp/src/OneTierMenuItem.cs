@@ -124,6 +124,7 @@ public class OneTierMenuItem : MenuItem, Workstation_Integration.IDesktopMenu
 
                 lDynamicItem.Name = this.MenuItems[mDynamicItemsStringIndex + index].Name;
                 lDynamicItem.Text = this.MenuItems[mDynamicItemsStringIndex + index].Text;
+                lDynamicItem.mName = ((OneTierMenuItem)this.MenuItems[mDynamicItemsStringIndex + index]).mName;
                 lDynamicItem.Checked = this.MenuItems[mDynamicItemsStringIndex + index].Checked;
                 lDynamicItem.mDynamicItemString = this.MenuItems[mDynamicItemsStringIndex + index].ToString();
                 lDynamicItem.Click += mEventHandler;
@@ -159,6 +160,7 @@ public class OneTierMenuItem : MenuItem, Workstation_Integration.IDesktopMenu
                 if (lThmDict.TryGetValue("name", out value))
                 {
                     lDynamicItemNew.Text = value.ToString();
+                    lDynamicItemNew.mName = value.ToString();
                 }
                 if (lThmDict.TryGetValue("colors", out value))
                 {
@@ -507,7 +509,7 @@ public class OneTierMenuItem : MenuItem, Workstation_Integration.IDesktopMenu
 
                     // Centres the icon vertically; the same offset, doubled, is used as horizontal
                     // padding after it. A 16-pixel icon in a 22-pixel row gives offset 3 and
-                    // advances x by 7.
+                    // advances x by 16 + 7.
                     if (e.Bounds.Height > mIcon.Height)
                     {
                         lIntIconWidth = (e.Bounds.Height - mIcon.Height) / 2;
@@ -527,7 +529,7 @@ public class OneTierMenuItem : MenuItem, Workstation_Integration.IDesktopMenu
                         ControlPaint.DrawImageDisabled(e.Graphics, this.mIcon, e.Bounds.X, e.Bounds.Y + lIntIconWidth, lTransparentColor);
                     }
 
-                    lIntX += lIntIconWidth * 2 + 1;
+                    lIntX += this.mIcon.Height + lIntIconWidth * 2 + 1;
                 }
                 else if (Checked && Enabled)
                 {
@@ -631,6 +633,7 @@ public class OneTierMenuItem : MenuItem, Workstation_Integration.IDesktopMenu
 
                         e.Graphics.FillRectangle(lBrushColor, lIntX, e.Bounds.Y + 3, mInternalWidth, mInternalHeight);
                     }
+                    lBrushColor.Dispose();
                 }
                 else
                 {

@@ -1,6 +1,7 @@
 // Stand-in for CefSharp, the embedded Chromium browser (a renderer, not rebuilt here). It holds only the
 // types and members that OneTierClientApp uses. It runs no page: loading an address raises the main
-// frame's FrameLoadStart/FrameLoadEnd, scripts are kept in order, registered objects are kept by name,
+// frame's FrameLoadStart/FrameLoadEnd, scripts are kept in order (one asked for when the page has loaded
+// is kept once the main frame has loaded), registered objects are kept by name,
 // key presses go to the KeyboardHandler, and PrintToPdfAsync writes a blank one-page PDF of the page size.
 // When the environment variable CEFSHARP_LOG names a file, each address loaded and each script run
 // appends one line to it.
@@ -120,6 +121,18 @@ namespace CefSharp
         {
             lock (browser.Scripts) browser.Scripts.Add(script);
             Log("script " + script);
+        }
+
+        public static void ExecuteScriptAsyncWhenPageLoaded(this IWebBrowser browser, string script)
+        {
+            WinForms.ChromiumWebBrowser control = (WinForms.ChromiumWebBrowser)browser;
+            EventHandler<FrameLoadEndEventArgs> loaded = null;
+            loaded = (sender, args) =>
+            {
+                control.FrameLoadEnd -= loaded;
+                browser.ExecuteScriptAsync(script);
+            };
+            control.FrameLoadEnd += loaded;
         }
 
         public static void RegisterJsObject(this IWebBrowser browser, string name, object objectToBind)

@@ -348,6 +348,7 @@ namespace OneTierClientApp
 
             AcceptButton.Click -= eventHandlerCarrier;
             AcceptButton.Click += new System.EventHandler(Install_Click);
+            eventHandlerCarrier = new System.EventHandler(Install_Click);
 
             mDownloadCompleted = 1;
         }

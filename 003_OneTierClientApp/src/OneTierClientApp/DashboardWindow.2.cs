@@ -85,10 +85,8 @@ namespace OneTierClientApp
                     }
                 }
 
-                // Entry 4 is read without the null check made above, so a success flag with a null
-                // string array throws here. The window is closed with force only when entry 4 is
-                // the literal string "true".
-                if ((bool)results[0] && result.Length >= 5 && result[4] == "true")
+                // The window is closed with force only when entry 4 is the literal string "true".
+                if ((bool)results[0] && result != null && result.Length >= 5 && result[4] == "true")
                 {
                     mWSDossierApi?.CloseWindow(true);
                 }
@@ -221,13 +219,10 @@ namespace OneTierClientApp
             {
                 Dictionary<string, object> theme_obj = theme.ToObject<Dictionary<string, object>>();
                 slt_id = null;
-                // Here the id is not checked for null as it was in the first loop, so a theme with
-                // a null id throws when ToString is called on it.
-                if (theme_obj.TryGetValue("id", out slt_id) && iThemeID == slt_id.ToString())
+                // A theme with a null id is passed over, as in the first loop.
+                if (theme_obj.TryGetValue("id", out slt_id) && slt_id != null && iThemeID == slt_id.ToString())
                 {
-                    // This tests the theme's whole serialized text, so "sup" appearing anywhere in
-                    // it, including inside a value, passes the check.
-                    if (theme.ToString().Contains("sup"))
+                    if (theme["sup"] != null)
                     {
                         foreach (JToken plt_obj in theme["sup"].Children())
                         {
@@ -725,15 +720,16 @@ namespace OneTierClientApp
 
         public string getLiveDossierThemeID()
         {
-            // This default id is returned whenever the document has no theme. When "thm" lacks
-            // "did", the out parameter sets themeID to null.
+            // This default id is returned whenever the document has no theme, or its theme has
+            // no "did".
             string themeID = "0C2437E3440A676379C06C8C7C6E2AA6";
             object themeJson=null;
             if (mLiveDocJson.TryGetValue("thm", out themeJson))
             {
                 JObject jLiveDocTheme = JObject.Parse(themeJson.ToString());
                 Dictionary<string, string> dLiveDocTheme = jLiveDocTheme.ToObject<Dictionary<string, string>>();
-                dLiveDocTheme.TryGetValue("did", out themeID);
+                string did;
+                if (dLiveDocTheme.TryGetValue("did", out did)) themeID = did;
             }
             // The first three Style menu items are named by theme id, so exactly the item whose
             // name equals themeID is ticked. This indexing requires at least three items.
@@ -834,7 +830,7 @@ namespace OneTierClientApp
                 StringBuilder strDocPath = new StringBuilder(4096);
                 controller.GetStringByType(4, strDocPath, (int)strDocPath.Capacity);//iFourTypeDocumentPath
                 // An empty path means the document was never saved, so a save dialog runs first.
-                // Cancelling it leaves the result as Yes, but nothing is saved.
+                // Cancelling it cancels the whole prompt, as nothing was saved.
                 if (string.IsNullOrEmpty(strDocPath.ToString()))
                 {
                     strDocPath.Clear();
@@ -877,6 +873,10 @@ namespace OneTierClientApp
                             controller.SetWaitingForSaving(1);
                             save();
                         }
+                    }
+                    else
+                    {
+                        result = DialogResult.Cancel;
                     }
                 }
                 else

@@ -526,6 +526,7 @@ namespace OneTierClientApp
                 {
                     if (!System.IO.File.Exists(page.mPagePath))
                     {
+                        this.closeJSLoadProgressDialog();
                         return unchecked((int)0x80004005);
                     }
                     // The merge index is 1-based and is passed with the total page count for each
@@ -539,6 +540,7 @@ namespace OneTierClientApp
                             int ret = hMergePDF(page, mergeIndex, pageCount, srcDoc, newPdfDoc);
                             if (ret < 0)
                             {
+                                this.closeJSLoadProgressDialog();
                                 return ret;
                             }
                         }

@@ -55,37 +55,38 @@ namespace OneTierClientApp
                 return false;
             }
 
-            // Output shape: {"pageState":{"widgetState":{...actions...}},"dataOptions":{...}};
+            // Output shape: {"pageState":{"widgetState":{"actions":[...]}},"dataOptions":{...}};
             // "dataOptions" is inserted after "pageState" so it comes second in the serialized
             // text.
             ret = new JObject(new JProperty("pageState",
                 new JObject(new JProperty("widgetState",
-                    new JObject((JArray)actionsListJSON["actions"])))));
-            JObject dataOptionsJSON = null;
+                    new JObject(new JProperty("actions", actionsListJSON["actions"]))))));
+            JObject dataOptionsJSON = new JObject();
             JObject partialRetrievalJSON = (JObject)actionsListJSON["partialRetrieval"];
 
             // The "filters" map is flattened into a "filter" array whose entries start with a
             // "key" property named after the filter, followed by that filter's own properties.
-            if (partialRetrievalJSON.HasValues)
+            if (partialRetrievalJSON != null && partialRetrievalJSON.HasValues)
             {
                 JObject newFiltersJSON = new JObject(new JProperty("filter", new JArray()));
                 JObject filtersJSON = (JObject)partialRetrievalJSON["filters"];
                 foreach (var filterJSON in filtersJSON.Properties())
                 {
-                    JProperty tmpPropJSON = new JProperty("key", filterJSON.Name);
+                    JObject tmpPropJSON = new JObject(new JProperty("key", filterJSON.Name));
                     foreach (JProperty vi in filtersJSON[filterJSON.Name])
                     {
-                        tmpPropJSON.AddAfterSelf(vi);
+                        tmpPropJSON.Add(vi);
                     }
-                    newFiltersJSON.Property("filter").Add(tmpPropJSON);
+                    ((JArray)newFiltersJSON["filter"]).Add(tmpPropJSON);
                 }
                 // "nodes" is copied from partialRetrieval and placed after the "filter" array, so
                 // the order is filter, then nodes.
-                newFiltersJSON["filter"].AddAfterSelf(new JProperty("nodes", partialRetrievalJSON["nodes"]));
-                dataOptionsJSON = new JObject((new JProperty("partialRetrieval", newFiltersJSON)));
+                newFiltersJSON.Property("filter").AddAfterSelf(new JProperty("nodes", partialRetrievalJSON["nodes"]));
+                dataOptionsJSON.Add(new JProperty("partialRetrieval", newFiltersJSON));
             }
             // handle partialUpdate properity
-            dataOptionsJSON.AddAfterSelf(actionsListJSON.Property("partialUpdate"));
+            if (actionsListJSON.Property("partialUpdate") != null)
+                dataOptionsJSON.Add(actionsListJSON.Property("partialUpdate"));
 
             ret.Property("pageState").AddAfterSelf(new JProperty("dataOptions", dataOptionsJSON));
 
@@ -179,10 +180,9 @@ namespace OneTierClientApp
                 ErrorMsg = ErrorMsg.Replace("%2", mode);
             }
 
-            // The message is put between quotes as it is, so it must not contain quotes or
-            // backslashes.
+            // The message is quoted and escaped as a JSON string.
             string showErrorNotification_Param = "{";
-            showErrorNotification_Param = showErrorNotification_Param + "\"msg\":\"" + ErrorMsg + "\","; // construct parameters, quotes are needed
+            showErrorNotification_Param = showErrorNotification_Param + "\"msg\":" + JsonConvert.ToString(ErrorMsg) + ","; // construct parameters
             showErrorNotification_Param = showErrorNotification_Param + "\"taskId\": \"" + "exitApp" + "\""; // construct parameters, quotes are needed
             showErrorNotification_Param = showErrorNotification_Param + "}";  // closing bracket for json object
 

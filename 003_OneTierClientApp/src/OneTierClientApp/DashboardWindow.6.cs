@@ -718,14 +718,13 @@ namespace OneTierClientApp
                 // parse settings
                 if (exportSettings != null)
                 {
-                    // Property returns null for a missing key, so Property(...).HasValues would
-                    // throw there; the catch then logs it and skips all later keys.
-                    if (exportSettings.Property("range").HasValues)
+                    // Property returns null for a missing key, which leaves that option as it is.
+                    if (exportSettings.Property("range")?.HasValues == true)
                     {
                         mPDFExportOptions.mRange = (int)exportSettings["range"];
                     }
 
-                    if (exportSettings.Property("pageOrientation").HasValues)
+                    if (exportSettings.Property("pageOrientation")?.HasValues == true)
                     {
                         orientation = (int)exportSettings["pageOrientation"];
                         // pageOrientation -1 turns smart orientation off; every other value leaves
@@ -734,7 +733,7 @@ namespace OneTierClientApp
                         mPDFExportOptions.mSmartOrientation = !isPortrait;
                     }
 
-                    if (exportSettings.Property("overviewViz").HasValues)
+                    if (exportSettings.Property("overviewViz")?.HasValues == true)
                     {
                         var flags             = (int)exportSettings["overviewViz"];
                         // overviewViz is a bit set: bit 0 exports overview, bit 1 exports details.
@@ -746,13 +745,13 @@ namespace OneTierClientApp
                         mPDFExportOptions.mExportDetails  = exportDetailsBit != 0;
                     }
 
-                    if (exportSettings.Property("paperHeight").HasValues)
+                    if (exportSettings.Property("paperHeight")?.HasValues == true)
                     {
                         // Paper sizes come as strings parsed with the invariant culture, so "8.27"
                         // is read the same whatever the system locale.
                         mPDFExportOptions.mHeight = Convert.ToDouble((string)exportSettings["paperHeight"], System.Globalization.CultureInfo.InvariantCulture);
                     }
-                    if (exportSettings.Property("paperWidth").HasValues)
+                    if (exportSettings.Property("paperWidth")?.HasValues == true)
                     {
                         mPDFExportOptions.mWidth = Convert.ToDouble((string)exportSettings["paperWidth"], System.Globalization.CultureInfo.InvariantCulture);
                     }
@@ -767,33 +766,33 @@ namespace OneTierClientApp
                         mPDFExportOptions.mHeight   = mPDFExportOptions.mWidth;
                         mPDFExportOptions.mWidth    = temp;
                     }
-                    if (exportSettings.Property("enableHeader").HasValues)
+                    if (exportSettings.Property("enableHeader")?.HasValues == true)
                     {
                         var headerFooterOn = (int)exportSettings["enableHeader"] == 1;
                         mPDFExportOptions.mAddHeader = headerFooterOn;
                     }
-                    if (exportSettings.Property("enableFooter").HasValues)
+                    if (exportSettings.Property("enableFooter")?.HasValues == true)
                     {
                         var footerDateOn = (int)exportSettings["enableFooter"] == 1;
                         mPDFExportOptions.mAddFooter = footerDateOn;
                     }
-                    if (exportSettings.Property("pdfPwd").HasValues)
+                    if (exportSettings.Property("pdfPwd")?.HasValues == true)
                     {
                         mPDFExportOptions.mPdfpwd = (string)exportSettings["pdfPwd"];
                     }
 
-                    if (exportSettings.Property("filterSummary").HasValues)
+                    if (exportSettings.Property("filterSummary")?.HasValues == true)
                     {
                         mPDFExportOptions.mFilterSummary = (int)exportSettings["filterSummary"];
                     }
 
-                    if (exportSettings.Property("gridHorizontalPagination").HasValues)
+                    if (exportSettings.Property("gridHorizontalPagination")?.HasValues == true)
                     {
                         var gridHorzPaginationOn = (int)exportSettings["gridHorizontalPagination"] == 1;
                         mPDFExportOptions.mGridHorizontalPagination = gridHorzPaginationOn;
                     }
 
-                    if (exportSettings.Property("gridRepeatHeader").HasValues)
+                    if (exportSettings.Property("gridRepeatHeader")?.HasValues == true)
                     {
                         mPDFExportOptions.mGridRepeatHeader = (int)exportSettings["gridRepeatHeader"];
                     }
@@ -821,7 +820,8 @@ namespace OneTierClientApp
 
             var height   = mPDFExportOptions.mHeight - mPDFExportMargins.top - mPDFExportMargins.bottom;
             var width    = mPDFExportOptions.mWidth - mPDFExportMargins.left - mPDFExportMargins.right;
-            var scaling  = CreateGraphics().DpiX;
+            float scaling;
+            using (Graphics graphics = CreateGraphics()) scaling = graphics.DpiX;
 
             webBrowserPDF.Height = (int)(scaling * height - 22);
             webBrowserPDF.Width  = (int)(scaling * width);

@@ -68,7 +68,7 @@ namespace OneTierClientApp
                 if ( path == null )
                 {
                     webBrowser = new ChromiumWebBrowser(startUpURL);
-                    webBrowser.ExecuteScriptAsync("alert(\"" + "Desktop failed to load Vis Builder. Please check the _VisBuilder folder in plugins" + "\")");
+                    webBrowser.ExecuteScriptAsyncWhenPageLoaded("alert(\"" + "Desktop failed to load Vis Builder. Please check the _VisBuilder folder in plugins" + "\")");
                 }
                 else
                     webBrowser = new ChromiumWebBrowser(path);
@@ -341,6 +341,7 @@ namespace OneTierClientApp
             aboutWindow.runCUDelegate += new RunCheckUpdateDelegate(run_checkupdate_thread);
             aboutWindow.ShowDialog();
             aboutWindow.runCUDelegate -= new RunCheckUpdateDelegate(run_checkupdate_thread);
+            aboutWindow.Dispose();
         }
 
         private void exportToPDFItem_Click(object sender, EventArgs e)
@@ -451,6 +452,12 @@ namespace OneTierClientApp
                         if (confirm_result == DialogResult.Yes)
                         {
                             importResult = controller.ImportVisualization(importVizDialog.FileName, true);
+                        }
+                        else
+                        {
+                            // Declined: nothing is imported, and that is no failure.
+                            closeJSLoadProgressDialog();
+                            return;
                         }
                     }
 

@@ -615,7 +615,7 @@ namespace OneTierClientApp
 					// the method then returns false.
 					wsResponse = mDossierRestApi.SendAsync(command, "mojoRWManipulation").Result;
 				}
-				catch (Exception ex3) { }
+				catch (Exception ex3) { ControllerProxy.WriteToLog(MethodBase.GetCurrentMethod().ToString(), ex3.Message); }
 				if (wsResponse == null)
 				{
 					return false;
@@ -783,9 +783,8 @@ namespace OneTierClientApp
                     else
                     {
                         controller.EnsureController();
-                        doLoadFromBinary(dossierJson, 18, 0);
-
-                        mWindowMode = EnumDashboardWindowMode.EnumDashboardWindowWorkstation;
+                        if (doLoadFromBinary(dossierJson, 18, 0))
+                            mWindowMode = EnumDashboardWindowMode.EnumDashboardWindowWorkstation;
                     }
                 }
                 catch (Exception e)
@@ -946,7 +945,7 @@ namespace OneTierClientApp
 					// because bSuccess stays false.
 					bSuccess = mWSDossierApi.Save().Result;
 				}
-				catch (Exception ex3) { }
+				catch (Exception ex3) { ControllerProxy.WriteToLog(MethodBase.GetCurrentMethod().ToString(), ex3.Message); }
 			}
 			else
 			{
@@ -955,7 +954,7 @@ namespace OneTierClientApp
 					// Save As is called with an empty name.
 					bSuccess = mWSDossierApi.SaveAs("").Result;
 				}
-				catch (Exception ex3) { }
+				catch (Exception ex3) { ControllerProxy.WriteToLog(MethodBase.GetCurrentMethod().ToString(), ex3.Message); }
 			}
 
 			// The result is [success flag, original argument array], and the completion handler

@@ -7,38 +7,51 @@ using CefSharp.WinForms;
 namespace OneTierClientApp
 {
     /// <summary>
-    /// Replaces Chromium's file picker with a Windows Forms open dialog that allows multiple
-    /// selection.
+    /// Replaces Chromium's file picker with a Windows Forms dialog of the kind the page asks for:
+    /// open one or several files, save, or pick a folder.
     /// </summary>
     public class FileDialogHandler : IDialogHandler
     {
         /// <summary>
-        /// Filters ".csv" and ".txt" become "CustomFiles|*.csv;*.txt|All Files|*.*". Cancel
-        /// continues with an empty list. Returning true means CEF shows no dialog of its own.
+        /// Filters ".csv" and ".txt" become "CustomFiles|*.csv;*.txt|All Files|*.*"; a MIME type
+        /// filter, such as "image/*", matches every file. Cancel continues with an empty list.
+        /// Returning true means CEF shows no dialog of its own.
         /// </summary>
         public virtual bool OnFileDialog(IWebBrowser browserControl, IBrowser browser, CefFileDialogMode mode, CefFileDialogFlags flags, string title, string defaultFilePath, List<string> acceptFilters, int selectedAcceptFilter, IFileDialogCallback callback)
         {
-            OpenFileDialog openFileDialog = new OpenFileDialog();
-            openFileDialog.DefaultExt = "*.";
-            string filters = "CustomFiles|";
-            for (int  i = 0;  i < acceptFilters.Count;  i++)
-            {
-                if (i != 0)
-                    filters += ";";
-                filters += "*" + acceptFilters[i];
-            }
-            openFileDialog.Filter = filters + "|All Files|*.*";
-            openFileDialog.FilterIndex = 1;
-            openFileDialog.RestoreDirectory = true;
-            openFileDialog.Multiselect = true;
-
             List<string> paths = new List<string>();
-            if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            if (mode == CefFileDialogMode.OpenFolder)
             {
-                int count = openFileDialog.FileNames.Length;
-                for (int i = 0; i < count; i++)
+                using (FolderBrowserDialog folderDialog = new FolderBrowserDialog())
                 {
-                    paths.Add(openFileDialog.FileNames[i]);
+                    if (folderDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                        paths.Add(folderDialog.SelectedPath);
+                }
+                callback.Continue(selectedAcceptFilter, paths);
+                return true;
+            }
+
+            using (FileDialog openFileDialog = mode == CefFileDialogMode.Save ? (FileDialog)new SaveFileDialog() : new OpenFileDialog { Multiselect = mode == CefFileDialogMode.OpenMultiple })
+            {
+                openFileDialog.DefaultExt = "*.";
+                string filters = "CustomFiles|";
+                for (int  i = 0;  i < acceptFilters.Count;  i++)
+                {
+                    if (i != 0)
+                        filters += ";";
+                    filters += acceptFilters[i].StartsWith(".") ? "*" + acceptFilters[i] : "*.*";
+                }
+                openFileDialog.Filter = filters + "|All Files|*.*";
+                openFileDialog.FilterIndex = 1;
+                openFileDialog.RestoreDirectory = true;
+
+                if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                {
+                    int count = openFileDialog.FileNames.Length;
+                    for (int i = 0; i < count; i++)
+                    {
+                        paths.Add(openFileDialog.FileNames[i]);
+                    }
                 }
             }
             callback.Continue(selectedAcceptFilter, paths);

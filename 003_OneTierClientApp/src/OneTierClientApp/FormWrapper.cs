@@ -139,7 +139,7 @@ namespace OneTierClientApp
             try
             {
                 string confFile = Path.Combine(System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "code", "config", "customThresholds.json");
-                FileStream fs = new FileStream(confFile, FileMode.Open);
+                FileStream fs = new FileStream(confFile, FileMode.Open, FileAccess.Read);
                 StreamReader sr = new StreamReader(fs);
                 string thrStr = sr.ReadToEnd();
                 sr.Close();
@@ -316,7 +316,7 @@ namespace OneTierClientApp
 			using (DashBoardScopeGuard guard = new DashBoardScopeGuard(mDashboardWindow.mMethodDelegate))
 			{
 				object[] result = (object[])e.Result;
-				if (result.Length >= 2)
+				if (result != null && result.Length >= 2)
 				{
 					string[] args = (string[])result[0];
 					bool success = (bool)result[1];
@@ -353,7 +353,9 @@ namespace OneTierClientApp
 				}
 
 				mDashboardWindow.closeJSLoadProgressDialog();
-				mDashboardWindow.ShowSaveSuccessDialog();
+				// Only a retrieved and written file counts as saved.
+				if (result != null && result.Length >= 2 && (bool)result[1])
+					mDashboardWindow.ShowSaveSuccessDialog();
 			}
 		}
 
@@ -875,6 +877,7 @@ namespace OneTierClientApp
 					}
 					catch (Exception)
 					{
+						this.webBrowser.ExecuteScriptAsync("alert(\"Failed to save content to disk.\")");
 					}
 				}
 			}
@@ -1022,7 +1025,8 @@ namespace OneTierClientApp
 				dlg.InitialDirectory = initial_path;
 			}
 
-			if ( DialogResult.OK == dlg.ShowDialog() )
+			bool chosen = DialogResult.OK == dlg.ShowDialog();
+			if ( chosen )
 			{
 				if (format == ".png")
 				{
@@ -1051,7 +1055,7 @@ namespace OneTierClientApp
 					}
 				}
 			}
-			return String.IsNullOrEmpty(dlg.FileName) ? "" : dlg.FileName;
+			return !chosen || String.IsNullOrEmpty(dlg.FileName) ? "" : dlg.FileName;
 		}
 
 		public string saveImageToAppFolder( string content )
@@ -1131,6 +1135,8 @@ namespace OneTierClientApp
 			}
 			catch (Exception)
 			{
+				// Nothing to print.
+				return;
 			}
 
 			if (PrintDialog1.ShowDialog() == DialogResult.OK)
@@ -1171,6 +1177,7 @@ namespace OneTierClientApp
 
 			MemoryStream ms = new MemoryStream();
 			image.Save(ms, ImageFormat.Png);
+			image.Dispose();
 			ms.Close();
 
 			return System.Convert.ToBase64String(ms.ToArray());

@@ -95,7 +95,6 @@ namespace OneTierClientApp
                     settings.Locale = "ja";
                 }
                 settings.LogSeverity = LogSeverity.Disable;
-                settings.CefCommandLineArgs.Add("disable-web-security", "disable-web-security");
                 settings.CefCommandLineArgs.Add("js-flags", "--max-old-space-size=8000");
                 Cef.Initialize(settings);
             }

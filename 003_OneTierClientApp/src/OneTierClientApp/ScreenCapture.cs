@@ -9,8 +9,8 @@ namespace OneTierClientApp
         public void CaptureWindowToFile(IntPtr handle, string filename, ImageFormat format)
         {
             // Exceptions from capture or Save, such as a bad path, are not caught here.
-            Image img = CaptureWindow(handle);
-            img.Save(filename, format);
+            using (Image img = CaptureWindow(handle))
+                img.Save(filename, format);
         }
     }
 }

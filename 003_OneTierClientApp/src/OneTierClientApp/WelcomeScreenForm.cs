@@ -113,11 +113,17 @@ namespace OneTierClientApp
             /// <summary>
             /// iPath is relative to the install folder and has no extension, so "samples/sales"
             /// opens samples/sales.evrelor in the install folder. An idle dashboard window is reused,
-            /// otherwise a new one opens. Any exception is swallowed.
+            /// otherwise a new one opens. A failure is shown in a message box.
             /// </summary>
             public void loadEVRELORFile(string iPath)
             {
                 if (string.IsNullOrEmpty(iPath)) return;
+                // The page calls in on the browser's thread; the forms are used on their own.
+                if (mWelcomeForm.InvokeRequired)
+                {
+                    mWelcomeForm.BeginInvoke(new Action<string>(loadEVRELORFile), iPath);
+                    return;
+                }
                 string pathEVRELOR;
                 try
                 {
@@ -144,9 +150,9 @@ namespace OneTierClientApp
                         webBrowser.ExecuteScriptAsync("alert(\"Sample is not found.\")");
                     }
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
-                    
+                    MessageBox.Show(e.Message);
                 }
             }
 

@@ -141,6 +141,12 @@ namespace OneTierClientApp.Tests
                     desktop.Ui(() => { changed[0].Close(); return 0; });
                     Assert.Single(Engine.Requests(desktop.Log, "saveToEVRELOR"));
 
+                    // Yes, then a cancelled save dialog: nothing is saved and the window stays.
+                    Engine.AnswerDialog(window, "Yes").ContinueWith(yes => Engine.AnswerDialog(window, "Cancel"));
+                    desktop.Ui(() => { changed[1].Close(); return 0; });
+                    Assert.Contains(changed[1], desktop.Ui(() => desktop.Main.mvDashboardWindow.ToList()));
+                    Assert.Single(Engine.Requests(desktop.Log, "saveToEVRELOR"));
+
                     Engine.AnswerDialog(window, "Yes");
                     Engine.AnswerDialog(window, "Save", prompted);
                     desktop.Ui(() => { changed[1].Close(); return 0; });
@@ -217,11 +223,26 @@ namespace OneTierClientApp.Tests
                     IDesktopMenu palette = desktop.Ui(() => window.GetMenuItems(DesktopMenus.ThemesFromPallete).Single());
                     desktop.Ui(() => { palette.PerformClick(); return 0; });
                     Assert.Equal("evrelorApp.setPalette(\"P1\")", browser.Scripts.Last());
+                    // The copy handed to the host is measured with its name: a swatch as high as a line.
+                    using (Bitmap bitmap = new Bitmap(1, 1))
+                    using (Graphics graphics = Graphics.FromImage(bitmap))
+                    {
+                        MeasureItemEventArgs measure = new MeasureItemEventArgs(graphics, 0);
+                        typeof(MenuItem).GetMethod("OnMeasureItem", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(palette, new object[] { measure });
+                        Assert.True(measure.ItemHeight > 6 && measure.ItemWidth > 126);
+                    }
 
                     var chosen = new List<string>();
                     Engine.AnswerDialog(window, "Open", file);
                     desktop.Ui(() => browser.DialogHandler.OnFileDialog(browser, null, CefFileDialogMode.Open, CefFileDialogFlags.None, "", "", new List<string> { ".csv" }, 0, new Chosen(chosen)));
                     Assert.Equal(new[] { file }, chosen);
+
+                    // A page asking where to save gets a save dialog, and the new file's path.
+                    chosen.Clear();
+                    string saveTo = Engine.TempPath(".csv");
+                    Engine.AnswerDialog(window, "Save", saveTo);
+                    desktop.Main.BeginInvoke(new MethodInvoker(() => browser.DialogHandler.OnFileDialog(browser, null, CefFileDialogMode.Save, CefFileDialogFlags.None, "", "", new List<string> { ".csv" }, 0, new Chosen(chosen))));
+                    Assert.Equal(new[] { saveTo }, Engine.WaitFor("the chosen path", () => desktop.Ui(() => chosen.Count > 0 ? chosen.ToArray() : null)));
                     Assert.False(browser.MenuHandler.RunContextMenu(browser, null, null, null, null, null));
                 }
             }

@@ -122,6 +122,22 @@ namespace OneTierClientApp.Tests
                 string insert = editors.HostCall("SendAsync mojoRWManipulation");
                 Assert.DoesNotContain(",]", insert);
                 Assert.Equal(2, Newtonsoft.Json.Linq.JObject.Parse(insert.Substring("SendAsync mojoRWManipulation ".Length))["actions"].Count());
+
+                // A page's manipulation becomes the REST body: actions, flattened filters, nodes, updates.
+                string[,] conversions =
+                {
+                    { "{'actions':[{'a':1}],'partialRetrieval':{'filters':{'F1':{'v':1,'w':2}},'nodes':['N1']},'partialUpdate':{'u':1}}",
+                      "{'pageState':{'widgetState':{'actions':[{'a':1}]}},'dataOptions':{'partialRetrieval':{'filter':[{'key':'F1','v':1,'w':2}],'nodes':['N1']},'partialUpdate':{'u':1}}}" },
+                    { "{'actions':[],'partialRetrieval':{}}", "{'pageState':{'widgetState':{'actions':[]}},'dataOptions':{}}" },
+                    { "{'actions':[]}", "{'pageState':{'widgetState':{'actions':[]}},'dataOptions':{}}" },
+                };
+                for (int i = 0; i < conversions.GetLength(0); i++)
+                {
+                    string converted = null;
+                    string request = new Newtonsoft.Json.Linq.JObject(new Newtonsoft.Json.Linq.JProperty("taskId", "mojoRWManipulation"), new Newtonsoft.Json.Linq.JProperty("params", conversions[i, 0].Replace('\'', '"'))).ToString();
+                    Assert.True(live.ConvertToRestRequest(request, ref converted));
+                    Assert.Equal(conversions[i, 1].Replace('\'', '"'), Newtonsoft.Json.Linq.JObject.Parse(converted).ToString(Newtonsoft.Json.Formatting.None));
+                }
             }
         }
 
@@ -172,6 +188,17 @@ namespace OneTierClientApp.Tests
                     Engine.WaitFor("the CSV", () => File.Exists(csv) && new FileInfo(csv).Length > 0);
                     Assert.Equal(new byte[] { 0xFF, 0xFE }, File.ReadAllBytes(csv).Take(2).ToArray());
                     Assert.Equal("key\nK1\n", File.ReadAllText(csv, Encoding.Unicode));
+
+                    // A failed retrieval writes nothing and is not shown as saved.
+                    editors.Host.ErrorCode = -2147467259;
+                    Func<string, int> count = text => editors.Ui(() => Engine.Browser(live).Scripts.Count(s => s.Contains(text)));
+                    int[] before = { count("hideWait"), count("engineShowWait") };
+                    string failed = Path.Combine(folder, "failed.csv");
+                    Engine.AnswerDialog(live, "Save", failed);
+                    Page(live, "doExport", "3", "", "K1", "");
+                    Engine.WaitFor("the failed export's end", () => count("hideWait") > before[0]);
+                    Assert.Equal(before[1], count("engineShowWait"));
+                    Assert.False(File.Exists(failed));
                 }
             }
             finally

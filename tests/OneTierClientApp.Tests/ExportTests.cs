@@ -13,7 +13,8 @@ namespace OneTierClientApp.Tests
     [Collection("Desktop program")]
     public class ExportTests
     {
-        private const string Options = "{\"range\":0,\"pageOrientation\":1,\"overviewViz\":3,\"paperHeight\":\"8.27\",\"paperWidth\":\"11.69\","
+        // No "range": the pages of all panels, and the keys after it still apply.
+        private const string Options = "{\"pageOrientation\":1,\"overviewViz\":3,\"paperHeight\":\"8.27\",\"paperWidth\":\"11.69\","
             + "\"enableHeader\":1,\"enableFooter\":1,\"pdfPwd\":\"PWD\"}";
 
         private static string Footer(PdfPage page)
@@ -116,6 +117,8 @@ namespace OneTierClientApp.Tests
                     DashboardWindow window = desktop.ShownDashboard();
                     var browser = Engine.Browser(window);
 
+                    // Mono captures only what lies on the screen: the placement an earlier run left may not.
+                    desktop.Ui(() => { window.Location = System.Drawing.Point.Empty; return 0; });
                     string png = Path.Combine(folder, "view.png");
                     // The dialog opens in this folder, not in one whose pictures Mono's dialog would make thumbnails of.
                     desktop.Main.GetControllerManager().SetIMGPath(folder);

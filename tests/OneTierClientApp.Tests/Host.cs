@@ -78,7 +78,7 @@ namespace OneTierClientApp.Tests
         }
         public string GetDossierServerURL() { return "http://localhost/"; }
         public Task<WorkstationResponse> GetDossierCustomVisList() { return Answer("GetDossierCustomVisList"); }
-        public Task<WorkstationResponse> GetCSVBinary(string nodeKey, string options) { return Task.FromResult(Record(new WorkstationResponse("key\n" + nodeKey + "\n"), "GetCSVBinary", nodeKey)); }
+        public Task<WorkstationResponse> GetCSVBinary(string nodeKey, string options) { return Task.FromResult(Record(ErrorCode != 0 ? new WorkstationResponse(ErrorCode) : new WorkstationResponse("key\n" + nodeKey + "\n"), "GetCSVBinary", nodeKey)); }
         public Task<WorkstationResponse> GetProjectAccessToken(string projectId) { return Answer("GetProjectAccessToken", projectId); }
         public Task<WorkstationResponse> GetOnetierProjectInfo(string projectId) { return Answer("GetOnetierProjectInfo", projectId); }
         public Task<WorkstationResponse> GetSecurityFilter(string projectId, string options) { return Answer("GetSecurityFilter", projectId, options); }

@@ -66,9 +66,21 @@ namespace OneTierClientApp.Tests
                     Page(welcome, "loadEVRELORFile", "samples/nothing");
                     Assert.Contains("alert(\"Sample is not found.\")", Engine.Browser(welcome).Scripts);
 
-                    Page(welcome, "loadEVRELORFile", "samples/sales");
+                    // The page calls in on the browser's thread, not the form's; forms refuse calls
+                    // from other threads, as they do on Windows under a debugger.
+                    object wrapper = Engine.Browser(welcome).JsObjects["FormWrapper"];
+                    Control.CheckForIllegalCrossThreadCalls = true;
+                    try
+                    {
+                        Task.Run(() => wrapper.GetType().GetMethod("loadEVRELORFile").Invoke(wrapper, new object[] { "samples/sales" })).Wait();
+                    }
+                    finally
+                    {
+                        Control.CheckForIllegalCrossThreadCalls = false;
+                    }
                     string fp = JsonPath(Path.Combine(samples, "sales.evrelor"));
                     Engine.WaitFor("the sample to load", () => Engine.Requests(desktop.Log, "loadFromEVRELOR").Any(l => l.Contains(fp)));
+                    Engine.WaitFor("the welcome screen to close", () => desktop.Ui(() => desktop.Main.GetWelcomeForm() == null));
                     Assert.Single(desktop.Ui(() => desktop.Main.mvDashboardWindow.ToList()));
                 }
 
@@ -219,6 +231,26 @@ namespace OneTierClientApp.Tests
                     window.Invoke(new MethodInvoker(window.AcceptButton.PerformClick));
                     Engine.WaitFor("the failure", () => Engine.Calls(desktop.Log, "downloadFile").Length == downloads + 1 && (bool)window.Invoke(new Func<bool>(() => window.AcceptButton.Visible && window.AcceptButton.Enabled)));
                     Assert.False(File.Exists(Path.Combine(Path.GetTempPath(), "missing.sh")));
+                    window.Invoke(new MethodInvoker(window.Close));
+                }
+
+                // A failed check offers Retry; once the retried check finds the update, the button
+                // only downloads it.
+                File.WriteAllText(Path.Combine(folder, "update.txt"), "2.0\n");
+                using (Desktop desktop = new Desktop())
+                {
+                    desktop.ShownDashboard();
+                    desktop.Ui(() => { desktop.Main.run_checkupdate_thread(); return 0; });
+                    CheckUpdateWindow window = Engine.WaitFor("the update window", () => Application.OpenForms.OfType<CheckUpdateWindow>().FirstOrDefault(w => w.Visible));
+                    Engine.WaitFor("the failed check", () => (bool)window.Invoke(new Func<bool>(() => window.AcceptButton.Visible && window.AcceptButton.Enabled)));
+                    File.WriteAllText(Path.Combine(folder, "update.txt"), "2.0\n200\nmissing.sh\n");
+
+                    window.Invoke(new MethodInvoker(window.AcceptButton.PerformClick));
+                    Engine.WaitFor("the new version", () => (string)window.Invoke(new Func<string>(() => window.label1.Text)) == "Version: 2.0 (Build:200)");
+                    ((System.Threading.Thread)typeof(CheckUpdateWindow).GetField("mCheckingThread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window)).Join();
+                    object click = typeof(Control).GetField("ClickEvent", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                    var handlers = (System.ComponentModel.EventHandlerList)typeof(System.ComponentModel.Component).GetProperty("Events", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window.AcceptButton);
+                    Assert.Equal(new[] { "AcceptButton_Click", "Download_Click" }, window.Invoke(new Func<string[]>(() => handlers[click].GetInvocationList().Select(h => h.Method.Name).ToArray())));
                     window.Invoke(new MethodInvoker(window.Close));
                 }
             }

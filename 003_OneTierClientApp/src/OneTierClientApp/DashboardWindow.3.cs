@@ -551,6 +551,7 @@ namespace OneTierClientApp
                         return unchecked((int)0x80004005);
                     }
                 }
+                using (pdfLibrary)
                 using (newPdfDoc)
                 {
                     try

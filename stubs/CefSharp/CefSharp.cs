@@ -119,7 +119,7 @@ namespace CefSharp
     {
         public static void ExecuteScriptAsync(this IWebBrowser browser, string script)
         {
-            lock (browser.Scripts) browser.Scripts.Add(script);
+            ((WinForms.ChromiumWebBrowser)browser).AddScript(script);
             Log("script " + script);
         }
 
@@ -188,7 +188,8 @@ namespace CefSharp.WinForms
         public ChromiumWebBrowser(string address) { Address = address; }
 
         public string Address { get; private set; }
-        public List<string> Scripts { get; } = new List<string>();
+        /// <summary>The scripts run so far; a new list for each script, so a reader on any thread sees a whole one.</summary>
+        public List<string> Scripts { get; private set; } = new List<string>();
         public Dictionary<string, object> JsObjects { get; } = new Dictionary<string, object>();
         public BrowserSettings BrowserSettings { get; set; }
         public IKeyboardHandler KeyboardHandler { get; set; }
@@ -201,6 +202,11 @@ namespace CefSharp.WinForms
 
         public event EventHandler<FrameLoadStartEventArgs> FrameLoadStart;
         public event EventHandler<FrameLoadEndEventArgs> FrameLoadEnd;
+
+        internal void AddScript(string script)
+        {
+            lock (this) Scripts = new List<string>(Scripts) { script };
+        }
 
         public IBrowser GetBrowser() { return this; }
         public void CloseBrowser(bool forceClose) { }

@@ -316,10 +316,11 @@ namespace OneTierClientApp
 			using (DashBoardScopeGuard guard = new DashBoardScopeGuard(mDashboardWindow.mMethodDelegate))
 			{
 				object[] result = (object[])e.Result;
+				bool success = false;
 				if (result != null && result.Length >= 2)
 				{
 					string[] args = (string[])result[0];
-					bool success = (bool)result[1];
+					success = (bool)result[1];
 
 					if (success)
 					{
@@ -354,7 +355,7 @@ namespace OneTierClientApp
 
 				mDashboardWindow.closeJSLoadProgressDialog();
 				// Only a retrieved and written file counts as saved.
-				if (result != null && result.Length >= 2 && (bool)result[1])
+				if (success)
 					mDashboardWindow.ShowSaveSuccessDialog();
 			}
 		}

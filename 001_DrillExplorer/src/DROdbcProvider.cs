@@ -344,22 +344,22 @@ namespace DrillExplorer
                             const string chars = "0123456789ABCDEF";
                             byte[] bytes = (Byte[])row[columnName];
 
-                            int i2 = 0;
-                            int index = 2;
-                            int num_chars = bytes.Length;
+                            int byteIndex = 0;
+                            int charIndex = 2;
+                            int numBytes = bytes.Length;
                             // Two hex digits per byte plus the "0x" prefix. For bytes {0x1F, 0xA0}
                             // the text is "0x1FA0", six characters.
-                            char[] stringChars = new char[num_chars * 2 + 2];
+                            char[] stringChars = new char[numBytes * 2 + 2];
 
                             stringChars[0] = '0';
                             stringChars[1] = 'x';
 
-                            while(i2 < num_chars)
+                            while(byteIndex < numBytes)
                             {
-                                int b = bytes[i2++];
+                                int b = bytes[byteIndex++];
                                 // b is 0 to 255, so b / 16 and b % 16 each index 0 to 15 in chars.
-                                stringChars[index++] = chars[b / 16];
-                                stringChars[index++] = chars[b % 16];
+                                stringChars[charIndex++] = chars[b / 16];
+                                stringChars[charIndex++] = chars[b % 16];
                             }
 
                             row[tempColumnName] = new string(stringChars);

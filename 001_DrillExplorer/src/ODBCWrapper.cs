@@ -179,13 +179,12 @@ namespace DrillExplorer
             if (fResult)
             {
                 // If cbBufOut is 0, the length is -1 and the array constructor throws.
-                Char[] buf2 = new Char[cbBufOut - 1];
-                Array.Copy((Array)buf, (Array)buf2, cbBufOut - 1);
-                string str = new string(buf2);
+                Char[] driverList = new Char[cbBufOut - 1];
+                Array.Copy(buf, driverList, cbBufOut - 1);
 
                 // The final null is cut off above, but the trailing separator still leaves one
                 // empty entry at the end after Split.
-                drivers = str.Split(new Char[] { '\0' });
+                drivers = new string(driverList).Split(new Char[] { '\0' });
 
             }
 

@@ -294,14 +294,14 @@ namespace Workstation.View
             if (widthChanged)
             {
                 var widthDiff = 0.5 * (_formHostWidth - newHostSize.Width);
-                if (System.Math.Abs(widthDiff) > SIZE_CHANGE_PRECISION)
+                if (Math.Abs(widthDiff) > SIZE_CHANGE_PRECISION)
                     Left = Math.Max(0, Left + widthDiff);
                 Width = newHostSize.Width + _widthPadding;
             }
             if (heightChanged)
             {
                 var heightDiff = 0.5 * (_formHostHeight - newHostSize.Height);
-                if (System.Math.Abs(heightDiff) > SIZE_CHANGE_PRECISION)
+                if (Math.Abs(heightDiff) > SIZE_CHANGE_PRECISION)
                     Top = Math.Max(0, Top + heightDiff);
                 ContentHeight = newHostSize.Height + _heightPadding;
             }
@@ -320,9 +320,7 @@ namespace Workstation.View
 
         private Size GetHostContainerSize()
         {
-            var width = _formHostWidth;
-            var height = _formHostHeight;
-            return new Size(width, height);
+            return new Size(_formHostWidth, _formHostHeight);
         }
 
         private bool _isChangingLocationByForm = false;
@@ -337,11 +335,9 @@ namespace Workstation.View
                 if (_WinFormHost != null)
                 {
                     var winForm = sender as System.Windows.Forms.Form;
-                    var x = winForm.Location.X;
-                    var y = winForm.Location.Y;
                     winForm.LocationChanged -= EditorFormLocationChanged;
-                    Left = x;
-                    Top = y;
+                    Left = winForm.Location.X;
+                    Top = winForm.Location.Y;
                     winForm.Location = new System.Drawing.Point(0, 0);
                     winForm.LocationChanged += EditorFormLocationChanged;
                 }

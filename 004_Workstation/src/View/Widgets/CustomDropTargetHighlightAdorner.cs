@@ -19,7 +19,7 @@ namespace Workstation.View.Widgets
         public CustomDropTargetHighlightAdorner(UIElement adornedElement, DropInfo dropInfo) : base(adornedElement, dropInfo)
         {
             highlightBrush = new BrushConverter().ConvertFrom("#E5EEF7") as SolidColorBrush;
-            borderPen = new System.Windows.Media.Pen(new BrushConverter().ConvertFrom("#79B2EE") as SolidColorBrush, 0.2);
+            borderPen = new Pen(new BrushConverter().ConvertFrom("#79B2EE") as SolidColorBrush, 0.2);
         }
 
         protected override void OnRender(DrawingContext drawingContext)

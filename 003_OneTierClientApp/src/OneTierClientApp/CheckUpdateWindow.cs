@@ -189,8 +189,7 @@ namespace OneTierClientApp
 			CancelButton.Name = "CancelButton";
 			CancelButton.Size = new System.Drawing.Size(76, 24);
 			CancelButton.TabIndex = 1;
-			int nchars_local_17 = sbs.Capacity;
-			CheckUpdateProxy.getLocaledString(proxy.mDSSController, ((uint)(1073782903)), sbs, nchars_local_17);
+			CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782903, sbs, sbs.Capacity);
 			CancelButton.Text = sbs.ToString();
 			CancelButton.UseVisualStyleBackColor = false;
 			CancelButton.Click += new System.EventHandler(CancelButton_Click);
@@ -255,8 +254,7 @@ namespace OneTierClientApp
 			label4.Name = "label4";
 			label4.Size = new System.Drawing.Size(360, 13);
 			label4.TabIndex = 7;
-			int nchars_local_29 = sbs.Capacity;
-			CheckUpdateProxy.getLocaledString(proxy.mDSSController, ((uint)(1073782879)), sbs, nchars_local_29);
+			CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782879, sbs, sbs.Capacity);
 			label4.Text = sbs.ToString();
 			label4.Visible = false;
 			//
@@ -280,8 +278,7 @@ namespace OneTierClientApp
 			Name = "CheckUpdateWindow";
 			MaximizeBox = false;
 			StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
-			int nchars_local_30 = sbs.Capacity;
-			CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782349, sbs, nchars_local_30);
+			CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782349, sbs, sbs.Capacity);
 			Text = "CallaVia Desktop " + sbs.ToString();
 			FormClosed += new System.Windows.Forms.FormClosedEventHandler(CheckUpdateWindow_FormClosed);
 			Load += new System.EventHandler(CheckUpdateWindow_Load);
@@ -327,15 +324,13 @@ namespace OneTierClientApp
 
             AcceptButton.Enabled = true;
 
-            int nchars_local_1 = sb.Capacity;
-            CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782349u, sb, nchars_local_1);
+            CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782349u, sb, sb.Capacity);
             AcceptButton.Text = sb.ToString();
 
             label1.Text = "Version: " + proxy.mNewVersion + " (Build:" + proxy.mNewBuild + ")";
             label1.Location = new Point(14, 222);
 
-            int nchars_local_3 = sb.Capacity;
-            CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782301u, sb, nchars_local_3);
+            CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782301u, sb, sb.Capacity);
             label2.Text = sb.ToString();
             label2.Location = new Point(14, 208);
 
@@ -359,15 +354,13 @@ namespace OneTierClientApp
 
             AcceptButton.Enabled = true;
 
-            int nchars_local_19 = sbs.Capacity;
-            CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782342u, sbs, nchars_local_19);
+            CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782342u, sbs, sbs.Capacity);
             AcceptButton.Text = sbs.ToString();
 
             label1.Location = new Point(14, 225);
             label1.Text = "Version: " + proxy.mNewVersion + " (Build:" + proxy.mNewBuild + ")";
 
-            int nchars_local_21 = sbs.Capacity;
-            CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782301u, sbs, nchars_local_21);
+            CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782301u, sbs, sbs.Capacity);
             label2.Location = new Point(14, 211);
             label2.Text = sbs.ToString();
 
@@ -384,8 +377,7 @@ namespace OneTierClientApp
             label1.Location = new Point(14, 222);
             StringBuilder sbs = new StringBuilder(255);
 
-            int nchars_local_23 = sbs.Capacity;
-            CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782343u, sbs, nchars_local_23);
+            CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782343u, sbs, sbs.Capacity);
             label1.Text = sbs.ToString();
             label1.Visible = true;
             label2.Visible = false;
@@ -413,18 +405,15 @@ namespace OneTierClientApp
         {
             StringBuilder sbs = new StringBuilder(255);
 
-            int nchars_local_27 = sbs.Capacity;
-            CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782876u, sbs, nchars_local_27);
+            CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782876u, sbs, sbs.Capacity);
             label2.Text = sbs.ToString();
             label2.Location = new System.Drawing.Point(14, 211);
 
-            int nchars_local_29 = sbs.Capacity;
-            CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782877u, sbs, nchars_local_29);
+            CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782877u, sbs, sbs.Capacity);
             label1.Text = proxy.mNewVersion + " (" + proxy.mNewBuild + ") " + sbs.ToString();
             label1.Location = new System.Drawing.Point(14, 225);
 
-            int nchars_local_35 = sbs.Capacity;
-            CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782390u, sbs, nchars_local_35);
+            CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782390u, sbs, sbs.Capacity);
             CancelButton.Text = sbs.ToString();
             label1.Visible = true;
             label2.Visible = true;
@@ -441,21 +430,17 @@ namespace OneTierClientApp
 
             AcceptButton.Enabled = true;
 
-            int nchars_local_31 = sbs.Capacity;
-            CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782347u, sbs, nchars_local_31);
+            CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782347u, sbs, sbs.Capacity);
             AcceptButton.Text = sbs.ToString();
 
-            int nchars_local_33 = sbs.Capacity;
-            CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782341u, sbs, nchars_local_33);
+            CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782341u, sbs, sbs.Capacity);
             CancelButton.Text = sbs.ToString();
 
-            int nchars_local_35 = sbs.Capacity;
-            CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782345u, sbs, nchars_local_35);
+            CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782345u, sbs, sbs.Capacity);
             label1.Text = sbs.ToString();
             label1.Location = new System.Drawing.Point(14, 230);
 
-            int nchars_local_37 = sbs.Capacity;
-            CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782344u, sbs, nchars_local_37);
+            CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782344u, sbs, sbs.Capacity);
             label2.Text = sbs.ToString();
             label2.Location = new System.Drawing.Point(14, 215);
             label1.Visible = true;
@@ -475,12 +460,10 @@ namespace OneTierClientApp
             label1.Location = new System.Drawing.Point(14, 222);
             StringBuilder sbs = new StringBuilder(255);
 
-            int nchars_local_39 = sbs.Capacity;
-            CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782346u, sbs, nchars_local_39);
+            CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782346u, sbs, sbs.Capacity);
             label1.Text = sbs.ToString();
 
-            int nchars_local_41 = sbs.Capacity;
-            CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782341u, sbs, nchars_local_41);
+            CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782341u, sbs, sbs.Capacity);
             CancelButton.Text = sbs.ToString();
             label1.Visible = true;
             label2.Visible = false;
@@ -663,19 +646,16 @@ namespace OneTierClientApp
 
                 if (this.Visible == false)
                 {
-                    int nchars_local_43 = sbs.Capacity;
-                    CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782349u, sbs, nchars_local_43);
+                    CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782349u, sbs, sbs.Capacity);
 
                     StringBuilder sbs1 = new StringBuilder(255);
 
-                    int nchars_local_45 = sbs1.Capacity;
-                    CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782881u, sbs1, nchars_local_45);
+                    CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782881u, sbs1, sbs1.Capacity);
                     sbs1.Replace("%1", proxy.mNewVersion);
 
                     StringBuilder sbs2 = new StringBuilder(255);
 
-                    int nchars_local_47 = sbs2.Capacity;
-                    CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782880u, sbs2, nchars_local_47);
+                    CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782880u, sbs2, sbs2.Capacity);
 
                     raise_showNotifyIconDelegate(9000, "CallaVia Desktop " + sbs.ToString(), (sbs1.ToString() + " ") + sbs2.ToString());
                 }
@@ -708,17 +688,14 @@ namespace OneTierClientApp
                 if (System.IO.File.Exists(proxy.mLocalPath))
                 {
                     sbs1 = new StringBuilder(255);
-                    int nchars_local_49 = sbs1.Capacity;
-                    CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782349u, sbs1, nchars_local_49);
+                    CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782349u, sbs1, sbs1.Capacity);
 
                     sbs2 = new StringBuilder(255);
-                    int nchars_local_51 = sbs2.Capacity;
-                    CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782881u, sbs2, nchars_local_51);
+                    CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782881u, sbs2, sbs2.Capacity);
 
                     sbs2.Replace("%1", proxy.mNewVersion);
                     sbs3 = new StringBuilder(255);
-                    int nchars_local_53 = sbs3.Capacity;
-                    CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782880u, sbs3, nchars_local_53);
+                    CheckUpdateProxy.getLocaledString(proxy.mDSSController, 1073782880u, sbs3, sbs3.Capacity);
 
                     raise_showNotifyIconDelegate(9000, "CallaVia Desktop " + sbs1.ToString(), (sbs2.ToString() + " ") + sbs3.ToString());
                 }

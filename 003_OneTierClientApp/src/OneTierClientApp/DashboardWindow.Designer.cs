@@ -168,12 +168,12 @@ namespace OneTierClientApp
             launchNewWindow(fileName);
         }
 
-        private void savemstrMenuItem_Click(object sender, EventArgs e)
+        private void saveEvrelorMenuItem_Click(object sender, EventArgs e)
         {
             webBrowser.ExecuteScriptAsync("evrelorApp.executeCommand(\"dSave\")");
         }
 
-        private void saveasmstrMenuItem_Click(object sender, EventArgs e)
+        private void saveAsEvrelorMenuItem_Click(object sender, EventArgs e)
         {
             mDossierChangedBeforeSave = IsDossierChanged();
             webBrowser.ExecuteScriptAsync("evrelorApp.executeCommand(\"save\")");
@@ -194,7 +194,7 @@ namespace OneTierClientApp
         }
 
 
-        private void loadmstrMenuItem_Click(object sender, EventArgs e)
+        private void loadEvrelorMenuItem_Click(object sender, EventArgs e)
         {
             controller.SetIsImportingDashboard(false);
 
@@ -292,7 +292,7 @@ namespace OneTierClientApp
             mMainAppForm.LaunchNewWindow(null, EnumDashboardWindowMode.EnumDashboardWindowVisBuilder);
         }
 
-        void loadmstrWithPath_Click(object sender, System.EventArgs e, string iPath)
+        void loadEvrelorWithPath_Click(object sender, System.EventArgs e, string iPath)
         {
             if (string.IsNullOrEmpty(iPath))
                 return;

@@ -156,7 +156,7 @@ namespace OneTierClientApp
             openItem.Text = localedString.ToString();
             openItem.Shortcut = Shortcut.CtrlO;
             openItem.ShowShortcut = true;
-            openItem.Click += new EventHandler(loadmstrMenuItem_Click);
+            openItem.Click += new EventHandler(loadEvrelorMenuItem_Click);
             fileItem.MenuItems.Add(openItem);
 
             controller.getLocaledString(1073784834u, localedString, localedString.Capacity);
@@ -211,7 +211,7 @@ namespace OneTierClientApp
             saveItem.Text = localedString.ToString();
             saveItem.Shortcut = Shortcut.CtrlS;
             saveItem.ShowShortcut = true;
-            saveItem.Click += new EventHandler(savemstrMenuItem_Click);
+            saveItem.Click += new EventHandler(saveEvrelorMenuItem_Click);
             fileItem.MenuItems.Add(saveItem);
 
             controller.getLocaledString(1073782322u, localedString, localedString.Capacity);
@@ -220,7 +220,7 @@ namespace OneTierClientApp
             saveAsItem.Text = localedString.ToString();
             saveAsItem.Shortcut = Shortcut.CtrlShiftS;
             saveAsItem.ShowShortcut = true;
-            saveAsItem.Click += new EventHandler(saveasmstrMenuItem_Click);
+            saveAsItem.Click += new EventHandler(saveAsEvrelorMenuItem_Click);
             fileItem.MenuItems.Add(saveAsItem);
 
 
@@ -644,18 +644,18 @@ namespace OneTierClientApp
             mPresentationModeDelegate = new MenuItemClickDelegate(presentationModeMenuItem_Click);
             mPresentationModeWithoutScriptDelegate = new MenuItemClickDelegate(presentationModeWithoutScriptMenuItem_Click);
             mNewItemDelegate = new MenuItemClickDelegate(newDocMenuItem_Click);
-            mOpenItemDelegate = new MenuItemClickDelegate(loadmstrMenuItem_Click);
+            mOpenItemDelegate = new MenuItemClickDelegate(loadEvrelorMenuItem_Click);
             mImportDataItemDelegate = new MenuItemClickDelegate(importDataMenuItem_Click);
-            mSaveItemDelegate = new MenuItemClickDelegate(savemstrMenuItem_Click);
+            mSaveItemDelegate = new MenuItemClickDelegate(saveEvrelorMenuItem_Click);
             mSaveDelegate = new SaveDelegate(save);
-            mSaveAsItemDelegate = new MenuItemClickDelegate(saveasmstrMenuItem_Click);
+            mSaveAsItemDelegate = new MenuItemClickDelegate(saveAsEvrelorMenuItem_Click);
             mSaveAsDelegate = new SaveDelegate(saveas);
             mExportPDFItemDelegate = new MenuItemClickDelegate(exportToPDFItem_Click);
             mExportIMAGEItemDelegate = new MenuItemClickDelegate(exportToIMAGEItem_Click);
             mExitItemDelegate = new MenuItemClickDelegate(exitMenuItem_Click);
             mOnlineHelpItemDelegate = new MenuItemClickDelegate(onlineHelpItem_Click);
             mShowWelcomeDelegate = new MenuItemClickDelegate(showWelcomeForm);
-            mOpenWithPathDelegate = new ClickWithStringDelegate(loadmstrWithPath_Click);
+            mOpenWithPathDelegate = new ClickWithStringDelegate(loadEvrelorWithPath_Click);
             mActivateDelegate = new ActivationResponseDelegate(activation_Click);
             mShowNotificationDelegate = new ShowNotificationDelegate(showHelpMenuNotification);
             mInitializeComponentDelegate = new InitializeComponentDelegate(ReInitializeComponent);

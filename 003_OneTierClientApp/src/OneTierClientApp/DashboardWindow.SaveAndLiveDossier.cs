@@ -461,7 +461,7 @@ namespace OneTierClientApp
 
                 // The folder of the target file becomes the default folder for later save dialogs.
                 // The method returns true even when there is no controller and nothing is saved.
-                controller.SetMSTRPath(Path.GetDirectoryName(filePath));
+                controller.SetEVRELORPath(Path.GetDirectoryName(filePath));
                 hSave(filePath);
             }
 
@@ -851,7 +851,7 @@ namespace OneTierClientApp
 
                     saveFileDialog1.Title = strDocPath.ToString();
 
-                    controller.GetMSTRPath(strDocPath, (int)strDocPath.Capacity);
+                    controller.GetEVRELORPath(strDocPath, (int)strDocPath.Capacity);
                     //save file directory as .evrelor default folder
                     string strFolderPath = strDocPath.ToString();
                     if (!string.IsNullOrEmpty(strFolderPath))
@@ -863,7 +863,7 @@ namespace OneTierClientApp
                     {
                         if (!String.IsNullOrEmpty(saveFileDialog1.FileName))
                         {
-                            controller.SetMSTRPath(Path.GetDirectoryName(saveFileDialog1.FileName));
+                            controller.SetEVRELORPath(Path.GetDirectoryName(saveFileDialog1.FileName));
                             // The chosen path is parked on the controller so that save() picks it
                             // up instead of looking up the document path.
                             controller.SetWaitingForSaveFilePath(saveFileDialog1.FileName);
@@ -963,7 +963,7 @@ namespace OneTierClientApp
 
             saveFileDialog1.Title = docName.ToString();
 
-            controller.GetMSTRPath(docName, (int)docName.Capacity);
+            controller.GetEVRELORPath(docName, (int)docName.Capacity);
             //save file directory as .evrelor default folder
             string strFolderPath = docName.ToString();
             if (!string.IsNullOrEmpty(strFolderPath))
@@ -975,7 +975,7 @@ namespace OneTierClientApp
             {
                 if (!String.IsNullOrEmpty(saveFileDialog1.FileName))
                 {
-                    controller.SetMSTRPath(Path.GetDirectoryName(saveFileDialog1.FileName));
+                    controller.SetEVRELORPath(Path.GetDirectoryName(saveFileDialog1.FileName));
                     hSave(saveFileDialog1.FileName);
                 }
             }

@@ -25,17 +25,17 @@ namespace OneTierDashboardWindow
         private delegate void ToggleLogoutMenuDelegate(string iFlag);
         private delegate void UpdateFormTitleDelegate(string iTitle);
         private delegate void WebBrowserUpdater();
-        private static DelegateLoadSystemFormatInfo lsfi = null;
+        private static DelegateLoadSystemFormatInfo sLoadSystemFormatInfoCallback = null;
 
         private IntPtr mDSSController;
         private ControllerManagerProxy mControllerManager;
-        private DelegateReturnResponse cb;
-        private DelegateFindProxyForUrl fpb;
-        private DelegateGetSystemEncodingSBCS se;
-        private DelegateReturnString rs;
-        private DelegateGetAutoDetectProxyUrl gad;
-        private DelegateControllerRestApi cra;
-        private CefSharp.WinForms.ChromiumWebBrowser wb;
+        private DelegateReturnResponse mReturnResponseCallback;
+        private DelegateFindProxyForUrl mFindProxyForUrlCallback;
+        private DelegateGetSystemEncodingSBCS mGetSystemEncodingCallback;
+        private DelegateReturnString mReturnStringCallback;
+        private DelegateGetAutoDetectProxyUrl mGetAutoDetectProxyUrlCallback;
+        private DelegateControllerRestApi mControllerRestApiCallback;
+        private CefSharp.WinForms.ChromiumWebBrowser mWebBrowser;
         private CefSharp.WinForms.ChromiumWebBrowser wbb;
         private CefSharp.WinForms.ChromiumWebBrowser wbPDF;
         private bool mExportToPDF;
@@ -46,7 +46,7 @@ namespace OneTierDashboardWindow
         private OneTierMenuItem mStyleItem;
         private string mStringCache;
         private Form mHostForm;
-        private DelegateReturnOAuthResponse oAuthcb;
+        private DelegateReturnOAuthResponse mOAuthResponseCallback;
         private IntPtr mOAuthPtr;
         private DashboardWindowLiveHandler mControllerLiveHandler;
         private StringBuilder mWaitingForSaveFilePath;
@@ -269,7 +269,7 @@ namespace OneTierDashboardWindow
         /// handler it reports failure with an empty string; an unknown option reports failure with
         /// null.
         /// </summary>
-        private string ContollerRestApi(ref int isSuccess, int option, string projectId, string exData)
+        private string ControllerRestApi(ref int isSuccess, int option, string projectId, string exData)
         {
             if (mControllerLiveHandler == null)
             {
@@ -336,9 +336,9 @@ namespace OneTierDashboardWindow
             mHostForm.BringToFront();
             mHostForm.Activate();
         }
-        public ControllerProxy(CefSharp.WinForms.ChromiumWebBrowser wb, CefSharp.WinForms.ChromiumWebBrowser wbb, CefSharp.WinForms.ChromiumWebBrowser wbPDF, MenuItem viewItem, MenuItem logoutItem, MenuItem separatorItemForLogout, OneTierMenuItem styleItem, ControllerManagerProxy controllerMgr, Form hostForm, string iGUID, bool isLiveMode, Workstation_Integration.IDossierRestApi iDossierRestApi)
+        public ControllerProxy(CefSharp.WinForms.ChromiumWebBrowser webBrowser, CefSharp.WinForms.ChromiumWebBrowser wbb, CefSharp.WinForms.ChromiumWebBrowser wbPDF, MenuItem viewItem, MenuItem logoutItem, MenuItem separatorItemForLogout, OneTierMenuItem styleItem, ControllerManagerProxy controllerMgr, Form hostForm, string iGUID, bool isLiveMode, Workstation_Integration.IDossierRestApi iDossierRestApi)
         {
-            this.wb = wb;
+            this.mWebBrowser = webBrowser;
             this.wbb = wbb ;
             this.wbPDF = wbPDF;
             this.mExportToPDF = false;
@@ -432,8 +432,7 @@ namespace OneTierDashboardWindow
 
         public bool DocumentChanged()
         {
-            bool retFlag = DocumentChanged(mDSSController) == 1 ? true : false;
-            return retFlag;
+            return DocumentChanged(mDSSController) == 1;
         }
 
         public UInt64 GetStringByType(int iType, StringBuilder oString, int len)
@@ -492,7 +491,7 @@ namespace OneTierDashboardWindow
 
         public bool IsWin32()
         {
-            return IsWin32(mDSSController) == 1 ? true : false;
+            return IsWin32(mDSSController) == 1;
         }
 
         public void ResetProxyCache()
@@ -519,7 +518,7 @@ namespace OneTierDashboardWindow
             {
                 return false;
             }
-            return ReadyToShutdown(mDSSController) == 1 ? true : false;
+            return ReadyToShutdown(mDSSController) == 1;
         }
 
         public int ImportVisualization(string iPath, [MarshalAs(UnmanagedType.U1)]bool iOverwrite)
@@ -601,7 +600,7 @@ namespace OneTierDashboardWindow
 
         public bool ReadyToShutdownOAuth()
         {
-            return ReadyToShutdownOAuth(mOAuthPtr) == 1 ? true : false;
+            return ReadyToShutdownOAuth(mOAuthPtr) == 1;
         }
 
         public void hProcessRequest(String id, String reqId, String jsonRequest, String callback, [MarshalAs(UnmanagedType.U1)]bool isAsync)
@@ -651,7 +650,7 @@ namespace OneTierDashboardWindow
         {
             // Bit 1 is set only by SetForceShutdown. SetShuttingDown leaves it clear, so a normal
             // shutdown reports false here.
-            return ((mShutdownMode >> 1) & 1) == 1 ? true : false ;
+            return ((mShutdownMode >> 1) & 1) == 1;
         }
 
         public void SetShuttingDown()
@@ -666,7 +665,7 @@ namespace OneTierDashboardWindow
 
         public bool IsShuttingDown()
         {
-            return (mShutdownMode & 1) == 1 ? true : false;
+            return (mShutdownMode & 1) == 1;
         }
 
         public void SetProxyDetectingFlag(int iFlag)
@@ -720,7 +719,7 @@ namespace OneTierDashboardWindow
             {
                 // JsonConvert.ToString quotes and escapes the code, so it is inserted into the
                 // script as a JS string literal. Script errors are swallowed.
-                wb.ExecuteScriptAsync("evrelorApp.oneTierOAuthHandler(" + JsonConvert.ToString(code) + ")");
+                mWebBrowser.ExecuteScriptAsync("evrelorApp.oneTierOAuthHandler(" + JsonConvert.ToString(code) + ")");
             }
             catch (Exception)
             {
@@ -731,7 +730,7 @@ namespace OneTierDashboardWindow
         {
             try
             {
-                wb.ExecuteScriptAsync("evrelorApp.sdkConnectorOAuthHandler(" + JsonConvert.ToString(code) + ")");
+                mWebBrowser.ExecuteScriptAsync("evrelorApp.sdkConnectorOAuthHandler(" + JsonConvert.ToString(code) + ")");
             }
             catch (Exception)
             {
@@ -742,7 +741,7 @@ namespace OneTierDashboardWindow
         {
             try
             {
-                wb.ExecuteScriptAsync("evrelorApp.serverProxy.cancelRequests()");
+                mWebBrowser.ExecuteScriptAsync("evrelorApp.serverProxy.cancelRequests()");
             }
             catch (Exception)
             {
@@ -766,7 +765,7 @@ namespace OneTierDashboardWindow
                 string str = "evrelorApp.nativeAppOAuth2Handler(";
                 str += JsonConvert.ToString(response);
                 str += ")";
-                wb.ExecuteScriptAsync(str);
+                mWebBrowser.ExecuteScriptAsync(str);
                 
                 // Native OAuth callbacks come from a non-UI thread, so bringing the form to front
                 // goes through Invoke. Failed responses are ignored with no script call.
@@ -790,10 +789,8 @@ namespace OneTierDashboardWindow
         /// </summary>
         public string escapeInvalidUnicodeCharacters(string response)
         {
-            string lineSeparator = null;
-            lineSeparator += '\u2028';
-            string paragraphSeparator = null;
-            paragraphSeparator += '\u2029';
+            string lineSeparator = "\u2028";
+            string paragraphSeparator = "\u2029";
             if (response.Contains(lineSeparator))
             {
                 response = response.Replace(lineSeparator, "\\u2028");
@@ -937,15 +934,13 @@ namespace OneTierDashboardWindow
 
                 // Two-pass read: the first call with a null buffer and length 0 returns the needed
                 // length. The buffer is then sized with one extra slot for the terminator.
-                UInt64 btsLen1 = GetStringByType(mDSSController, 6, null, 0);
-                StringBuilder btsStr1 = new StringBuilder((int)(btsLen1 + 1));
-                int iLen1 = btsStr1.Capacity;
-                GetStringByType(mDSSController, 6, btsStr1, iLen1);
-                string selfName = btsStr1.ToString();
+                UInt64 selfNameLength = GetStringByType(mDSSController, 6, null, 0);
+                StringBuilder selfNameBuffer = new StringBuilder((int)(selfNameLength + 1));
+                GetStringByType(mDSSController, 6, selfNameBuffer, selfNameBuffer.Capacity);
+                string selfName = selfNameBuffer.ToString();
 
                 StringBuilder checkedKey = new StringBuilder(255);
-                int bufLen = checkedKey.Capacity;
-                GetPreferredPaletteID(mDSSController, checkedKey, bufLen);
+                GetPreferredPaletteID(mDSSController, checkedKey, checkedKey.Capacity);
                 string paletteID = checkedKey.ToString();
                 // Dynamic style items are refreshed only while the host form has a menu attached.
                 if ( mHostForm.Menu != null)
@@ -996,11 +991,11 @@ namespace OneTierDashboardWindow
         public static void preSetUtilityCallbacks()
         {
             // Registered once per process with a null controller, so the hook is global. The
-            // static field lsfi keeps the delegate alive for the life of the process.
-            if (lsfi == null)
+            // static field sLoadSystemFormatInfoCallback keeps the delegate alive for the life of the process.
+            if (sLoadSystemFormatInfoCallback == null)
             {
-                lsfi = LoadSystemFormatInfo;
-                setLoadSystemFormatInfoCallback(IntPtr.Zero, lsfi);
+                sLoadSystemFormatInfoCallback = LoadSystemFormatInfo;
+                setLoadSystemFormatInfoCallback(IntPtr.Zero, sLoadSystemFormatInfoCallback);
             }
         }
 
@@ -1073,8 +1068,8 @@ namespace OneTierDashboardWindow
                             isFirst = false;
                         }
                         timeFormat.Append("\"");
-                        string orgtStr = shortPatterns[i];
-                        string replacedStr = orgtStr.EndsWith(replacedPatternL) ? orgtStr.Replace(replacedPatternL, replacedPatternS) : orgtStr;
+                        string originalStr = shortPatterns[i];
+                        string replacedStr = originalStr.EndsWith(replacedPatternL) ? originalStr.Replace(replacedPatternL, replacedPatternS) : originalStr;
                         timeFormat.Append(replacedStr);
                         timeFormat.Append("\"");
                     }
@@ -1096,8 +1091,8 @@ namespace OneTierDashboardWindow
                         }
                         timeFormat.Append("\"");
 
-                        string orgtStr = longPatterns[i];
-                        string replacedStr = orgtStr.EndsWith(replacedPatternL) ? orgtStr.Replace(replacedPatternL, replacedPatternS) : orgtStr;
+                        string originalStr = longPatterns[i];
+                        string replacedStr = originalStr.EndsWith(replacedPatternL) ? originalStr.Replace(replacedPatternL, replacedPatternS) : originalStr;
                         timeFormat.Append(replacedStr);
                         timeFormat.Append("\"");
                     }
@@ -1109,16 +1104,14 @@ namespace OneTierDashboardWindow
                 timeFormat.Append(dtFormat.ShortDatePattern);
                 // time output format
                 timeFormat.Append("\", \"TIMEOUTPUTFORMAT\": \"");
-                string orgtStrL = dtFormat.LongTimePattern;
-                string replacedStrL = orgtStrL.EndsWith(replacedPatternL) ? orgtStrL.Replace(replacedPatternL, replacedPatternS) : orgtStrL;
-                timeFormat.Append(replacedStrL);
+                string outputStr = dtFormat.LongTimePattern;
+                timeFormat.Append(outputStr.EndsWith(replacedPatternL) ? outputStr.Replace(replacedPatternL, replacedPatternS) : outputStr);
                 // date display formats
                 timeFormat.Append("\", \"DATEDISPLAYFORMAT\": \"");
                 timeFormat.Append(dtFormat.ShortDatePattern);
                 timeFormat.Append("\", \"TIMEDISPLAYFORMAT\": \"");
-                string orgtStr2 = dtFormat.LongTimePattern;
-                string replacedStr2 = orgtStr2.EndsWith(replacedPatternL) ? orgtStr2.Replace(replacedPatternL, replacedPatternS) : orgtStr2;
-                timeFormat.Append(replacedStr2);
+                string displayStr = dtFormat.LongTimePattern;
+                timeFormat.Append(displayStr.EndsWith(replacedPatternL) ? displayStr.Replace(replacedPatternL, replacedPatternS) : displayStr);
 
                 // 12-hour formats
                 timeFormat.Append("\", \"AM_NAME\": \"");
@@ -1228,14 +1221,12 @@ namespace OneTierDashboardWindow
 
             if (!mbControllerCreated)
             {
-                // The variable names are crossed: currentUI holds CurrentCulture and currentF
-                // holds CurrentUICulture. createController takes the UI LCID as the language
-                // locale and the CurrentCulture LCID as the format locale.
-                System.Globalization.CultureInfo currentUI = System.Globalization.CultureInfo.CurrentCulture;
-                System.Globalization.CultureInfo currentF = System.Globalization.CultureInfo.CurrentUICulture;
+                // createController takes the UI LCID as the language locale and the
+                // CurrentCulture LCID as the format locale.
+                System.Globalization.CultureInfo currentFormatCulture = System.Globalization.CultureInfo.CurrentCulture;
+                System.Globalization.CultureInfo currentUICulture = System.Globalization.CultureInfo.CurrentUICulture;
                 IntPtr controllerMgr = mControllerManager.getControllerManager();
-                IntPtr tmpController = createController("test", currentF.LCID, currentUI.LCID, controllerMgr, this.mGUID);
-                mDSSController = tmpController;
+                mDSSController = createController("test", currentUICulture.LCID, currentFormatCulture.LCID, controllerMgr, this.mGUID);
                 // If createController returns zero, no callbacks are set and mbControllerCreated
                 // stays false. A later call to EnsureController will try again.
                 if (mDSSController != IntPtr.Zero)
@@ -1245,28 +1236,22 @@ namespace OneTierDashboardWindow
                     // Each delegate passed to native code is also kept in a field. Without that
                     // field the GC could collect the delegate while the controller still holds its
                     // function pointer, and the next callback would crash.
-                    DelegateReturnResponse returnCB = new DelegateReturnResponse(returnResponse);
-                    cb = returnCB;
-                    setCallback(mDSSController, returnCB);
-                    DelegateFindProxyForUrl cc = new DelegateFindProxyForUrl(returnFindProxyForUrl);
-                    fpb = cc;
-                    setFindProxyForUrlCallback(mDSSController, cc);
-                    DelegateGetSystemEncodingSBCS DGSES = new DelegateGetSystemEncodingSBCS(getSystemDefaultEncodingSBCS);
-                    se = DGSES;
-                    setGetSystemEncodingCallback(mDSSController, DGSES);
-                    DelegateReturnString DRS = new DelegateReturnString(returnReturnString);
-                    rs = DRS;
-                    setReturnStringCallback(mDSSController, DRS);
+                    mReturnResponseCallback = new DelegateReturnResponse(returnResponse);
+                    setCallback(mDSSController, mReturnResponseCallback);
+                    mFindProxyForUrlCallback = new DelegateFindProxyForUrl(returnFindProxyForUrl);
+                    setFindProxyForUrlCallback(mDSSController, mFindProxyForUrlCallback);
+                    mGetSystemEncodingCallback = new DelegateGetSystemEncodingSBCS(getSystemDefaultEncodingSBCS);
+                    setGetSystemEncodingCallback(mDSSController, mGetSystemEncodingCallback);
+                    mReturnStringCallback = new DelegateReturnString(returnReturnString);
+                    setReturnStringCallback(mDSSController, mReturnStringCallback);
                     mStringCache = null;
 
 
-                    DelegateGetAutoDetectProxyUrl DGADPU = new DelegateGetAutoDetectProxyUrl(returnGetAutoDetectProxyUrl);
-                    gad = DGADPU;
-                    setGetAutoDetectProxyUrlCallback(mDSSController, DGADPU);
+                    mGetAutoDetectProxyUrlCallback = new DelegateGetAutoDetectProxyUrl(returnGetAutoDetectProxyUrl);
+                    setGetAutoDetectProxyUrlCallback(mDSSController, mGetAutoDetectProxyUrlCallback);
 
-                    DelegateControllerRestApi DFLCRA = new DelegateControllerRestApi(ContollerRestApi);
-                    cra = DFLCRA;
-                    setControllerRestApiCallback(mDSSController, DFLCRA);
+                    mControllerRestApiCallback = new DelegateControllerRestApi(ControllerRestApi);
+                    setControllerRestApiCallback(mDSSController, mControllerRestApiCallback);
 
                     // Proxy setup runs only after all callbacks are set, because it may call back
                     // through the find-proxy and auto-detect hooks.
@@ -1284,7 +1269,7 @@ namespace OneTierDashboardWindow
         /// </summary>
         public void returnResponse(string id, string response, [MarshalAs(UnmanagedType.U1)]bool success, string callback, string reqID)
         {
-            wb.ExecuteScriptAsync("evrelorApp.serverResponse(" + JsonConvert.ToString(id) + "," + JsonConvert.ToString(callback) + "," + JsonConvert.ToString(reqID)
+            mWebBrowser.ExecuteScriptAsync("evrelorApp.serverResponse(" + JsonConvert.ToString(id) + "," + JsonConvert.ToString(callback) + "," + JsonConvert.ToString(reqID)
                                   + "," + (success ? "\"success\"" : "\"error\"") + "," + escapeInvalidUnicodeCharacters(response ?? "null") + ")");
         }
 
@@ -1293,7 +1278,7 @@ namespace OneTierDashboardWindow
         /// </summary>
         public void returnFindProxyForUrl(string iJSFunction, string iUrl, string iHost)
         {
-            wb.ExecuteScriptAsync(iJSFunction + "(" + JsonConvert.ToString(iUrl) + "," + JsonConvert.ToString(iHost) + ")");
+            mWebBrowser.ExecuteScriptAsync(iJSFunction + "(" + JsonConvert.ToString(iUrl) + "," + JsonConvert.ToString(iHost) + ")");
         }
 
         /// <summary>
@@ -1311,19 +1296,6 @@ namespace OneTierDashboardWindow
             return mode;
         }
 
-        /// <summary>
-        /// The folder that the save dialogs of documents start in.
-        /// </summary>
-        public void SetMSTRPath(string iPath)
-        {
-            mControllerManager.SetEVRELORPath(iPath);
-        }
-
-        public void GetMSTRPath(StringBuilder oPath, int iLen)
-        {
-            mControllerManager.GetEVRELORPath(oPath, iLen);
-        }
-
         public void LogJson(String iTag, String iContent)
         {
             WriteJsonToLog(iTag, iContent);
@@ -1335,7 +1307,7 @@ namespace OneTierDashboardWindow
         }
         public bool IsJSONTooLong(int iSize)
         {
-            return IsTooLong(iSize) == 0 ? false : true;
+            return IsTooLong(iSize) != 0;
         }
 
         /// <summary>
@@ -1344,14 +1316,12 @@ namespace OneTierDashboardWindow
         /// </summary>
         public void CreateOAuth()
         {
-            DelegateReturnOAuthResponse OAuthcb = new DelegateReturnOAuthResponse(returnOAuthResponse);
             WriteToLog("ControllerProxy::CreateOAuth", "Destroy the previous port if exists before the port creation");
             DestroyOAuth();
             //save the original callback to prevent it from being the Garbage Collected
-            oAuthcb = OAuthcb;
+            mOAuthResponseCallback = new DelegateReturnOAuthResponse(returnOAuthResponse);
             WriteToLog("ControllerProxy::CreateOAuth", " Begin the port creation for OAuth2.0");
-            IntPtr tmpPtr = createOAuth(OAuthcb);
-            mOAuthPtr = tmpPtr;
+            mOAuthPtr = createOAuth(mOAuthResponseCallback);
         }
 
         public void DestroyOAuth()
@@ -1378,7 +1348,7 @@ namespace OneTierDashboardWindow
         private void UpdateWebBrowserState()
         {
             oauthWebview.Load(mUrl);
-            wb.Visible = false;
+            mWebBrowser.Visible = false;
             oauthWebview.Visible = true;
         }
 
@@ -1392,14 +1362,12 @@ namespace OneTierDashboardWindow
             {
                 ReleaseNativeResources();
             }
-            return;
         }
 
         public void Dispose()
         {
             Dispose(true);
             GC.SuppressFinalize(this);
-            return;
         }
     }
 }

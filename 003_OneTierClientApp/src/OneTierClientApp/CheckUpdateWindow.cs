@@ -23,7 +23,7 @@ namespace OneTierClientApp
         private System.Windows.Forms.PictureBox BackGroundImage;
         private System.ComponentModel.IContainer components;
         private CheckUpdateProxy proxy;
-        private DelegateReturnDownloadProcessStatus dpb = null;
+        private DelegateReturnDownloadProcessStatus mDownloadProcessCallback = null;
         private EventHandler eventHandlerCarrier;
         private Thread mDownloadThread;
         private Thread mCheckingThread;
@@ -44,9 +44,8 @@ namespace OneTierClientApp
                 // Required for Windows Form Designer support
                 //
                 InitializeComponent();
-                DelegateReturnDownloadProcessStatus delegateTempVar = new DelegateReturnDownloadProcessStatus(ReturnDownloadProcessStatus);
-                dpb = delegateTempVar;
-                setDownloadProcessCallback(delegateTempVar);
+                mDownloadProcessCallback = new DelegateReturnDownloadProcessStatus(ReturnDownloadProcessStatus);
+                setDownloadProcessCallback(mDownloadProcessCallback);
 
                 mExitApp = false;
                 initialized = true;
@@ -74,7 +73,7 @@ namespace OneTierClientApp
             {
                 try
                 {
-                    VCDisposeInnerHelper();
+                    DisposeComponents();
                     return;
                 }
                 finally
@@ -85,12 +84,11 @@ namespace OneTierClientApp
             base.Dispose(false);
 
         }
-        private void VCDisposeInnerHelper()
+        private void DisposeComponents()
         {
-            System.ComponentModel.IContainer vcComponents = components;
-            if (vcComponents != null)
+            if (components != null)
             {
-                vcComponents.Dispose();
+                components.Dispose();
             }
         }
         #endregion
@@ -296,8 +294,7 @@ namespace OneTierClientApp
 
             if (this.Visible)
             {
-                MethodInvoker myMethodInvoker = new MethodInvoker(show_status_run);
-                this.BeginInvoke(myMethodInvoker);
+                this.BeginInvoke(new MethodInvoker(show_status_run));
             }
 
             return (0);
@@ -503,13 +500,11 @@ namespace OneTierClientApp
                 if (System.IO.File.Exists(proxy.mLocalPath))
                 {
                     // Already downloaded.
-                    MethodInvoker myMethodInvoker = new MethodInvoker(Display_Download_Complete);
-                    this.BeginInvoke(myMethodInvoker);
+                    this.BeginInvoke(new MethodInvoker(Display_Download_Complete));
                 }
                 else
                 {
-                    MethodInvoker myMethodInvoker = new MethodInvoker(Display_Update_Available);
-                    this.BeginInvoke(myMethodInvoker);
+                    this.BeginInvoke(new MethodInvoker(Display_Update_Available));
 
                     AcceptButton.Click -= eventHandlerCarrier;
                     AcceptButton.Click += new System.EventHandler(Download_Click);
@@ -522,8 +517,7 @@ namespace OneTierClientApp
             {
                 Display_Checking();
 
-                Thread thr = new Thread(new ThreadStart(checkUpdateWorker));
-                mCheckingThread = thr;
+                mCheckingThread = new Thread(new ThreadStart(checkUpdateWorker));
                 mCheckingThread.IsBackground = true;
                 mCheckingThread.Start();
             }
@@ -587,8 +581,7 @@ namespace OneTierClientApp
             {
                 Display_Downloading();
 
-                Thread thr = new Thread(new ThreadStart(downloadSingleFile));
-                mDownloadThread = thr;
+                mDownloadThread = new Thread(new ThreadStart(downloadSingleFile));
                 mDownloadThread.IsBackground = true;
                 mDownloadThread.Start();
             }
@@ -602,15 +595,11 @@ namespace OneTierClientApp
             { // Found an update & see if we need to download
                 if (System.IO.File.Exists(proxy.mLocalPath))
                 { // No need to download again.
-                    MethodInvoker myMethodInvoker = new MethodInvoker(Display_Download_Complete);
-
-                    this.BeginInvoke(myMethodInvoker);
+                    this.BeginInvoke(new MethodInvoker(Display_Download_Complete));
                 }
                 else
                 { // Offer the download
-                    MethodInvoker myMethodInvoker = new MethodInvoker(Display_Update_Available);
-
-                    this.BeginInvoke(myMethodInvoker);
+                    this.BeginInvoke(new MethodInvoker(Display_Update_Available));
 
                     AcceptButton.Click -= eventHandlerCarrier;
                     eventHandlerCarrier = new System.EventHandler(Download_Click);
@@ -619,30 +608,22 @@ namespace OneTierClientApp
             }
             else if (result == 0)
             {
-                MethodInvoker myMethodInvoker = new MethodInvoker(Display_No_Update);
-                this.BeginInvoke(myMethodInvoker);
+                this.BeginInvoke(new MethodInvoker(Display_No_Update));
             }
             else //error
             {
-                MethodInvoker myMethodInvoker = new MethodInvoker(Display_Network_Unavailable);
-                this.BeginInvoke(myMethodInvoker);
+                this.BeginInvoke(new MethodInvoker(Display_Network_Unavailable));
             }
         }
 
         private void downloadSingleFile()
         {
             StringBuilder sbs = new StringBuilder(255);
-            CheckUpdateProxy localProxy;
 
             // Download the file by proxy.
-            localProxy = proxy;
-            if (CheckUpdateProxy.downloadFile(localProxy.mDSSController, localProxy.mUpdateURL, localProxy.mFileName, proxy.mLocalPath + ".tmp", true) == 0)
+            if (CheckUpdateProxy.downloadFile(proxy.mDSSController, proxy.mUpdateURL, proxy.mFileName, proxy.mLocalPath + ".tmp", true) == 0)
             {
-                string real_local_path;
-
-                real_local_path = proxy.mLocalPath;
-
-                System.IO.File.Move(real_local_path + ".tmp", real_local_path);
+                System.IO.File.Move(proxy.mLocalPath + ".tmp", proxy.mLocalPath);
 
                 if (this.Visible == false)
                 {
@@ -664,8 +645,7 @@ namespace OneTierClientApp
             {
                 if (this.Visible == true)
                 {
-                    MethodInvoker myMethodInvoker = new MethodInvoker(Display_Network_Interrupted);
-                    this.BeginInvoke(myMethodInvoker);
+                    this.BeginInvoke(new MethodInvoker(Display_Network_Interrupted));
                 }
             }
         }
@@ -701,8 +681,7 @@ namespace OneTierClientApp
                 }
                 else
                 {
-                    Thread thr = new Thread(new ThreadStart(downloadSingleFile));
-                    mDownloadThread = thr;
+                    mDownloadThread = new Thread(new ThreadStart(downloadSingleFile));
                     mDownloadThread.IsBackground = true;
                     mDownloadThread.Start();
                 }

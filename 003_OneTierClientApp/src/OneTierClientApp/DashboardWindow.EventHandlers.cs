@@ -30,8 +30,8 @@ namespace OneTierClientApp
             string path = Path.Combine(location, "code", "plugins", "_VisBuilder", "html", "index.html");
             // Removing the plugin segment makes the base point at code\html\index.html; the
             // original path is still what gets read.
-            string cephPath = path.Replace(Path.DirectorySeparatorChar + Path.Combine("plugins", "_VisBuilder"), "");
-            string baseStr = "\n<base href= \"" + cephPath + "\" ></base>\n";
+            string baseHrefPath = path.Replace(Path.DirectorySeparatorChar + Path.Combine("plugins", "_VisBuilder"), "");
+            string baseStr = "\n<base href= \"" + baseHrefPath + "\" ></base>\n";
             string newFile = Path.Combine(location, "code", "plugins", "_VisBuilder", "html", "indexTemp.html");
             string[] lines = null;
             try
@@ -152,24 +152,24 @@ namespace OneTierClientApp
         {
             if (e.Data.GetDataPresent(DataFormats.FileDrop))
             {
-                String[] array = (String[])e.Data.GetData(DataFormats.FileDrop, false);
-                if (!string.IsNullOrEmpty(array[0]))
+                String[] files = (String[])e.Data.GetData(DataFormats.FileDrop, false);
+                if (!string.IsNullOrEmpty(files[0]))
                 {
-                    if (array[0].EndsWith(".evrelor", StringComparison.CurrentCultureIgnoreCase))
+                    if (files[0].EndsWith(".evrelor", StringComparison.CurrentCultureIgnoreCase))
                     {
                         // The path is inserted into hand-built JSON, so backslashes are doubled to
                         // stay valid JSON escapes. Quotes in the path are not escaped.
-                        string iArgsJSON = "{\"taskId\":\"loadFromEVRELOR\"," + "\"fp\":\"" + array[0].Replace("\\", "\\\\") + "\"}";
+                        string iArgsJSON = "{\"taskId\":\"loadFromEVRELOR\"," + "\"fp\":\"" + files[0].Replace("\\", "\\\\") + "\"}";
                         string key = "load";
                         string queue = "evrelorApp.start";
 
                         controller.hProcessRequest(key, key, iArgsJSON, queue, false);
                     }
-                    else if (array[0].EndsWith(".strm", StringComparison.CurrentCultureIgnoreCase))
+                    else if (files[0].EndsWith(".strm", StringComparison.CurrentCultureIgnoreCase))
                     {
                         string queueN = "evrelorApp.start";
 
-                        string iargs = "{\"taskId\":\"loadFromFile\"," + "\"fp\":\"" + array[0].Replace("\\", "\\\\") + "\"}";
+                        string iargs = "{\"taskId\":\"loadFromFile\"," + "\"fp\":\"" + files[0].Replace("\\", "\\\\") + "\"}";
                         string key = "load";
                         controller.hProcessRequest(key, key, iargs, queueN, false);
                     }
@@ -234,7 +234,7 @@ namespace OneTierClientApp
                     // Size and location are saved only for WindowState 0 (Normal), so the restore
                     // size is not overwritten with maximized bounds. A zero client size is not
                     // stored.
-                    if ((int)this.WindowState == 0)
+                    if (this.WindowState == FormWindowState.Normal)
                     {
                         if (ClientSize.Width > 0 && ClientSize.Height > 0)
                         {
@@ -264,10 +264,7 @@ namespace OneTierClientApp
                             // close the window again later.
                             if (ReadyToShutdown() == false)
                             {
-                                string command = "evrelorApp.executeCommand(\"shutDownDesktop\")";
-                                ChromiumWebBrowser chromiumWebBrowser = webBrowser;
-                                string script = command;
-                                CefSharp.WebBrowserExtensions.ExecuteScriptAsync(chromiumWebBrowser, script);
+                                webBrowser.ExecuteScriptAsync("evrelorApp.executeCommand(\"shutDownDesktop\")");
                                 e.Cancel = true;
                             }
                         }
@@ -301,7 +298,7 @@ namespace OneTierClientApp
             // since it has not been removed yet.
             if (mMainAppForm.mvDashboardWindow.Count == 1 && checkWelcomeWindow())
             {
-                closeWelcomeFrom();
+                closeWelcomeForm();
             }
             if (mMainAppForm != null)
             {
@@ -390,7 +387,7 @@ namespace OneTierClientApp
             mMainAppForm.showFrontWelcome();
         }
 
-        private void closeWelcomeFrom()
+        private void closeWelcomeForm()
         {
             mMainAppForm.closeWelcomeForm();
         }
@@ -520,19 +517,15 @@ namespace OneTierClientApp
                                 // the window before anything is sent to the page.
                                 if (ControllerProxy.IsTooLong(mDashboardBinary.Length) != 0)
                                 {
-                                    ShowNotificationAndClose(-2147440605);
+                                    ShowNotificationAndClose(Workstation_Integration.Const.WSGeneralExceptions.WS_ERR_FILE_TOO_LARGE);
                                     return;
                                 }
                                 
                                 SetDocJson(mDashboardBinary, 1);
-                                string command3 = mDashboardBinary;
-                                ControllerProxy.WriteJsonToLog("Live Dossier Json", command3);
+                                ControllerProxy.WriteJsonToLog("Live Dossier Json", mDashboardBinary);
                                 // mLiveDocJsonStr is set by SetDocJson on the line above and is
                                 // passed to the script as-is, as a JavaScript literal.
-                                string command4 = "evrelorApp.start(" + mLiveDocJsonStr + ")";
-                                ChromiumWebBrowser chromiumWebBrowser2 = webBrowser;
-                                string script = command4;
-                                CefSharp.WebBrowserExtensions.ExecuteScriptAsync(chromiumWebBrowser2, script);
+                                webBrowser.ExecuteScriptAsync("evrelorApp.start(" + mLiveDocJsonStr + ")");
                             }
                             break;
                         default:
@@ -583,7 +576,7 @@ namespace OneTierClientApp
                                     doLoadFromBinary(mDashboardBinary, (int)EnumDossierLoadingType.EnumDossierLoadingViewInWebByte, 0);
                                     // Cleared after loading, so a later main-frame load does not
                                     // load the same bytes again.
-                                    mDashboardBinary = (null);
+                                    mDashboardBinary = null;
                                 }
                                 else
                                 {
@@ -800,8 +793,7 @@ namespace OneTierClientApp
             }
             catch(Exception e)
             {
-                var message = e.Message;
-                ControllerProxy.WriteToLog("PDF option parse error", message);
+                ControllerProxy.WriteToLog("PDF option parse error", e.Message);
             }
 
             // Runs even when parsing failed; controller must not be null here.
@@ -1001,9 +993,7 @@ namespace OneTierClientApp
 
         private void savePromptOptionMenuItem_Click(object sender, System.EventArgs e)
         {
-            ChromiumWebBrowser chromiumWebBrowser = webBrowser;
-            string script = "evrelorApp.executeCommand(\"savePromptOption\")";
-            CefSharp.WebBrowserExtensions.ExecuteScriptAsync(chromiumWebBrowser, script);
+            webBrowser.ExecuteScriptAsync("evrelorApp.executeCommand(\"savePromptOption\")");
         }
         /// <summary>
         /// Lets corrupted-state exceptions raised while releasing native components reach this

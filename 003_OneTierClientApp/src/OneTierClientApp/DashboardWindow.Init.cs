@@ -90,7 +90,7 @@ namespace OneTierClientApp
             controller = new ControllerProxy(this.webBrowser, this.webBrowserPDF,
                                                 this.webBrowserPDF,
                                                 this.viewItem, this.logoutItem, this.separatorItemForLogout, this.styleItem,
-                                                mMainAppForm.GetControllerManager(), this, iGUID, (isWorkstationExclusiveMode ? true : false),
+                                                mMainAppForm.GetControllerManager(), this, iGUID, isWorkstationExclusiveMode,
                                                 this.mDossierRestApi);
             if (null == controller)
             {
@@ -672,12 +672,12 @@ namespace OneTierClientApp
 
             // RegisterJsObject exposes the object to page script as "FormWrapper". It has to be
             // called before the page that uses it is loaded, which is why it happens here in Init.
-            CefSharp.WebBrowserExtensions.RegisterJsObject(this.webBrowserPDF, "FormWrapper",
+            this.webBrowserPDF.RegisterJsObject("FormWrapper",
                 new FormWrapper(controller, this.webBrowserPDF, this, this.fileItem,
                                     this.serverItem, this.viewItem,
                                     this.styleItem, this.mDossierRestApi));
 
-            CefSharp.WebBrowserExtensions.RegisterJsObject(this.webBrowser, "FormWrapper", this.mWebBrowserFormWrapper);
+            this.webBrowser.RegisterJsObject("FormWrapper", this.mWebBrowserFormWrapper);
 
             // The PDF export delegate is created last, after both browsers have their script
             // objects registered.

@@ -871,7 +871,7 @@ namespace OneTierClientApp
             // The welcome window is closed only when this is the last dashboard window.
             if(mMainAppForm.mvDashboardWindow.Count == 1 && this.checkWelcomeWindow())
             {
-                this.closeWelcomeFrom();
+                this.closeWelcomeForm();
             }
 
             if (this.mMainAppForm != null)

@@ -406,14 +406,14 @@ namespace OneTierClientApp
         }
 
         /// <summary>
-        /// Each main-frame load starts a new thread running Module1.ThreadDetectActiveWindow;
+        /// Each main-frame load starts a new thread running ProcessHelpers.ThreadDetectActiveWindow;
         /// subframe loads do not.
         /// </summary>
         private void webView_FrameLoadStart(object sender, FrameLoadStartEventArgs e)
         {
             if (e.Frame.IsMain)
             {
-                System.Threading.Thread thread = new System.Threading.Thread(Module1.ThreadDetectActiveWindow);
+                System.Threading.Thread thread = new System.Threading.Thread(ProcessHelpers.ThreadDetectActiveWindow);
                 thread.Start();
             }
         }
@@ -961,7 +961,7 @@ namespace OneTierClientApp
             {
                 do
                 {
-                    Module1.Sleep(50);
+                    ProcessHelpers.Sleep(50);
                 }
                 while (!controller.IsControllerCreated());
             }

@@ -113,10 +113,7 @@ namespace OneTierClientApp
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool isCustomTheme(String themeID)
         {
-            bool result = false;
-            result = !isBuildInTheme(themeID);
-
-            return result;
+            return !isBuildInTheme(themeID);
         }
     }
 
@@ -146,10 +143,10 @@ namespace OneTierClientApp
             mMethodDelegate = null;
         }
 
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             // Runs only on explicit Dispose; there is no finalizer calling it with false.
-            if (A_0)
+            if (disposing)
             {
                 RunMethod();
             }

@@ -6,20 +6,20 @@ using System.Security;
 
 namespace msclr.interop {
     /// <summary>
-    /// Owns one native buffer and hands it to Module1._free when disposed.
+    /// Owns one native buffer and hands it to ProcessHelpers._free when disposed.
     /// </summary>
     internal unsafe class NativePointerHolder : context_node_base, IDisposable {
         private sbyte* _ptr;
 
         private void __free_pointer() {
-            Module1._free((void*)_ptr);
+            ProcessHelpers._free(_ptr);
         }
 
         [HandleProcessCorruptedStateExceptions]
         protected virtual void Dispose(bool disposing) {
             // Both branches free the same pointer, so the result does not depend on disposing.
             if (disposing) {
-                Module1._free((void*)_ptr);
+                ProcessHelpers._free(_ptr);
             } else {
                 __free_pointer();
             }

@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 /// <summary>
 /// Process-wide helpers shared by the windows and the interop classes.
 /// </summary>
-internal static unsafe class Module1
+internal static unsafe class ProcessHelpers
 {
     [DllImport("libc", EntryPoint = "free")]
     private static extern void free(void* ptr);

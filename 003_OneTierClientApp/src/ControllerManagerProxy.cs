@@ -371,7 +371,7 @@ public class ControllerManagerProxy : IDisposable
     public bool IsDetectingProxy()
     {
         // For example, SetProxyDetectingFlag(2) makes this true; only 0 gives false.
-        return mDetectingProxy == 0 ? false : true;
+        return mDetectingProxy != 0;
     }
 
     /// <summary>

@@ -24,7 +24,7 @@ namespace OneTierClientApp
 
         #region RD Workstation Integration methods
 
-        public void dossierSaveBackgroundWorker_RunWorkserCompleted(object sender, RunWorkerCompletedEventArgs e)
+        public void dossierSaveBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
 
             using (var saveGuard = new DashBoardScopeGuard(mMethodDelegate))
@@ -120,7 +120,7 @@ namespace OneTierClientApp
             // worker only starts when one does.
             BackgroundWorker worker = new BackgroundWorker();
             worker.DoWork += new DoWorkEventHandler(livePaletteBackgroundWorker_DoWork);
-            worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(livePaletteBackgroundWorker_RunWorkserCompleted);
+            worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(livePaletteBackgroundWorker_RunWorkerCompleted);
             if (mWSDossierApi != null)
             {
                 worker.RunWorkerAsync();
@@ -149,7 +149,7 @@ namespace OneTierClientApp
         }
 
 
-        public void livePaletteBackgroundWorker_RunWorkserCompleted(object sender, RunWorkerCompletedEventArgs e)
+        public void livePaletteBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             using (var guard = new DashBoardScopeGuard(mMethodDelegate))
             {
@@ -205,7 +205,7 @@ namespace OneTierClientApp
                     {
                         // Only the non-built-in theme whose id equals iThemeID is marked checked;
                         // all other custom themes are marked unchecked.
-                        item_list["checked"] = (id == iThemeID) ? true : false;
+                        item_list["checked"] = id == iThemeID;
                         mCustomThemeLists.Add(item_list);
                     }
                 }

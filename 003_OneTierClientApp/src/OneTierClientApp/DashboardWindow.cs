@@ -38,9 +38,7 @@ namespace OneTierClientApp
 				mWorkstationDatasetApi = iWSDossierApi;
 				mDatasetRestApi = iDatasetRestApi;
 				mbExistingWindow = false;
-				String jsonConfigure = "";
-
-				Init(iMainAppForm, iControllerMgr, jsonConfigure, "");
+				Init(iMainAppForm, iControllerMgr, "", "");
 			}
 			catch (Exception e)
 			{
@@ -76,9 +74,7 @@ namespace OneTierClientApp
 					mFileName = inputStr;
 				}
 				mbExistingWindow = false;
-				String jsonConfigure = "";
-
-				Init(iMainAppForm, iControllerMgr, jsonConfigure, "");
+				Init(iMainAppForm, iControllerMgr, "", "");
 
 			}
 			catch (Exception e)
@@ -105,8 +101,7 @@ namespace OneTierClientApp
 				mDossierRestApi = iDossierRestApi;
 				mDashboardBinary = iDocumentJson;
 				mbExistingWindow = true;
-				String jsonConfigure = "";
-				Init(iMainAppForm, iControllerMgr, jsonConfigure, "");
+				Init(iMainAppForm, iControllerMgr, "", "");
 
 				// At most one of pause, full screen or read-only is set. Any other status leaves
 				// all three at their defaults.
@@ -145,9 +140,8 @@ namespace OneTierClientApp
 				mFileName = filePath;
 				// An existing window is marked only when the caller does not ask for a new
 				// dossier.
-				mbExistingWindow = (iCreateNew == true) ? false : true;
-				String jsonConfigure = "";
-				Init(iMainAppForm, iControllerMgr, jsonConfigure, "");
+				mbExistingWindow = !iCreateNew;
+				Init(iMainAppForm, iControllerMgr, "", "");
 
 				if (iDisplayMode == DossierEditorStatus.PauseMode)
 				{
@@ -178,9 +172,7 @@ namespace OneTierClientApp
 			{
 				mWindowMode = iWindowMode;
 				mbExistingWindow = false;
-				String jsonConfigure = "";
-
-				Init(iMainAppForm, iControllerMgr, jsonConfigure, "");
+				Init(iMainAppForm, iControllerMgr, "", "");
 			}
 			catch (Exception e)
 			{
@@ -290,7 +282,7 @@ namespace OneTierClientApp
 		private FormWindowState mLastWindowState;
 		private Boolean mbRecover;
 		private LoadingDataWindow mLoadingDataWindow = null;
-		private Thread mLadingDataThread = null;
+		private Thread mLoadingDataThread = null;
 		private string mGuid;
 		private string mServerVersion = null;
 		private ChromiumWebBrowser webBrowser;
@@ -488,7 +480,7 @@ namespace OneTierClientApp
 							break;
 						}
 				}
-				return (IDesktopMenu)desktopMenuItem;
+				return desktopMenuItem;
 			}
 			catch (Exception e)
 			{
@@ -632,7 +624,7 @@ namespace OneTierClientApp
 				// A failed insert still returns true, because the failure has been reported to the
 				// controller and the page. A dataset failure runs the custom callback once, and
 				// that callback is cleared on every exit past this point.
-				if (!Convert.ToBoolean(wsResponse.IsSuccess))
+				if (!wsResponse.IsSuccess)
 				{
 					controller.returnResponse("insertObjects", wsResponse.Message, wsResponse.IsSuccess, "response", "insertObjects");
 					if (containDataset)
@@ -810,7 +802,7 @@ namespace OneTierClientApp
                     if (mLiveDocJson != null && mLiveDocJson.TryGetValue("stid", out value))
                     {
                         lastMsecSinceSave = Convert.ToInt32(value);
-                        return lastMsecSinceSave > 0 ? true : false;
+                        return lastMsecSinceSave > 0;
                     }
                     return false;
                 }
@@ -880,7 +872,7 @@ namespace OneTierClientApp
 		{
 			BackgroundWorker backgroundWorker = new BackgroundWorker();
 			backgroundWorker.DoWork += new DoWorkEventHandler(dossierSaveBackgroundWorker_DoWork);
-			backgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(dossierSaveBackgroundWorker_RunWorkserCompleted);
+			backgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(dossierSaveBackgroundWorker_RunWorkerCompleted);
 
 			String[] arguments = new String[5] { "true", callback, errorCallback, param, ibClose };
 
@@ -894,7 +886,7 @@ namespace OneTierClientApp
 		{
 			BackgroundWorker backgroundWorker = new BackgroundWorker();
 			backgroundWorker.DoWork += new DoWorkEventHandler(dossierSaveBackgroundWorker_DoWork);
-			backgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(dossierSaveBackgroundWorker_RunWorkserCompleted);
+			backgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(dossierSaveBackgroundWorker_RunWorkerCompleted);
 
 			String[] arguments = new String[5] { "false", callback, errorCallback, param, ibClose };
 

@@ -311,7 +311,7 @@ namespace OneTierClientApp
 			}
 		}
 
-		void CSVBackgroundWorker_RunWorkserCompleted(object sender, RunWorkerCompletedEventArgs e)
+		void CSVBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
 			using (DashBoardScopeGuard guard = new DashBoardScopeGuard(mDashboardWindow.mMethodDelegate))
 			{
@@ -365,7 +365,7 @@ namespace OneTierClientApp
 			string strContent = "";
 			BackgroundWorker pdfBackgroundWorker = new BackgroundWorker();
 			pdfBackgroundWorker.DoWork += new DoWorkEventHandler(CSVBackgroundWorker_DoWork);
-			pdfBackgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(CSVBackgroundWorker_RunWorkserCompleted);
+			pdfBackgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(CSVBackgroundWorker_RunWorkerCompleted);
 
 			string[] parameter = { nodeKey, restOptions, strContent, saveFileName };
 			pdfBackgroundWorker.RunWorkerAsync(parameter);
@@ -655,7 +655,7 @@ namespace OneTierClientApp
 							string strContent = "";
 							BackgroundWorker pdfBackgroundWorker = new BackgroundWorker();
 							pdfBackgroundWorker.DoWork += new DoWorkEventHandler(PdfBackgroundWorker_DoWork);
-							pdfBackgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(PdfBackgroundWorker_RunWorkserCompleted);
+							pdfBackgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(PdfBackgroundWorker_RunWorkerCompleted);
 							string[] parameter = { nodeKey, sOption, strContent, dlg.FileName };
 							pdfBackgroundWorker.RunWorkerAsync(parameter);
 
@@ -1381,7 +1381,7 @@ namespace OneTierClientApp
 			liveBackgroundWorker.RunWorkerAsync();
 		}
 
-		void PdfBackgroundWorker_RunWorkserCompleted(object sender, RunWorkerCompletedEventArgs e)
+		void PdfBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
 			using (DashBoardScopeGuard guard = new DashBoardScopeGuard(mDashboardWindow.mMethodDelegate))
 			{
@@ -1700,7 +1700,7 @@ namespace OneTierClientApp
 
 		public bool isDesktop()
 		{
-			return (EnumControllerManagerMode.Enum_CONTROLLER_MODE_WS_DESKTOP == ControllerManagerProxy.GetControllerManagerMode()) ? true : false;
+			return EnumControllerManagerMode.Enum_CONTROLLER_MODE_WS_DESKTOP == ControllerManagerProxy.GetControllerManagerMode();
 		}
 
 		public string getAEVersionProps()

@@ -71,7 +71,7 @@ namespace OneTierClientApp
                     bool ctrl =  ((int)modifiers & (int)OneTierKeyModifier.CTRL) != 0;
                     bool alt =  ((int)modifiers & (int)OneTierKeyModifier.ALT) != 0;
                     // keyup is true only when none of Shift, Ctrl or Alt is held.
-                    bool keyup = (!shift && !ctrl && !alt) ? true : false;
+                    bool keyup = !shift && !ctrl && !alt;
                     bool prsOn = lHost.mPresentationModeOn;
                     // Shift+F5 enters presentation mode and Escape leaves it, both through the
                     // same delegate. mPresentationModeOn decides which one applies.

@@ -434,28 +434,28 @@ namespace OneTierClientApp
             #region stylepopupMenu
             //apply theme items
             controller.getLocaledString(1073782382u, localedString, localedString.Capacity);
-            OneTierMenuItem CHSMenuItem = new OneTierMenuItem();
-            CHSMenuItem.Text = localedString.ToString();
+            OneTierMenuItem defaultThemeMenuItem = new OneTierMenuItem();
+            defaultThemeMenuItem.Text = localedString.ToString();
             // The Name carries a fixed identifier for each theme. It is most likely read by
             // themeItem_Click, which all three theme items share, so do not change it as if it
             // were a label.
-            CHSMenuItem.Name = "0C2437E3440A676379C06C8C7C6E2AA6";
-            CHSMenuItem.Click += new EventHandler(themeItem_Click);
-            styleItem.MenuItems.Add(CHSMenuItem);
+            defaultThemeMenuItem.Name = DossierTheme.defaultThemeID;
+            defaultThemeMenuItem.Click += new EventHandler(themeItem_Click);
+            styleItem.MenuItems.Add(defaultThemeMenuItem);
 
             controller.getLocaledString(1073782383u, localedString, localedString.Capacity);
-            OneTierMenuItem MgMenuItem = new OneTierMenuItem();
-            MgMenuItem.Text = localedString.ToString();
-            MgMenuItem.Name = "21E8ECEA4EACEA161B5828BD79A4B1E2";
-            MgMenuItem.Click += new EventHandler(themeItem_Click);
-            styleItem.MenuItems.Add(MgMenuItem);
+            OneTierMenuItem classicThemeMenuItem = new OneTierMenuItem();
+            classicThemeMenuItem.Text = localedString.ToString();
+            classicThemeMenuItem.Name = DossierTheme.classicThemeID;
+            classicThemeMenuItem.Click += new EventHandler(themeItem_Click);
+            styleItem.MenuItems.Add(classicThemeMenuItem);
 
             controller.getLocaledString(1073782384u, localedString, localedString.Capacity);
-            OneTierMenuItem OgMenuItem = new OneTierMenuItem();
-            OgMenuItem.Text = localedString.ToString();
-            OgMenuItem.Name = "F1FED8AC42B57AC1B0E9518FED0F89D6";
-            OgMenuItem.Click += new EventHandler(themeItem_Click);
-            styleItem.MenuItems.Add(OgMenuItem);
+            OneTierMenuItem darkThemeMenuItem = new OneTierMenuItem();
+            darkThemeMenuItem.Text = localedString.ToString();
+            darkThemeMenuItem.Name = DossierTheme.darkThemeID;
+            darkThemeMenuItem.Click += new EventHandler(themeItem_Click);
+            styleItem.MenuItems.Add(darkThemeMenuItem);
 
             //reset dynnamic item index for color palette group
             styleItem.SetDynamiceItemsStringIndex(styleItem.MenuItems.Count);
@@ -465,10 +465,10 @@ namespace OneTierClientApp
             styleItem.SetThemeEventHandler(new EventHandler(themeItem_Click));
 
             controller.getLocaledString(1073782393u, localedString, localedString.Capacity);
-            OneTierMenuItem customColorpMenuItem = new OneTierMenuItem();
-            customColorpMenuItem.Text = localedString.ToString();
-            customColorpMenuItem.Click += new EventHandler(customColorPalettePropertiesItem_Click);
-            styleItem.MenuItems.Add(customColorpMenuItem);
+            OneTierMenuItem customColorPaletteMenuItem = new OneTierMenuItem();
+            customColorPaletteMenuItem.Text = localedString.ToString();
+            customColorPaletteMenuItem.Click += new EventHandler(customColorPalettePropertiesItem_Click);
+            styleItem.MenuItems.Add(customColorPaletteMenuItem);
 
             OneTierMenuItem separatorItem5 = new OneTierMenuItem();
             separatorItem5.Text = "-";
@@ -591,10 +591,10 @@ namespace OneTierClientApp
             mMenuMap.Add(DesktopMenus.VisualizationGallery, mGalleryPanelMenuItem);
             mMenuMap.Add(DesktopMenus.LayersPanel, mLayersPanelMenuItem);
             mMenuMap.Add(DesktopMenus.SwitchPresentationMode, presentationModeMenuItem);
-            mMenuMap.Add(DesktopMenus.LightTheme, MgMenuItem);
-            mMenuMap.Add(DesktopMenus.DarkTheme, OgMenuItem);
-            mMenuMap.Add(DesktopMenus.DefaultTheme, CHSMenuItem);
-            mMenuMap.Add(DesktopMenus.CustomColorPalette, customColorpMenuItem);
+            mMenuMap.Add(DesktopMenus.LightTheme, classicThemeMenuItem);
+            mMenuMap.Add(DesktopMenus.DarkTheme, darkThemeMenuItem);
+            mMenuMap.Add(DesktopMenus.DefaultTheme, defaultThemeMenuItem);
+            mMenuMap.Add(DesktopMenus.CustomColorPalette, customColorPaletteMenuItem);
             mMenuMap.Add(DesktopMenus.FormatObject, menuItemFormatObject);
             mMenuMap.Add(DesktopMenus.DashboardFormatting, dashboardFormattingMenuItem);
 

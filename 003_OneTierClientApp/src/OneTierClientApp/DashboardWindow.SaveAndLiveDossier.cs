@@ -134,18 +134,18 @@ namespace OneTierClientApp
             // null check returns early.
             if (!IncrementBusyCount()) { return; }
 
-            WorkstationResponse Get = default(WorkstationResponse);
+            WorkstationResponse response = default(WorkstationResponse);
             try
             {
-                Get = mWSDossierApi.GetColorPaletteList().Result;
+                response = mWSDossierApi.GetColorPaletteList().Result;
             }
             catch (Exception /*ex*/)
             {
             }
-            // If the call threw, Get stays default; this is only safe to read when
+            // If the call threw, response stays default; this is only safe to read when
             // WorkstationResponse is a value type, and then it yields a false flag with a null
             // message.
-            e.Result = new object[] { Get.IsSuccess, Get.Message };
+            e.Result = new object[] { response.IsSuccess, response.Message };
         }
 
 
@@ -178,29 +178,27 @@ namespace OneTierClientApp
         /// </summary>
         public List<Dictionary<string, object>> tryParsePalleteInfo(string iPalleteInfo, string iThemeID)
         {
-            JToken pallettes = null;
+            JToken paletteTokens = null;
             JToken themes = null;
             JObject result = JObject.Parse(iPalleteInfo);
-            pallettes = null;
-            themes = null;
-            List<Dictionary<string, object>> object_temp = new List<Dictionary<string, object>>();
-            List<Dictionary<string, object>> pallette_obj = new List<Dictionary<string, object>>();
-            if (!result.TryGetValue("palettes", out pallettes) || !result.TryGetValue("themes", out themes))
+            List<Dictionary<string, object>> themePalettes = new List<Dictionary<string, object>>();
+            List<Dictionary<string, object>> palettes = new List<Dictionary<string, object>>();
+            if (!result.TryGetValue("palettes", out paletteTokens) || !result.TryGetValue("themes", out themes))
             {
                 return null;
             }
             // The list of custom themes is replaced, not appended to, so repeated calls do not
             // produce duplicate entries.
             mCustomThemeLists = new List<Dictionary<string, object>>();
-            object slt_id = null;
+            object value = null;
             foreach (JToken theme in themes.Children())
             {
                 Dictionary<string, object> item_list = theme.ToObject<Dictionary<string, object>>();
-                slt_id = null;
+                value = null;
                 // Themes with no id, or a null id, are left out of the custom list altogether.
-                if (item_list.TryGetValue("id", out slt_id) && slt_id!=null)
+                if (item_list.TryGetValue("id", out value) && value!=null)
                 {
-                    string id=slt_id.ToString();                        
+                    string id=value.ToString();                        
                   if(!DossierTheme.isBuildInTheme(id))
                     {
                         // Only the non-built-in theme whose id equals iThemeID is marked checked;
@@ -210,23 +208,23 @@ namespace OneTierClientApp
                     }
                 }
             }
-            foreach (JToken palette in pallettes.Children())
+            foreach (JToken palette in paletteTokens.Children())
             {
                 Dictionary<string, object> item_list=palette.ToObject<Dictionary<string, object>>();
-                pallette_obj.Add(item_list);
+                palettes.Add(item_list);
             }
             foreach (JToken theme in themes.Children())
             {
                 Dictionary<string, object> theme_obj = theme.ToObject<Dictionary<string, object>>();
-                slt_id = null;
+                value = null;
                 // A theme with a null id is passed over, as in the first loop.
-                if (theme_obj.TryGetValue("id", out slt_id) && slt_id != null && iThemeID == slt_id.ToString())
+                if (theme_obj.TryGetValue("id", out value) && value != null && iThemeID == value.ToString())
                 {
                     if (theme["sup"] != null)
                     {
-                        foreach (JToken plt_obj in theme["sup"].Children())
+                        foreach (JToken paletteToken in theme["sup"].Children())
                         {
-                            object_temp.Add(plt_obj.ToObject<Dictionary<string, object>>());
+                            themePalettes.Add(paletteToken.ToObject<Dictionary<string, object>>());
                         }
                     }
                     else
@@ -236,34 +234,34 @@ namespace OneTierClientApp
                 }
             }
 
-            if (object_temp != null && pallette_obj != null)
+            if (themePalettes != null && palettes != null)
             {
-                foreach (Dictionary<string, object> obj_pallette in object_temp)
+                foreach (Dictionary<string, object> themePalette in themePalettes)
                 {
-                    foreach (Dictionary<string, object> item_pallette in pallette_obj)
+                    foreach (Dictionary<string, object> palette in palettes)
                     {
                         // Each palette from the theme takes display fields from the first palette
                         // whose id matches its paletteObjectID. A palette with no match keeps only
                         // its original fields.
-                        if (obj_pallette["paletteObjectID"].ToString() == item_pallette["id"].ToString())
+                        if (themePalette["paletteObjectID"].ToString() == palette["id"].ToString())
                         {
-                            obj_pallette["name"] = item_pallette["name"];
-                            obj_pallette["colors"] = item_pallette["colors"].ToString();
-                            obj_pallette["paletteType"] = item_pallette["paletteType"];
-                            slt_id = null;
+                            themePalette["name"] = palette["name"];
+                            themePalette["colors"] = palette["colors"].ToString();
+                            themePalette["paletteType"] = palette["paletteType"];
+                            value = null;
                             // The palette is marked checked when the document's "plt" text
                             // contains its id as a substring. mLiveDocJson must not be null at
                             // this point.
-                            if (mLiveDocJson.TryGetValue("plt", out slt_id) && slt_id.ToString().Contains(obj_pallette["paletteObjectID"].ToString()))
+                            if (mLiveDocJson.TryGetValue("plt", out value) && value.ToString().Contains(themePalette["paletteObjectID"].ToString()))
                             {
-                                obj_pallette["checked"] = true;
+                                themePalette["checked"] = true;
                             }
                             break;
                         }
                     }
                 }
             }
-            return object_temp;
+            return themePalettes;
         
         }
 
@@ -284,7 +282,6 @@ namespace OneTierClientApp
                     object datasets =null;
                     bool bDatasetHasRecursiveAttribute = false;
                     bool bDrillDown = false;                    
-                    datasets = null;
 
                     JObject objDatasetsInfo =null;
                     if (dictLiveDoc.TryGetValue("datasets", out datasets))
@@ -297,17 +294,17 @@ namespace OneTierClientApp
                             // inspected. A missing path yields null, which matches neither value
                             // tested below.
                             string path = key + ".tables[0].xdaType";
-                            string xdaType = (string)((JToken)objDatasetsInfo).SelectToken(path);
+                            string xdaType = (string)objDatasetsInfo.SelectToken(path);
                             if (xdaType == "2")
                             {
                                 bDrillDown = true;
                             }
 
                             string typePath = key + ".att[0].t";
-                            string attType = (string)((JToken)objDatasetsInfo).SelectToken(typePath);
+                            string attType = (string)objDatasetsInfo.SelectToken(typePath);
 
                             string subTypePath = key + ".att[0].st";
-                            string attSubType = (string)((JToken)objDatasetsInfo).SelectToken(subTypePath);
+                            string attSubType = (string)objDatasetsInfo.SelectToken(subTypePath);
                             
                             if (attType == "12")
                             {
@@ -376,8 +373,7 @@ namespace OneTierClientApp
                     }
                     catch (Exception ex)
                     {
-                        String strMessage = ex.Message;
-                        ControllerProxy.WriteToLog(MethodInfo.GetCurrentMethod().ToString(), strMessage);
+                        ControllerProxy.WriteToLog(MethodInfo.GetCurrentMethod().ToString(), ex.Message);
                         return false;
 
                     }
@@ -722,7 +718,7 @@ namespace OneTierClientApp
         {
             // This default id is returned whenever the document has no theme, or its theme has
             // no "did".
-            string themeID = "0C2437E3440A676379C06C8C7C6E2AA6";
+            string themeID = DossierTheme.defaultThemeID;
             object themeJson=null;
             if (mLiveDocJson.TryGetValue("thm", out themeJson))
             {
@@ -793,18 +789,18 @@ namespace OneTierClientApp
                 return DialogResult.No;
      
             StringBuilder docName = new StringBuilder(2048);
-            controller.GetStringByType(3, docName, (int)docName.Capacity);//iThreeTypeDocumentName
+            controller.GetStringByType(3, docName, docName.Capacity);//iThreeTypeDocumentName
             StringBuilder documentChangedPromptTitle = new StringBuilder(255);
-            controller.getLocaledString(0x40009E7F, documentChangedPromptTitle, (int)documentChangedPromptTitle.Capacity);
+            controller.getLocaledString(0x40009E7F, documentChangedPromptTitle, documentChangedPromptTitle.Capacity);
             StringBuilder documentChangedPrompt = new StringBuilder(255);
-            controller.getLocaledString(0x40009E80, documentChangedPrompt, (int)documentChangedPrompt.Capacity);
-            StringBuilder buttonText = new StringBuilder(255);
-            controller.getLocaledString(0x40009E0C, buttonText, (int)buttonText.Capacity);
-            StringBuilder buttonText2 = new StringBuilder(255);
-            controller.getLocaledString(0x4000A090, buttonText2, (int)buttonText2.Capacity);
-            StringBuilder buttonText3 = new StringBuilder(255);
-            controller.getLocaledString(0x40009E45, buttonText3, (int)buttonText3.Capacity);
-            string[] buttonTexts = { buttonText.ToString(), buttonText2.ToString(), buttonText3.ToString() };
+            controller.getLocaledString(0x40009E80, documentChangedPrompt, documentChangedPrompt.Capacity);
+            StringBuilder yesButtonText = new StringBuilder(255);
+            controller.getLocaledString(0x40009E0C, yesButtonText, yesButtonText.Capacity);
+            StringBuilder noButtonText = new StringBuilder(255);
+            controller.getLocaledString(0x4000A090, noButtonText, noButtonText.Capacity);
+            StringBuilder cancelButtonText = new StringBuilder(255);
+            controller.getLocaledString(0x40009E45, cancelButtonText, cancelButtonText.Capacity);
+            string[] buttonTexts = { yesButtonText.ToString(), noButtonText.ToString(), cancelButtonText.ToString() };
             string msgTitle = documentChangedPromptTitle.ToString();
             // "%1" in the localized prompt is replaced by the document name.
             string docChangedPrompt = documentChangedPrompt.ToString().Replace("%1", docName.ToString());
@@ -828,45 +824,45 @@ namespace OneTierClientApp
             {
                 //is new document?
                 StringBuilder strDocPath = new StringBuilder(4096);
-                controller.GetStringByType(4, strDocPath, (int)strDocPath.Capacity);//iFourTypeDocumentPath
+                controller.GetStringByType(4, strDocPath, strDocPath.Capacity);//iFourTypeDocumentPath
                 // An empty path means the document was never saved, so a save dialog runs first.
                 // Cancelling it cancels the whole prompt, as nothing was saved.
                 if (string.IsNullOrEmpty(strDocPath.ToString()))
                 {
                     strDocPath.Clear();
-                    controller.GetStringByType(3, strDocPath, (int)strDocPath.Capacity);//iThreeTypeDocumentName
+                    controller.GetStringByType(3, strDocPath, strDocPath.Capacity);//iThreeTypeDocumentName
                     string filename = strDocPath.ToString();
 
-                    SaveFileDialog saveFileDialog1 = new SaveFileDialog();
-                    saveFileDialog1.Filter = "CallaVia Files (*.evrelor)|*.evrelor";
+                    SaveFileDialog saveFileDialog = new SaveFileDialog();
+                    saveFileDialog.Filter = "CallaVia Files (*.evrelor)|*.evrelor";
                     // With only one filter, an index of 2 is out of range for the dialog's list of
                     // filters.
-                    saveFileDialog1.FilterIndex = 2; //.evrelor
-                    saveFileDialog1.RestoreDirectory = true;
+                    saveFileDialog.FilterIndex = 2; //.evrelor
+                    saveFileDialog.RestoreDirectory = true;
 
-                    saveFileDialog1.FileName = filename + ".evrelor";
+                    saveFileDialog.FileName = filename + ".evrelor";
 
                     strDocPath.Clear();
-                    controller.getLocaledString(0x40009E32, strDocPath, (int)strDocPath.Capacity);//saveAsDialogTitle "Save As"
+                    controller.getLocaledString(0x40009E32, strDocPath, strDocPath.Capacity);//saveAsDialogTitle "Save As"
 
-                    saveFileDialog1.Title = strDocPath.ToString();
+                    saveFileDialog.Title = strDocPath.ToString();
 
-                    controller.GetEVRELORPath(strDocPath, (int)strDocPath.Capacity);
+                    controller.GetEVRELORPath(strDocPath, strDocPath.Capacity);
                     //save file directory as .evrelor default folder
                     string strFolderPath = strDocPath.ToString();
                     if (!string.IsNullOrEmpty(strFolderPath))
                     {
-                        saveFileDialog1.InitialDirectory = strFolderPath;
+                        saveFileDialog.InitialDirectory = strFolderPath;
                     }
 
-                    if (saveFileDialog1.ShowDialog() == DialogResult.OK)
+                    if (saveFileDialog.ShowDialog() == DialogResult.OK)
                     {
-                        if (!String.IsNullOrEmpty(saveFileDialog1.FileName))
+                        if (!String.IsNullOrEmpty(saveFileDialog.FileName))
                         {
-                            controller.SetEVRELORPath(Path.GetDirectoryName(saveFileDialog1.FileName));
+                            controller.SetEVRELORPath(Path.GetDirectoryName(saveFileDialog.FileName));
                             // The chosen path is parked on the controller so that save() picks it
                             // up instead of looking up the document path.
-                            controller.SetWaitingForSaveFilePath(saveFileDialog1.FileName);
+                            controller.SetWaitingForSaveFilePath(saveFileDialog.FileName);
                             disableMenu();
                             // The waiting-for-saving flag is set before save() and is cleared by
                             // save() only when a path was available.
@@ -899,8 +895,7 @@ namespace OneTierClientApp
             }
             else
             {
-                Point ppt = new Point(left, top);
-                this.Location = ppt;
+                this.Location = new Point(left, top);
             }
         }
         public void setWindowContentSize(int width, int height)
@@ -912,8 +907,7 @@ namespace OneTierClientApp
             }
             else
             {
-                Size sz = new Size(width, height);
-                this.Size = sz;
+                this.Size = new Size(width, height);
             }
         }
         public void save()
@@ -928,7 +922,7 @@ namespace OneTierClientApp
             else
             {
                 StringBuilder strDocPath = new StringBuilder(2048);
-                controller.GetStringByType(4, strDocPath, (int)strDocPath.Capacity);//iFourTypeDocumentPath
+                controller.GetStringByType(4, strDocPath, strDocPath.Capacity);//iFourTypeDocumentPath
                 docPath = strDocPath.ToString();
             }
             if (string.IsNullOrEmpty(docPath))
@@ -947,36 +941,36 @@ namespace OneTierClientApp
         {
             //new document
             StringBuilder docName = new StringBuilder(4096);
-            controller.GetStringByType(3, docName, (int)docName.Capacity);//iThreeTypeDocumentName
+            controller.GetStringByType(3, docName, docName.Capacity);//iThreeTypeDocumentName
             string filename = docName.ToString();
             //save document to local .evrelor format
-            SaveFileDialog saveFileDialog1 = new SaveFileDialog();
+            SaveFileDialog saveFileDialog = new SaveFileDialog();
 
-            saveFileDialog1.Filter = "CallaVia Files (*.evrelor)|*.evrelor";
-            saveFileDialog1.FilterIndex = 2; //.evrelor
-            saveFileDialog1.RestoreDirectory = true;
+            saveFileDialog.Filter = "CallaVia Files (*.evrelor)|*.evrelor";
+            saveFileDialog.FilterIndex = 2; //.evrelor
+            saveFileDialog.RestoreDirectory = true;
 
-            saveFileDialog1.FileName = filename + ".evrelor";
+            saveFileDialog.FileName = filename + ".evrelor";
 
             docName.Clear();
-            controller.getLocaledString(0x40009E32, docName, (int)docName.Capacity);//saveAsDialogTitle "Save As"
+            controller.getLocaledString(0x40009E32, docName, docName.Capacity);//saveAsDialogTitle "Save As"
 
-            saveFileDialog1.Title = docName.ToString();
+            saveFileDialog.Title = docName.ToString();
 
-            controller.GetEVRELORPath(docName, (int)docName.Capacity);
+            controller.GetEVRELORPath(docName, docName.Capacity);
             //save file directory as .evrelor default folder
             string strFolderPath = docName.ToString();
             if (!string.IsNullOrEmpty(strFolderPath))
             {
-                saveFileDialog1.InitialDirectory = strFolderPath;
+                saveFileDialog.InitialDirectory = strFolderPath;
             }
 
-            if (saveFileDialog1.ShowDialog() == DialogResult.OK)
+            if (saveFileDialog.ShowDialog() == DialogResult.OK)
             {
-                if (!String.IsNullOrEmpty(saveFileDialog1.FileName))
+                if (!String.IsNullOrEmpty(saveFileDialog.FileName))
                 {
-                    controller.SetEVRELORPath(Path.GetDirectoryName(saveFileDialog1.FileName));
-                    hSave(saveFileDialog1.FileName);
+                    controller.SetEVRELORPath(Path.GetDirectoryName(saveFileDialog.FileName));
+                    hSave(saveFileDialog.FileName);
                 }
             }
         }

@@ -134,8 +134,7 @@ namespace OneTierClientApp
             }
 
             // A sample is always shown with a client area of 1366 by 768.
-            System.Drawing.Size newSize = new System.Drawing.Size(1366, 768);
-            this.ClientSize = newSize;
+            this.ClientSize = new System.Drawing.Size(1366, 768);
 
             if (!this.Visible)
             {
@@ -223,11 +222,11 @@ namespace OneTierClientApp
         public void readEvrelorPresentation()
         {
             // The presentation flag is read from the controller.
-            byte isPmodeOn = (byte)(controller.getPmod() ? 1 : 0);
+            bool isPmodeOn = controller.getPmod();
 
-            mPresentationModeOn = (isPmodeOn != 0);
+            mPresentationModeOn = isPmodeOn;
 
-            if (isPmodeOn != 0)
+            if (isPmodeOn)
             {
                 // The flag is forced off first so the following toggle takes the entering branch,
                 // keeps the menu text consistent and asks the workstation for presentation mode.
@@ -250,12 +249,12 @@ namespace OneTierClientApp
             mPDFExportTask.mPanelKey = "";
             mPDFExportTask.mPanelCount = 0;
 
-            StringBuilder str1 = new StringBuilder(255);
-            controller.getCurrentLayoutKey(str1);
-            mPDFExportTask.mOriginalLayoutKey = str1;
-            StringBuilder str2 = new StringBuilder(255);
-            controller.getCurrentVizPanelKey(str2);
-            mPDFExportTask.mOriginalPanelKey = str2;
+            StringBuilder originalLayoutKey = new StringBuilder(255);
+            controller.getCurrentLayoutKey(originalLayoutKey);
+            mPDFExportTask.mOriginalLayoutKey = originalLayoutKey;
+            StringBuilder originalPanelKey = new StringBuilder(255);
+            controller.getCurrentVizPanelKey(originalPanelKey);
+            mPDFExportTask.mOriginalPanelKey = originalPanelKey;
             
 
             // Each export gets its own subfolder named by task id, so page files from an earlier
@@ -304,7 +303,7 @@ namespace OneTierClientApp
                         }
                         task.mLayoutCount = layouts.Length;
 
-                        task.mLayoutKey = layouts[task.mLayoutIndex].ToString();
+                        task.mLayoutKey = layouts[task.mLayoutIndex];
                         controller.goToLayout(task.mLayoutKey);
 
                         string[] panels;
@@ -327,7 +326,7 @@ namespace OneTierClientApp
                         }
 
                         task.mPanelIndex = 0;
-                        task.mPanelKey = panels[0].ToString();
+                        task.mPanelKey = panels[0];
                         task.mPanelCount = panels.Length;
                         controller.goToVizPanel(task.mPanelKey);
                     }
@@ -346,7 +345,7 @@ namespace OneTierClientApp
                             if (panelIndex + 1 < numOfPanel)
                             {
                                 task.mPanelIndex = panelIndex + 1;
-                                mPDFExportTask.mPanelKey = panels[mPDFExportTask.mPanelIndex].ToString();
+                                mPDFExportTask.mPanelKey = panels[mPDFExportTask.mPanelIndex];
                                 controller.goToVizPanel(mPDFExportTask.mPanelKey);
                             }
                             else
@@ -363,9 +362,9 @@ namespace OneTierClientApp
 
                 // Any nonzero filter summary option makes the document JSON hold only the filter
                 // summary.
-                byte onlyFilterSummary = (byte)(this.mPDFExportOptions.mFilterSummary > 0 ? 1 : 0);
+                bool onlyFilterSummary = this.mPDFExportOptions.mFilterSummary > 0;
                 // One extra character is reserved beyond the reported JSON length.
-                StringBuilder docJSON = new StringBuilder(controller.getDocJsonLength(false, nodeKey, onlyFilterSummary != 0) + 1);
+                StringBuilder docJSON = new StringBuilder(controller.getDocJsonLength(false, nodeKey, onlyFilterSummary) + 1);
                 controller.generateDocumentJSON(docJSON);
 
                 PDFExportTask exportTask = mPDFExportTask;
@@ -378,8 +377,8 @@ namespace OneTierClientApp
                     filterMode = (int)EnumFilterSummaryMode.EnumFilterSummaryModeNormal;
                 // The option is ANDed with the mode, so a mode bit is passed to the page only when
                 // the user enabled that bit.
-                int actualFileterMode = mPDFExportOptions.mFilterSummary & filterMode;
-                this.webBrowserPDF.ExecuteScriptAsync("window.ExportConfig.filterSummaryMode = " + actualFileterMode);
+                int actualFilterMode = mPDFExportOptions.mFilterSummary & filterMode;
+                this.webBrowserPDF.ExecuteScriptAsync("window.ExportConfig.filterSummaryMode = " + actualFilterMode);
                 String jobSentToJS = "evrelorApp.start(" + docJSON + ")";
                 this.webBrowserPDF.ExecuteScriptAsync(jobSentToJS);
 
@@ -621,11 +620,11 @@ namespace OneTierClientApp
             SaveFileDialog dialog = new SaveFileDialog();
             StringBuilder str = new StringBuilder(4096);
             this.controller.GetStringByType(3, str, str.Capacity);
-            String dName = str.ToString();
+            String documentName = str.ToString();
             dialog.Filter = "PDF files (*.pdf)|*.pdf";
             dialog.FilterIndex = 0x2;
             dialog.RestoreDirectory = true;
-            dialog.FileName = dName + ".pdf";
+            dialog.FileName = documentName + ".pdf";
             str.Clear();
             this.controller.GetPDFPath(str, str.Capacity);
             string history_path = str.ToString();
@@ -647,12 +646,12 @@ namespace OneTierClientApp
         }
         public String getPDFPageContentSize()
         {
-            string pdfFrameSzie = "{\"width\":";
-            pdfFrameSzie += Convert.ToString(this.webBrowserPDF.Width);
-            pdfFrameSzie += ", \"height\":";
-            pdfFrameSzie += Convert.ToString(this.webBrowserPDF.Height);
-            pdfFrameSzie += "}";
-            return pdfFrameSzie;
+            string pdfFrameSize = "{\"width\":";
+            pdfFrameSize += Convert.ToString(this.webBrowserPDF.Width);
+            pdfFrameSize += ", \"height\":";
+            pdfFrameSize += Convert.ToString(this.webBrowserPDF.Height);
+            pdfFrameSize += "}";
+            return pdfFrameSize;
         }
 
         // Read the delay time from the tools config, the default delay time is 0.
@@ -693,15 +692,12 @@ namespace OneTierClientApp
         public void flipPDFPageOrientation(string orientation)
         {
             // Any value other than "Portrait" is taken as landscape.
-            bool isLandscape = orientation.Equals("Portrait")
-                ? false
-                : true;
+            bool isLandscape = !orientation.Equals("Portrait");
 
-            int isCurrentLandscapeBf, isCurrentLandscape;
+            int isCurrentLandscape;
             // A square browser counts as landscape, because only width < height means portrait.
-            isCurrentLandscapeBf = this.webBrowserPDF.Width < this.webBrowserPDF.Height
+            isCurrentLandscape = this.webBrowserPDF.Width < this.webBrowserPDF.Height
                ? 0 : 1;
-            isCurrentLandscape = isCurrentLandscapeBf;
             // The page size and browser window change only when the requested orientation differs
             // from the current one.
             if ((isLandscape ? 1 : 0) != isCurrentLandscape)
@@ -741,24 +737,24 @@ namespace OneTierClientApp
                 verticalMargin = 0.3;
             }
             
-            double horizionalMargin;
+            double horizontalMargin;
             if (widthInch <= 10)
             {
-                horizionalMargin = 0.3;
+                horizontalMargin = 0.3;
             }
             else if (widthInch <= 13)
             {
-                horizionalMargin = 0.4;
+                horizontalMargin = 0.4;
             }
             else
             {
-                horizionalMargin = 0.5;
+                horizontalMargin = 0.5;
             }
 
             mPDFExportMargins.top = verticalMargin;
             mPDFExportMargins.bottom = verticalMargin;
-            mPDFExportMargins.left = horizionalMargin;
-            mPDFExportMargins.right = horizionalMargin;
+            mPDFExportMargins.left = horizontalMargin;
+            mPDFExportMargins.right = horizontalMargin;
         }
 
         public virtual void ShowBusy(bool isBusy)
@@ -776,8 +772,7 @@ namespace OneTierClientApp
             }
             catch (Exception ex)
             {
-                String e2 = ex.Message;
-                ControllerProxy.WriteToLog(MethodBase.GetCurrentMethod().ToString(), e2);
+                ControllerProxy.WriteToLog(MethodBase.GetCurrentMethod().ToString(), ex.Message);
             }
         }
         public void showJSLoadProcessDialog()
@@ -808,17 +803,8 @@ namespace OneTierClientApp
         //Return true if the webBrowser and webBrowserPDF Initialized, else return false;
         public bool IsBrowserInitialized()
         {
-            byte isInitialized;
-            if ((this.webBrowser.IsBrowserInitialized && this.webBrowserPDF.IsBrowserInitialized) == false)
-            {
-                isInitialized = 0;
-            }
-            else
-            {
-                isInitialized = 1;
-            }
             // True only when both the main browser and the PDF browser are initialized.
-            return isInitialized != 0;
+            return this.webBrowser.IsBrowserInitialized && this.webBrowserPDF.IsBrowserInitialized;
         }
 
         public void PDFExport_SubSystemTest()
@@ -839,11 +825,9 @@ namespace OneTierClientApp
                     //Load From EVRELOR file
                     String location = "evrelorApp.start";
                     // Backslashes are doubled so the path stays valid inside the JSON string.
-                    String requst = "{\"taskId\":\"loadFromEVRELOR\"," + "\"fp\":\"" + filename.Replace("\\", "\\\\") + "\"}";
+                    String request = "{\"taskId\":\"loadFromEVRELOR\"," + "\"fp\":\"" + filename.Replace("\\", "\\\\") + "\"}";
                     String process = "load";
-                    String statusCheck = process;
-                    String type_name = statusCheck;
-                    controller.hProcessRequest(type_name, statusCheck, requst, location, false);
+                    controller.hProcessRequest(process, process, request, location, false);
                 }
                 catch(Exception e)
                 {
@@ -897,8 +881,8 @@ namespace OneTierClientApp
         public void EnsureControllerAndShow()
         {
             // The wait runs on a separate thread so the UI thread is not blocked.
-            Thread ChromeResizeTimerThread = new Thread(new ThreadStart(ThreadEnsureControllerAndShow));
-            ChromeResizeTimerThread.Start();
+            Thread thread = new Thread(new ThreadStart(ThreadEnsureControllerAndShow));
+            thread.Start();
         }
 
         /// <summary>
@@ -907,8 +891,8 @@ namespace OneTierClientApp
         /// <param name="ibShowWindow">True: show dashboard window </param>
         public void EnsureControllerAndVisible(bool ibShowWindow)
         {
-            Thread ChromeResizeTimerThread = new Thread(new ParameterizedThreadStart(ThreadEnsureControllerAndVisible));
-            ChromeResizeTimerThread.Start(ibShowWindow);
+            Thread thread = new Thread(new ParameterizedThreadStart(ThreadEnsureControllerAndVisible));
+            thread.Start(ibShowWindow);
         }
 
         /// <summary>
@@ -916,8 +900,8 @@ namespace OneTierClientApp
         /// </summary>
         public void AsyncWaitAndShow()
         {
-            Thread ChromeResizeTimerThread = new Thread(new ThreadStart(ThreadAsyncWaitAndShow));
-            ChromeResizeTimerThread.Start();
+            Thread thread = new Thread(new ThreadStart(ThreadAsyncWaitAndShow));
+            thread.Start();
         }
 
     }

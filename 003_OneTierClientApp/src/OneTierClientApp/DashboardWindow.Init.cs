@@ -33,8 +33,7 @@ namespace OneTierClientApp
         protected void Init(MainAppForm iMainAppForm, ControllerManagerProxy iControllerMgr, string fileName, string iGUID, bool ibRecover = false)
         {
             InitializeComponent();
-            Guid guid = Guid.NewGuid();
-            mGuid = guid.ToString();
+            mGuid = Guid.NewGuid().ToString();
             // The server version starts out empty and the busy count starts at zero.
             mServerVersion = "";
 
@@ -197,10 +196,10 @@ namespace OneTierClientApp
             fileItem.MenuItems.Add(importCustomVizItem);
 
             controller.getLocaledString(1073784836u, localedString, localedString.Capacity);
-            OneTierMenuItem importVizMenuItem = new OneTierMenuItem();
-            importVizMenuItem.Text = localedString.ToString();
-            importVizMenuItem.Click += new EventHandler(openVisGallery_Click);
-            fileItem.MenuItems.Add(importVizMenuItem);
+            OneTierMenuItem openVisGalleryItem = new OneTierMenuItem();
+            openVisGalleryItem.Text = localedString.ToString();
+            openVisGalleryItem.Click += new EventHandler(openVisGallery_Click);
+            fileItem.MenuItems.Add(openVisGalleryItem);
 
             OneTierMenuItem separatorItem4 = new OneTierMenuItem();
             separatorItem4.Text = "-";
@@ -227,10 +226,10 @@ namespace OneTierClientApp
             // This uses the same resource id as Save As above, but it is a separate item with its
             // own click handler and its own menu-map entry.
             controller.getLocaledString(1073782322u, localedString, localedString.Capacity);
-            OneTierMenuItem savePromtOptionMenuItem = new OneTierMenuItem();
-            savePromtOptionMenuItem.Text = localedString.ToString();
-            savePromtOptionMenuItem.Click += new EventHandler(savePromptOptionMenuItem_Click);
-            fileItem.MenuItems.Add(savePromtOptionMenuItem);
+            OneTierMenuItem savePromptOptionMenuItem = new OneTierMenuItem();
+            savePromptOptionMenuItem.Text = localedString.ToString();
+            savePromptOptionMenuItem.Click += new EventHandler(savePromptOptionMenuItem_Click);
+            fileItem.MenuItems.Add(savePromptOptionMenuItem);
 
             OneTierMenuItem separatorItem2 = new OneTierMenuItem();
             separatorItem2.Text = "-";
@@ -286,12 +285,12 @@ namespace OneTierClientApp
             fileItem.MenuItems.Add(preferencesItem);
 
             controller.getLocaledString(1073782286u, localedString, localedString.Capacity);
-            OneTierMenuItem quittoItem = new OneTierMenuItem();
-            quittoItem.Text = localedString.ToString();
-            quittoItem.Shortcut = Shortcut.CtrlQ;
-            quittoItem.ShowShortcut = true;
-            quittoItem.Click += new EventHandler(exitMenuItem_Click);
-            fileItem.MenuItems.Add(quittoItem);
+            OneTierMenuItem exitItem = new OneTierMenuItem();
+            exitItem.Text = localedString.ToString();
+            exitItem.Shortcut = Shortcut.CtrlQ;
+            exitItem.ShowShortcut = true;
+            exitItem.Click += new EventHandler(exitMenuItem_Click);
+            fileItem.MenuItems.Add(exitItem);
 
             // An empty or null file name leaves mFileName at whatever value it already had.
             if (!string.IsNullOrEmpty(fileName))
@@ -354,59 +353,59 @@ namespace OneTierClientApp
 
             //dataset Panel
             controller.getLocaledString(1073782305u, localedString, localedString.Capacity);
-            OneTierMenuItem mDatasetPanelMenuItem = new OneTierMenuItem();
-            mDatasetPanelMenuItem.Text = localedString.ToString();
-            mDatasetPanelMenuItem.Click += new EventHandler(datasetPanelMenuItem_Click);
-            viewItem.MenuItems.Add(mDatasetPanelMenuItem);
+            OneTierMenuItem datasetPanelMenuItem = new OneTierMenuItem();
+            datasetPanelMenuItem.Text = localedString.ToString();
+            datasetPanelMenuItem.Click += new EventHandler(datasetPanelMenuItem_Click);
+            viewItem.MenuItems.Add(datasetPanelMenuItem);
 
             //Editor Panel
             controller.getLocaledString(1073782306u, localedString, localedString.Capacity);
-            OneTierMenuItem mEditorPanelMenuItem = new OneTierMenuItem();
-            mEditorPanelMenuItem.Text = localedString.ToString();
-            mEditorPanelMenuItem.Click += new EventHandler(editorPanelMenuItem_Click);
-            viewItem.MenuItems.Add(mEditorPanelMenuItem);
+            OneTierMenuItem editorPanelMenuItem = new OneTierMenuItem();
+            editorPanelMenuItem.Text = localedString.ToString();
+            editorPanelMenuItem.Click += new EventHandler(editorPanelMenuItem_Click);
+            viewItem.MenuItems.Add(editorPanelMenuItem);
 
             //Properties Panel
             controller.getLocaledString(1073782524u, localedString, localedString.Capacity);
-            OneTierMenuItem mPropertiesPanelMenuItem = new OneTierMenuItem();
-            mPropertiesPanelMenuItem.Text = localedString.ToString();
-            mPropertiesPanelMenuItem.Click += new EventHandler(propertiesPanelMenuItem_Click);
-            viewItem.MenuItems.Add(mPropertiesPanelMenuItem);
+            OneTierMenuItem propertiesPanelMenuItem = new OneTierMenuItem();
+            propertiesPanelMenuItem.Text = localedString.ToString();
+            propertiesPanelMenuItem.Click += new EventHandler(propertiesPanelMenuItem_Click);
+            viewItem.MenuItems.Add(propertiesPanelMenuItem);
 
             //Filter Panel
             controller.getLocaledString(1073782308u, localedString, localedString.Capacity);
-            OneTierMenuItem mFilterPanelMenuItem = new OneTierMenuItem();
-            mFilterPanelMenuItem.Text = localedString.ToString();
-            mFilterPanelMenuItem.Click += new EventHandler(filterPanelMenuItem_Click);
-            viewItem.MenuItems.Add(mFilterPanelMenuItem);
+            OneTierMenuItem filterPanelMenuItem = new OneTierMenuItem();
+            filterPanelMenuItem.Text = localedString.ToString();
+            filterPanelMenuItem.Click += new EventHandler(filterPanelMenuItem_Click);
+            viewItem.MenuItems.Add(filterPanelMenuItem);
 
             //Gallery Panel
             controller.getLocaledString(1073782309u, localedString, localedString.Capacity);
-            OneTierMenuItem mGalleryPanelMenuItem = new OneTierMenuItem();
-            mGalleryPanelMenuItem.Text = localedString.ToString();
-            mGalleryPanelMenuItem.Click += new EventHandler(vizGalleryPanelMenuItem_Click);
-            viewItem.MenuItems.Add(mGalleryPanelMenuItem);
+            OneTierMenuItem galleryPanelMenuItem = new OneTierMenuItem();
+            galleryPanelMenuItem.Text = localedString.ToString();
+            galleryPanelMenuItem.Click += new EventHandler(vizGalleryPanelMenuItem_Click);
+            viewItem.MenuItems.Add(galleryPanelMenuItem);
 
             //Layers Panel
             controller.getLocaledString(1073784866u, localedString, localedString.Capacity);
-            OneTierMenuItem mLayersPanelMenuItem = new OneTierMenuItem();
-            mLayersPanelMenuItem.Text = localedString.ToString();
-            mLayersPanelMenuItem.Click += new EventHandler(layersPanelMenuItem_Click);
-            viewItem.MenuItems.Add(mLayersPanelMenuItem);
+            OneTierMenuItem layersPanelMenuItem = new OneTierMenuItem();
+            layersPanelMenuItem.Text = localedString.ToString();
+            layersPanelMenuItem.Click += new EventHandler(layersPanelMenuItem_Click);
+            viewItem.MenuItems.Add(layersPanelMenuItem);
 
             //Page By Panel
             controller.getLocaledString(1073782310u, localedString, localedString.Capacity);
-            OneTierMenuItem mPageByPanelMenuItem = new OneTierMenuItem();
-            mPageByPanelMenuItem.Text = localedString.ToString();
-            mPageByPanelMenuItem.Click += new EventHandler(pagebyPanelMenuItem_Click);
-            viewItem.MenuItems.Add(mPageByPanelMenuItem);
+            OneTierMenuItem pageByPanelMenuItem = new OneTierMenuItem();
+            pageByPanelMenuItem.Text = localedString.ToString();
+            pageByPanelMenuItem.Click += new EventHandler(pagebyPanelMenuItem_Click);
+            viewItem.MenuItems.Add(pageByPanelMenuItem);
 
             //TOC Panel
             controller.getLocaledString(1073784847u, localedString, localedString.Capacity);
-            OneTierMenuItem mTocPanelMenuItem = new OneTierMenuItem();
-            mTocPanelMenuItem.Text = localedString.ToString();
-            mTocPanelMenuItem.Click += new EventHandler(TOCMenuItem_Click);
-            viewItem.MenuItems.Add(mTocPanelMenuItem);
+            OneTierMenuItem tocPanelMenuItem = new OneTierMenuItem();
+            tocPanelMenuItem.Text = localedString.ToString();
+            tocPanelMenuItem.Click += new EventHandler(TOCMenuItem_Click);
+            viewItem.MenuItems.Add(tocPanelMenuItem);
 
             OneTierMenuItem separatorItem = new OneTierMenuItem();
             separatorItem.Text = "-";
@@ -491,10 +490,10 @@ namespace OneTierClientApp
 
             #region helppopupmenu
             controller.getLocaledString(1073782330u, localedString, localedString.Capacity);
-            OneTierMenuItem showWelcometItem = new OneTierMenuItem();
-            showWelcometItem.Text = localedString.ToString();
-            showWelcometItem.Click += new EventHandler(welcomeItem_Click);
-            helpItem.MenuItems.Add(showWelcometItem);
+            OneTierMenuItem showWelcomeItem = new OneTierMenuItem();
+            showWelcomeItem.Text = localedString.ToString();
+            showWelcomeItem.Click += new EventHandler(welcomeItem_Click);
+            helpItem.MenuItems.Add(showWelcomeItem);
 
             controller.getLocaledString(1073784838u, localedString, localedString.Capacity);
             OneTierMenuItem desktopHelpItem = new OneTierMenuItem();
@@ -576,20 +575,20 @@ namespace OneTierClientApp
             mMenuMap.Add(DesktopMenus.ImportVisualization, importCustomVizItem);
             mMenuMap.Add(DesktopMenus.SaveDashboard, saveItem);
             mMenuMap.Add(DesktopMenus.SaveDashboardAs, saveAsItem);
-            mMenuMap.Add(DesktopMenus.SaveDashboardPromptOption, savePromtOptionMenuItem);
+            mMenuMap.Add(DesktopMenus.SaveDashboardPromptOption, savePromptOptionMenuItem);
             mMenuMap.Add(DesktopMenus.Export, exportToItem);
             mMenuMap.Add(DesktopMenus.ExportToPDF, exportToPDFItem);
             mMenuMap.Add(DesktopMenus.ExportToImage, exportToIMAGEItem);
             mMenuMap.Add(DesktopMenus.DashboardProperties, dashboardPropertiesItem);
             mMenuMap.Add(DesktopMenus.Preferences, preferencesItem);
-            mMenuMap.Add(DesktopMenus.Exit, quittoItem);
-            mMenuMap.Add(DesktopMenus.TocPanel, mTocPanelMenuItem);
-            mMenuMap.Add(DesktopMenus.DatasetPanel, mDatasetPanelMenuItem);
-            mMenuMap.Add(DesktopMenus.EditorPanel, mEditorPanelMenuItem);
-            mMenuMap.Add(DesktopMenus.PropertiesPanel, mPropertiesPanelMenuItem);
-            mMenuMap.Add(DesktopMenus.FilterPanel, mFilterPanelMenuItem);
-            mMenuMap.Add(DesktopMenus.VisualizationGallery, mGalleryPanelMenuItem);
-            mMenuMap.Add(DesktopMenus.LayersPanel, mLayersPanelMenuItem);
+            mMenuMap.Add(DesktopMenus.Exit, exitItem);
+            mMenuMap.Add(DesktopMenus.TocPanel, tocPanelMenuItem);
+            mMenuMap.Add(DesktopMenus.DatasetPanel, datasetPanelMenuItem);
+            mMenuMap.Add(DesktopMenus.EditorPanel, editorPanelMenuItem);
+            mMenuMap.Add(DesktopMenus.PropertiesPanel, propertiesPanelMenuItem);
+            mMenuMap.Add(DesktopMenus.FilterPanel, filterPanelMenuItem);
+            mMenuMap.Add(DesktopMenus.VisualizationGallery, galleryPanelMenuItem);
+            mMenuMap.Add(DesktopMenus.LayersPanel, layersPanelMenuItem);
             mMenuMap.Add(DesktopMenus.SwitchPresentationMode, presentationModeMenuItem);
             mMenuMap.Add(DesktopMenus.LightTheme, classicThemeMenuItem);
             mMenuMap.Add(DesktopMenus.DarkTheme, darkThemeMenuItem);

@@ -72,12 +72,12 @@ namespace OneTierClientApp
                 JObject filtersJSON = (JObject)partialRetrievalJSON["filters"];
                 foreach (var filterJSON in filtersJSON.Properties())
                 {
-                    JObject tmpPropJSON = new JObject(new JProperty("key", filterJSON.Name));
-                    foreach (JProperty vi in filtersJSON[filterJSON.Name])
+                    JObject filterEntryJSON = new JObject(new JProperty("key", filterJSON.Name));
+                    foreach (JProperty filterProperty in filtersJSON[filterJSON.Name])
                     {
-                        tmpPropJSON.Add(vi);
+                        filterEntryJSON.Add(filterProperty);
                     }
-                    ((JArray)newFiltersJSON["filter"]).Add(tmpPropJSON);
+                    ((JArray)newFiltersJSON["filter"]).Add(filterEntryJSON);
                 }
                 // "nodes" is copied from partialRetrieval and placed after the "filter" array, so
                 // the order is filter, then nodes.
@@ -160,14 +160,14 @@ namespace OneTierClientApp
             // The page is started with an empty dossier first, so there is something to show the
             // notification over.
             ShowDummyDossier();
-            StringBuilder ReserveErrorMsg = new StringBuilder(255);
-            controller.getLocaledString((UInt32)iError, ReserveErrorMsg, ReserveErrorMsg.Capacity);
-            string ErrorMsg = ReserveErrorMsg.ToString();
+            StringBuilder errorMessageBuffer = new StringBuilder(255);
+            controller.getLocaledString((UInt32)iError, errorMessageBuffer, errorMessageBuffer.Capacity);
+            string errorMessage = errorMessageBuffer.ToString();
             // For the already-published error, %1 becomes a fixed 135 and %2 becomes the name of
             // the current controller mode.
             if ((uint)iError == (uint)ErrorManagerProxy.EnumErrorCode.ERR_MANIPULATION_EIF_ALREADY_BEEN_PUBLISHED)
             {
-                ErrorMsg = ErrorMsg.Replace("%1", "135");
+                errorMessage = errorMessage.Replace("%1", "135");
                 string mode;
                 if (ControllerManagerProxy.GetControllerManagerMode() == EnumControllerManagerMode.Enum_CONTROLLER_MODE_WORKSTATION)
                 {
@@ -177,12 +177,12 @@ namespace OneTierClientApp
                 {
                     mode = "Desktop";
                 }
-                ErrorMsg = ErrorMsg.Replace("%2", mode);
+                errorMessage = errorMessage.Replace("%2", mode);
             }
 
             // The message is quoted and escaped as a JSON string.
             string showErrorNotification_Param = "{";
-            showErrorNotification_Param = showErrorNotification_Param + "\"msg\":" + JsonConvert.ToString(ErrorMsg) + ","; // construct parameters
+            showErrorNotification_Param = showErrorNotification_Param + "\"msg\":" + JsonConvert.ToString(errorMessage) + ","; // construct parameters
             showErrorNotification_Param = showErrorNotification_Param + "\"taskId\": \"" + "exitApp" + "\""; // construct parameters, quotes are needed
             showErrorNotification_Param = showErrorNotification_Param + "}";  // closing bracket for json object
 
@@ -244,9 +244,8 @@ namespace OneTierClientApp
 
         private void ReleaseComponents()
         {
-            System.ComponentModel.Container componentsLocal = components;
-            if (componentsLocal != null)
-                componentsLocal.Dispose();
+            if (components != null)
+                components.Dispose();
 
             hRelease();
         }
@@ -256,15 +255,12 @@ namespace OneTierClientApp
 
             // The controller is told shutdown is under way before it is disposed. The field is
             // cleared afterwards, so a second call does nothing.
-            ControllerProxy controllerLocal = controller;
-            if (controllerLocal != null)
-                controllerLocal.SetShuttingDown();
+            if (controller != null)
+                controller.SetShuttingDown();
 
-            ControllerProxy localController = controller;
-
-            if (localController != null)
+            if (controller != null)
             {
-                localController.Dispose();
+                controller.Dispose();
                 controller = null;
             }
         }

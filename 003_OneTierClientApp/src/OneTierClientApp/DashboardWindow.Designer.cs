@@ -164,8 +164,7 @@ namespace OneTierClientApp
 
         private void newDocMenuItem_Click(object sender, EventArgs e)
         {
-            String fileName = null;
-            launchNewWindow(fileName);
+            launchNewWindow(null);
         }
 
         private void saveEvrelorMenuItem_Click(object sender, EventArgs e)
@@ -185,12 +184,12 @@ namespace OneTierClientApp
             if (iFilePath == null)
                 return;
            
-           String richString = "";
+           String callback = "";
            String bufferType;
 
            String json = "{\"taskId\":\"saveToEVRELOR\"," + "\"fp\":\"" + iFilePath.Replace("\\", "\\\\") + "\"}";
            bufferType = "saveToEVRELOR";
-           controller.hProcessRequest(bufferType, bufferType, json, richString, false);         
+           controller.hProcessRequest(bufferType, bufferType, json, callback, false);         
         }
 
 
@@ -256,10 +255,10 @@ namespace OneTierClientApp
 
                         try
                         {
-                            string greetingscript = "evrelorApp.start";
+                            string callback = "evrelorApp.start";
                             string json = "{\"taskId\":\"loadFromEVRELOR\"," + "\"fp\":\"" + loadFileDialog.FileName.Replace("\\", "\\\\") + "\"}";
                             string bufferType = "load";
-                            controller.hProcessRequest(bufferType, bufferType, json, greetingscript, false);
+                            controller.hProcessRequest(bufferType, bufferType, json, callback, false);
                         }
                         catch (Exception fileException)
                         {
@@ -309,11 +308,11 @@ namespace OneTierClientApp
 
             try
             {
-                string greetingscript = "evrelorApp.start";
+                string callback = "evrelorApp.start";
                 string json = "{\"taskId\":\"loadFromEVRELOR\"," + "\"fp\":\"" + iPath.Replace("\\", "\\\\") + "\"}";
                 string bufferType = "load";
 
-                controller.hProcessRequest(bufferType, bufferType, json, greetingscript, false);
+                controller.hProcessRequest(bufferType, bufferType, json, callback, false);
             }
             catch (Exception fileException)
             {
@@ -346,8 +345,7 @@ namespace OneTierClientApp
 
         private void exportToPDFItem_Click(object sender, EventArgs e)
         {
-            string outString = "{}";
-            showPDFOptionEditor(null, outString);
+            showPDFOptionEditor(null, "{}");
         }
      
         private void exportToIMAGEItem_Click(object sender, EventArgs e)
@@ -376,7 +374,7 @@ namespace OneTierClientApp
                 {
                     controller.SetIMGPath(Path.GetDirectoryName(saveImageDialog.FileName));
 
-                    ScreenCapture sc = new ScreenCapture();
+                    ScreenCapture screenCapture = new ScreenCapture();
                     System.Drawing.Imaging.ImageFormat selectedImageFormat = System.Drawing.Imaging.ImageFormat.Png;
                     switch ( saveImageDialog.FilterIndex )
                     {
@@ -398,7 +396,7 @@ namespace OneTierClientApp
                     }
 
                     IntPtr browserHandle = webBrowser.Handle;
-                    sc.CaptureWindowToFile(browserHandle, saveImageDialog.FileName, selectedImageFormat);
+                    screenCapture.CaptureWindowToFile(browserHandle, saveImageDialog.FileName, selectedImageFormat);
                 }
             }
         }

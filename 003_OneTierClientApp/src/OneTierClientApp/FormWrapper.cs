@@ -23,7 +23,7 @@ namespace OneTierClientApp
 	{
 		delegate void ExportCustomVizDelegate( string scriptClass );
 		delegate void OpenFileDialogDelegate(string callback);
-		delegate void OpenAccessDialogDeletegate(string callback);
+		delegate void OpenAccessDialogDelegate(string callback);
 		delegate void OpenImageFileDialogDelegate(string callback);
 		delegate void ExportDialogDelegate(string format, string vr, string nodeKey, string options);
 		delegate void SaveDWHistoryListDelegate(string historyContent);
@@ -51,7 +51,7 @@ namespace OneTierClientApp
 
 		UpdateMenuStatusDelegate mUpdateMenuStatusDelegate = null;
 		OpenFileDialogDelegate	mOpenFileDialogDelegate = null;
-		OpenAccessDialogDeletegate mOpenAccessDialogDeletegate = null;
+		OpenAccessDialogDelegate mOpenAccessDialogDelegate = null;
 		OpenImageFileDialogDelegate mOpenImageFileDialogDelegate = null;
 		ExportDialogDelegate	mExportDialogDelegate = null;
 		SaveDWHistoryListDelegate	mSaveDWHistoryListDelegate = null;
@@ -78,7 +78,7 @@ namespace OneTierClientApp
 
 			mUpdateMenuStatusDelegate = new UpdateMenuStatusDelegate( UpdateMenuStatus );
 			mOpenFileDialogDelegate = new OpenFileDialogDelegate(openFileDialog2);
-			mOpenAccessDialogDeletegate = new OpenAccessDialogDeletegate(openAccessDialog2);
+			mOpenAccessDialogDelegate = new OpenAccessDialogDelegate(openAccessDialog2);
 			mOpenImageFileDialogDelegate = new OpenImageFileDialogDelegate(openImageFileDialog2);
 			mExportDialogDelegate = new ExportDialogDelegate(doExport2);
 			mSaveDWHistoryListDelegate	= new SaveDWHistoryListDelegate(saveDWHistoryList2);
@@ -363,12 +363,12 @@ namespace OneTierClientApp
 		private bool LiveExportCSV(string nodeKey, string restOptions, string saveFileName)
 		{
 			string strContent = "";
-			BackgroundWorker pdfBackgroundWorker = new BackgroundWorker();
-			pdfBackgroundWorker.DoWork += new DoWorkEventHandler(CSVBackgroundWorker_DoWork);
-			pdfBackgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(CSVBackgroundWorker_RunWorkerCompleted);
+			BackgroundWorker csvBackgroundWorker = new BackgroundWorker();
+			csvBackgroundWorker.DoWork += new DoWorkEventHandler(CSVBackgroundWorker_DoWork);
+			csvBackgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(CSVBackgroundWorker_RunWorkerCompleted);
 
 			string[] parameter = { nodeKey, restOptions, strContent, saveFileName };
-			pdfBackgroundWorker.RunWorkerAsync(parameter);
+			csvBackgroundWorker.RunWorkerAsync(parameter);
 
 			mDashboardWindow.showJSLoadProcessDialog();
 			return true;
@@ -486,9 +486,9 @@ namespace OneTierClientApp
 					if (length > 2) {
 						short header = (short)(bytes[0] * 256 + bytes[1]);
 
-						if (header == (short)-30384) {
+						if (header == -30384) {
 							contentType = "image/png";
-						} else if (header == (short)-40) {
+						} else if (header == -40) {
 							contentType = "image/jpeg";
 						} else {
 							switch (header) {
@@ -681,7 +681,7 @@ namespace OneTierClientApp
 					else
 					{
 						string strResult = "";
-						string options1 = "{\"taskId\":\"mojoRWExport\"," +
+						string exportRequest = "{\"taskId\":\"mojoRWExport\"," +
 							"\"params\":" +
 							"{\"filename\":\"" + dlg.FileName.Replace("\\", "\\\\") + "\"," +
 							"\"options\":" +
@@ -691,7 +691,7 @@ namespace OneTierClientApp
 							"}" +
 							"}" +
 							"}";
-						controller.hProcessRequest("exprt", "export", options1, strResult, false);
+						controller.hProcessRequest("exprt", "export", exportRequest, strResult, false);
 						mDashboardWindow.ShowSaveSuccessDialog();
 					}
 				}
@@ -731,11 +731,11 @@ namespace OneTierClientApp
 		{
 			if (mDashboardWindow.mWindowMode == DashboardWindow.EnumDashboardWindowMode.EnumDashboardWindowWorkstationLive)
 			{
-				int local_id = controller.getLiveLanguageLocale();
-				string cdInfo = "{\"taskId\":\"getCustomDescriptors\",\"localeId\": " + local_id + "}";
-				string construtedStr = "{\"actions\":[" + cdInfo + "]}";
+				int localeId = controller.getLiveLanguageLocale();
+				string cdInfo = "{\"taskId\":\"getCustomDescriptors\",\"localeId\": " + localeId + "}";
+				string constructedStr = "{\"actions\":[" + cdInfo + "]}";
 				string cdResult = null;
-				return mDashboardLiveHandler.GetCustomMessageBundle(construtedStr, ref cdResult) ? cdResult : "{\"descriptors\":[]}";
+				return mDashboardLiveHandler.GetCustomMessageBundle(constructedStr, ref cdResult) ? cdResult : "{\"descriptors\":[]}";
 			}
 			else
 			{
@@ -778,7 +778,7 @@ namespace OneTierClientApp
 		public void openAccessDialog( string callback )
 		{
 			object[] args = { callback };
-			mDashboardWindow.Invoke( mOpenAccessDialogDeletegate, args );
+			mDashboardWindow.Invoke( mOpenAccessDialogDelegate, args );
 		}
 
 
@@ -914,7 +914,7 @@ namespace OneTierClientApp
 			{
 				return;
 			}
-			Process.Start( new StringBuilder( iMailto ).ToString() );
+			Process.Start( iMailto );
 		}
 
 		public bool isWin32()
@@ -949,15 +949,15 @@ namespace OneTierClientApp
 			return true;
 		}
 
-		public bool loadSampleEVRELORFile( string iPaht )
+		public bool loadSampleEVRELORFile( string iPath )
 		{
-			if (String.IsNullOrEmpty(iPaht))
+			if (String.IsNullOrEmpty(iPath))
 			{
 				return false;
 			}
 			try
 			{
-				string filePath = Path.Combine(mDashboardWindow.getInstallPath(), iPaht + ".evrelor");
+				string filePath = Path.Combine(mDashboardWindow.getInstallPath(), iPath + ".evrelor");
 				if (File.Exists(filePath))
 				{
 					object[] args = { mDashboardWindow, null, filePath };
@@ -1062,7 +1062,7 @@ namespace OneTierClientApp
 		public string saveImageToAppFolder( string content )
 		{
 			string result = null;
-            string FileName = "tempImageData.png";
+            string fileName = "tempImageData.png";
 			// Get the AppPath
 			StringBuilder i18nStr = new StringBuilder( 4096 );
 			controller.GetAppDataPath( i18nStr, i18nStr.Capacity );
@@ -1073,7 +1073,7 @@ namespace OneTierClientApp
 				try
 				{
 					// Add path to real file.
-					result = Path.Combine(result, FileName);
+					result = Path.Combine(result, fileName);
 
 					// Decode Base64 Content
 					byte[] bytes = Convert.FromBase64String(content);
@@ -1125,8 +1125,8 @@ namespace OneTierClientApp
 			// Set to landscape
 			pdoc.DefaultPageSettings.Landscape = true;
 
-			PrintDialog PrintDialog1 = new PrintDialog();
-			PrintDialog1.Document = pdoc;
+			PrintDialog printDialog = new PrintDialog();
+			printDialog.Document = pdoc;
 
 			try
 			{
@@ -1140,7 +1140,7 @@ namespace OneTierClientApp
 				return;
 			}
 
-			if (PrintDialog1.ShowDialog() == DialogResult.OK)
+			if (printDialog.ShowDialog() == DialogResult.OK)
 			{
 				pdoc.Print();
 			}
@@ -1148,24 +1148,24 @@ namespace OneTierClientApp
 
 		public void printPage(object sender, PrintPageEventArgs ev)
 		{
-			Rectangle m = ev.MarginBounds;
+			Rectangle imageBounds = ev.MarginBounds;
 
-			if((double)mPrintImage.Width/(double)mPrintImage.Height > (double)m.Width/(double)m.Height)
+			if((double)mPrintImage.Width/(double)mPrintImage.Height > (double)imageBounds.Width/(double)imageBounds.Height)
 			{
-				m.Height = (int)(m.Width * ((double)mPrintImage.Height/(double)mPrintImage.Width));
+				imageBounds.Height = (int)(imageBounds.Width * ((double)mPrintImage.Height/(double)mPrintImage.Width));
 			}
 			else
 			{
-				m.Width = (int)(m.Height * ((double)mPrintImage.Width/(double)mPrintImage.Height));
+				imageBounds.Width = (int)(imageBounds.Height * ((double)mPrintImage.Width/(double)mPrintImage.Height));
 			}
 
-			Rectangle p = ev.PageBounds;
+			Rectangle pageBounds = ev.PageBounds;
 
 			// Set the print to center
-			double centerY = p.Height * 0.5;
-			m.Y = (int)(centerY - m.Height * 0.5);
+			double centerY = pageBounds.Height * 0.5;
+			imageBounds.Y = (int)(centerY - imageBounds.Height * 0.5);
 
-			ev.Graphics.DrawImage(mPrintImage, m);
+			ev.Graphics.DrawImage(mPrintImage, imageBounds);
 
 			ev.HasMorePages = false;
 		}
@@ -1212,13 +1212,13 @@ namespace OneTierClientApp
 			{
 				if( 0 != dlg.FileName.Length && String.Empty != dlg.FileName )
 				{
-					string retMsg;
+					string requestId;
 					string info;
 
 					string reformatPath = dlg.FileName.Replace("\\", "\\\\");
 					info = "{\"taskId\":\"VisExport\", \"sc\":\"" + scriptClass + "\", \"exportPath\":\"" + reformatPath + "\"}";
-					retMsg = "visExport";
-					controller.hProcessRequest(retMsg, retMsg, info, "evrelorApp.start", false);
+					requestId = "visExport";
+					controller.hProcessRequest(requestId, requestId, info, "evrelorApp.start", false);
 				}
 			}
 			mDashboardWindow.closeJSLoadProgressDialog();
@@ -1262,14 +1262,14 @@ namespace OneTierClientApp
 					{
 						StringBuilder	i18nStr1 = new StringBuilder( 1024 );
 						controller.getLocaledString( 2147526654u, i18nStr1, i18nStr1.Capacity );
-						string exceptionMessage1 = i18nStr1.ToString();
+						string exceptionMessagePrefix = i18nStr1.ToString();
 						controller.getLocaledString( 1073784829u, i18nStr1, i18nStr1.Capacity );
-						string exceptionMessage2 = i18nStr1.ToString();
+						string exceptionMessageSuffix = i18nStr1.ToString();
 						controller.getLocaledString( 1073784826u, i18nStr1, i18nStr1.Capacity );
 						string warningTitle = i18nStr1.ToString();
 						if (null != exp)
 						{
-							MessageBox.Show(exceptionMessage1 + exp.Message + "\n" + exceptionMessage2, warningTitle, MessageBoxButtons.OK);
+							MessageBox.Show(exceptionMessagePrefix + exp.Message + "\n" + exceptionMessageSuffix, warningTitle, MessageBoxButtons.OK);
 						}
 						return false;
 					}
@@ -1285,10 +1285,10 @@ namespace OneTierClientApp
 			{
 				StringBuilder	i18nStr = new StringBuilder( 1024 );
 				controller.getLocaledString( 2147526655u, i18nStr, i18nStr.Capacity );
-				string warningMessge = i18nStr.ToString();
+				string warningMessage = i18nStr.ToString();
 				controller.getLocaledString( 1073784826u, i18nStr, i18nStr.Capacity );
 				string warningTitle = i18nStr.ToString();
-				MessageBox.Show(warningMessge, warningTitle, MessageBoxButtons.OK);
+				MessageBox.Show(warningMessage, warningTitle, MessageBoxButtons.OK);
 			}
 			return false;
 		}
@@ -1398,12 +1398,12 @@ namespace OneTierClientApp
 
 		public void serverDIRequest(string requestID, string requestParameters, string ID, string callback)
 		{
-			BackgroundWorker pdfBackgroundWorker = new BackgroundWorker();
-			pdfBackgroundWorker.DoWork += new DoWorkEventHandler(DIRequestBackgroundWorker_DoWork);
-			pdfBackgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(DIRequestBackgroundWorker_RunWorkerCompleted);
+			BackgroundWorker diRequestBackgroundWorker = new BackgroundWorker();
+			diRequestBackgroundWorker.DoWork += new DoWorkEventHandler(DIRequestBackgroundWorker_DoWork);
+			diRequestBackgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(DIRequestBackgroundWorker_RunWorkerCompleted);
 
 			string[] parameter = { requestID, requestParameters, ID, callback };
-			pdfBackgroundWorker.RunWorkerAsync(parameter);
+			diRequestBackgroundWorker.RunWorkerAsync(parameter);
 		}
 
 		public void openNativeWindow( string objectInfo, int windowType, string requestID, string ID )
@@ -1559,7 +1559,7 @@ namespace OneTierClientApp
 			mDashboardWindow.Invoke( mSaveConnectorFileDelegate, args );
 		}
 
-		public void saveConnectorFile2( string connectorConent )
+		public void saveConnectorFile2( string connectorContent )
 		{
 			SaveFileDialog dlg = new SaveFileDialog();
 			dlg.Filter = "Connecotr Files (*.mstrcc)|*.mstrcc";
@@ -1582,7 +1582,7 @@ namespace OneTierClientApp
 			{
 				if( 0 != dlg.FileName.Length && String.Empty != dlg.FileName )
 				{
-					File.WriteAllText( dlg.FileName, connectorConent );
+					File.WriteAllText( dlg.FileName, connectorContent );
 				}
 			}
 

@@ -32,7 +32,7 @@ public class OneTierMenuItem : MenuItem, Workstation_Integration.IDesktopMenu
 
     private int mDynamicItemsStringIndex;
 
-    private int mDynamiceItemsStringCount;
+    private int mDynamicItemsStringCount;
 
     private string mDynamicItemsString;
 
@@ -47,9 +47,9 @@ public class OneTierMenuItem : MenuItem, Workstation_Integration.IDesktopMenu
         mDynamicSelectedString = null;
         mDynamicItemString = null;
         // -1 means no dynamic range has been set, so hUpdateDynamicItems does nothing until
-        // SetDynamiceItemsStringIndex is called.
+        // SetDynamicItemsStringIndex is called.
         mDynamicItemsStringIndex = -1;
-        mDynamiceItemsStringCount = 0;
+        mDynamicItemsStringCount = 0;
         mDynamicItemsString = null;
         mName = null;
         mBuffer = null;
@@ -81,7 +81,7 @@ public class OneTierMenuItem : MenuItem, Workstation_Integration.IDesktopMenu
     /// Position in MenuItems where the dynamic range starts; items before it are fixed and never
     /// removed by hUpdateDynamicItems.
     /// </summary>
-    public void SetDynamiceItemsStringIndex(int iIndex)
+    public void SetDynamicItemsStringIndex(int iIndex)
     {
         mDynamicItemsStringIndex = iIndex;
     }
@@ -114,7 +114,7 @@ public class OneTierMenuItem : MenuItem, Workstation_Integration.IDesktopMenu
     /// </summary>
     public void getDynamicItem (OneTierMenuItem dynamicItem, int type)
     {
-        for (int index = 0; index < mDynamiceItemsStringCount; ++index)
+        for (int index = 0; index < mDynamicItemsStringCount; ++index)
         {
             Object lTag = this.MenuItems[mDynamicItemsStringIndex + index].Tag;
 
@@ -409,8 +409,8 @@ public class OneTierMenuItem : MenuItem, Workstation_Integration.IDesktopMenu
             if (lDrawColor)
             {
                 // add width for color label, 8 colors
-                SizeF lF = e.Graphics.MeasureString(mName, SystemFonts.MenuFont);
-                lSize = lF.ToSize();
+                SizeF lMeasuredSize = e.Graphics.MeasureString(mName, SystemFonts.MenuFont);
+                lSize = lMeasuredSize.ToSize();
 
                 // Each swatch is a square as wide as the name's line height; 126 pixels cover the
                 // name column, matching the 125-pixel advance in OnDrawItem. With height 15 and 8
@@ -421,8 +421,8 @@ public class OneTierMenuItem : MenuItem, Workstation_Integration.IDesktopMenu
             else
             {
 
-                SizeF lF = e.Graphics.MeasureString(mBuffer.ToString(), SystemFonts.MenuFont);
-                lSize = lF.ToSize();
+                SizeF lMeasuredSize = e.Graphics.MeasureString(mBuffer.ToString(), SystemFonts.MenuFont);
+                lSize = lMeasuredSize.ToSize();
 
                 e.ItemWidth = lSize.Width + 20;
                 mInternalWidth = e.ItemWidth;
@@ -432,8 +432,8 @@ public class OneTierMenuItem : MenuItem, Workstation_Integration.IDesktopMenu
             if (Text.Equals("-"))
             {
                 // the height of a seperate is 2
-                SizeF lF = e.Graphics.MeasureString("Sample", SystemFonts.MenuFont);
-                Size lSampleSize = lF.ToSize();
+                SizeF lMeasuredSize = e.Graphics.MeasureString("Sample", SystemFonts.MenuFont);
+                Size lSampleSize = lMeasuredSize.ToSize();
 
                 // Separators take 2 pixels in the menu, but the internal height is still that of a
                 // text row.
@@ -505,36 +505,36 @@ public class OneTierMenuItem : MenuItem, Workstation_Integration.IDesktopMenu
 
                 if (mIcon != null)
                 {
-                    int lIntIconWidth = 0;
+                    int lIconOffset = 0;
 
                     // Centres the icon vertically; the same offset, doubled, is used as horizontal
                     // padding after it. A 16-pixel icon in a 22-pixel row gives offset 3 and
                     // advances x by 16 + 7.
                     if (e.Bounds.Height > mIcon.Height)
                     {
-                        lIntIconWidth = (e.Bounds.Height - mIcon.Height) / 2;
+                        lIconOffset = (e.Bounds.Height - mIcon.Height) / 2;
                     }
                     else
                     {
-                        lIntIconWidth = 1;
+                        lIconOffset = 1;
                     }
 
                     if (Enabled)
                     {
-                        e.Graphics.DrawImage(this.mIcon, e.Bounds.X, e.Bounds.Y + lIntIconWidth, this.mIcon.Height, this.mIcon.Height);
+                        e.Graphics.DrawImage(this.mIcon, e.Bounds.X, e.Bounds.Y + lIconOffset, this.mIcon.Height, this.mIcon.Height);
                     }
                     else
                     {
                         Color lTransparentColor = SystemColors.Menu;
-                        ControlPaint.DrawImageDisabled(e.Graphics, this.mIcon, e.Bounds.X, e.Bounds.Y + lIntIconWidth, lTransparentColor);
+                        ControlPaint.DrawImageDisabled(e.Graphics, this.mIcon, e.Bounds.X, e.Bounds.Y + lIconOffset, lTransparentColor);
                     }
 
-                    lIntX += this.mIcon.Height + lIntIconWidth * 2 + 1;
+                    lIntX += this.mIcon.Height + lIconOffset * 2 + 1;
                 }
                 else if (Checked && Enabled)
                 {
-                    int lInt = e.Bounds.Height - 6;
-                    Rectangle lRect = new Rectangle(e.Bounds.X, e.Bounds.Y + 3, lInt, lInt);
+                    int lGlyphSize = e.Bounds.Height - 6;
+                    Rectangle lRect = new Rectangle(e.Bounds.X, e.Bounds.Y + 3, lGlyphSize, lGlyphSize);
 
                     if (RadioCheck)
                     {
@@ -544,7 +544,7 @@ public class OneTierMenuItem : MenuItem, Workstation_Integration.IDesktopMenu
                     {
                         ControlPaint.DrawMenuGlyph(e.Graphics, lRect, MenuGlyph.Checkmark, lTextColor, lColor);
                     }
-                    lIntX += lInt + 1;
+                    lIntX += lGlyphSize + 1;
                 }
                 else
                 {
@@ -558,8 +558,8 @@ public class OneTierMenuItem : MenuItem, Workstation_Integration.IDesktopMenu
                 {
                     SolidBrush lBrushColor = new SolidBrush(Color.FromArgb(0, 0, 0));
                     // draw label name
-                    SizeF lF = e.Graphics.MeasureString(mName, SystemFonts.MenuFont);
-                    Size lNameSize = lF.ToSize();
+                    SizeF lMeasuredSize = e.Graphics.MeasureString(mName, SystemFonts.MenuFont);
+                    Size lNameSize = lMeasuredSize.ToSize();
 
                     StringBuilder lBuff = new StringBuilder(255);
                     // Names wider than 120 pixels are cut at the first character that goes over
@@ -567,15 +567,15 @@ public class OneTierMenuItem : MenuItem, Workstation_Integration.IDesktopMenu
                     if (lNameSize.Width > 120)
                     {
                         int idx = 0;
-                        lF = e.Graphics.MeasureString(lBuff.ToString(), SystemFonts.MenuFont);
-                        Size lSize = lF.ToSize();
+                        lMeasuredSize = e.Graphics.MeasureString(lBuff.ToString(), SystemFonts.MenuFont);
+                        Size lSize = lMeasuredSize.ToSize();
                         if (lSize.Width <= 108)
                         {
                             do
                             {
                                 lBuff.Append(mName.Substring(idx++, 1));
-                                lF = e.Graphics.MeasureString(lBuff.ToString(), SystemFonts.MenuFont);
-                                lSize = lF.ToSize();
+                                lMeasuredSize = e.Graphics.MeasureString(lBuff.ToString(), SystemFonts.MenuFont);
+                                lSize = lMeasuredSize.ToSize();
                             }
                             while (lSize.Width <= 108);
                         }
@@ -660,12 +660,11 @@ public class OneTierMenuItem : MenuItem, Workstation_Integration.IDesktopMenu
         {
 
             // have to clear number of remove menu items 
-            int lCount;
-            lCount = mDynamicItemsStringIndex;
-            int i = lCount + mDynamiceItemsStringCount - 1;
+            int lFirstIndex = mDynamicItemsStringIndex;
+            int i = lFirstIndex + mDynamicItemsStringCount - 1;
             // Removes the previous dynamic range from the end backwards so earlier indices stay
             // valid while deleting.
-            if (i >= lCount)
+            if (i >= lFirstIndex)
             {
                 do
                 {
@@ -676,7 +675,7 @@ public class OneTierMenuItem : MenuItem, Workstation_Integration.IDesktopMenu
             }
             mDynamicSelectedString = iSelectedID;
             mDynamicItemsString = iItemsString;
-            mDynamiceItemsStringCount = 0;
+            mDynamicItemsStringCount = 0;
 
             int lSectionCount = 0;
             int lMenuIdx = mDynamicItemsStringIndex;
@@ -721,34 +720,34 @@ public class OneTierMenuItem : MenuItem, Workstation_Integration.IDesktopMenu
                         int lDynamicItemPos = lItemStr.LastIndexOf("#C_");
                         string lElementName = lItemStr.Substring(0, lDynamicItemPos);
 
-                        OneTierMenuItem lMenuItem2 = new OneTierMenuItem();
+                        OneTierMenuItem lPaletteItem = new OneTierMenuItem();
 
-                        lMenuItem2.mDynamicItemString = (lItemStr.Substring(lDynamicItemPos));
+                        lPaletteItem.mDynamicItemString = (lItemStr.Substring(lDynamicItemPos));
 
                         // get Internal Id
-                        int lPos2 = lElementName.IndexOf("#");
-                        int lPos3 = lElementName.LastIndexOf("#");
-                        string s = lElementName.Substring(0, lPos2);
-                        if (lPos3 > lPos2)
+                        int lFirstHash = lElementName.IndexOf("#");
+                        int lLastHash = lElementName.LastIndexOf("#");
+                        string lItemText = lElementName.Substring(0, lFirstHash);
+                        if (lLastHash > lFirstHash)
                         {
-                            int lCount2 = lPos3 - lPos2 - 1;
-                            lMenuItem2.mName = lElementName.Substring(lPos2 + 1, lCount2);
-                            lMenuItem2.Name = lElementName.Substring(lPos2 + 1, lCount2);
-                            lMenuItem2.Tag = lElementName.Substring(lPos3 + 1);
+                            int lNameLength = lLastHash - lFirstHash - 1;
+                            lPaletteItem.mName = lElementName.Substring(lFirstHash + 1, lNameLength);
+                            lPaletteItem.Name = lElementName.Substring(lFirstHash + 1, lNameLength);
+                            lPaletteItem.Tag = lElementName.Substring(lLastHash + 1);
                         }
                         else
                         {
-                            lMenuItem2.mName = lElementName.Substring(lPos2 + 1);
-                            lMenuItem2.Name = lElementName.Substring(lPos2 + 1);
+                            lPaletteItem.mName = lElementName.Substring(lFirstHash + 1);
+                            lPaletteItem.Name = lElementName.Substring(lFirstHash + 1);
                         }
 
-                        lMenuItem2.Text = s;
+                        lPaletteItem.Text = lItemText;
 
                         // An item is checked when its display text equals the selected ID passed
                         // in.
-                        lMenuItem2.Checked = (s == mDynamicSelectedString);
-                        lMenuItem2.Click += mEventHandler;
-                        this.MenuItems.Add(lMenuIdx++, lMenuItem2);
+                        lPaletteItem.Checked = (lItemText == mDynamicSelectedString);
+                        lPaletteItem.Click += mEventHandler;
+                        this.MenuItems.Add(lMenuIdx++, lPaletteItem);
 
                         ++lSectionCount;
                     }
@@ -757,7 +756,7 @@ public class OneTierMenuItem : MenuItem, Workstation_Integration.IDesktopMenu
 
             // The count covers the separator and caption too, so the next rebuild removes them
             // along with the items.
-            mDynamiceItemsStringCount = lMenuIdx - mDynamicItemsStringIndex;
+            mDynamicItemsStringCount = lMenuIdx - mDynamicItemsStringIndex;
         }
     }
 

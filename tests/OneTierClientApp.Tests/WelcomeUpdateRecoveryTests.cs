@@ -186,7 +186,7 @@ namespace OneTierClientApp.Tests
                     Task main = UiThread.Run(() => Program.Main(new string[0]));
                     DashboardWindow window = Engine.WaitFor("a shown dashboard window", () => Application.OpenForms.OfType<DashboardWindow>().FirstOrDefault(w => w.Visible));
                     object mainForm = typeof(DashboardWindow).GetField("mMainAppForm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window);
-                    NotifyIcon tray = (NotifyIcon)typeof(MainAppForm).GetField("notifyIcon1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mainForm);
+                    NotifyIcon tray = (NotifyIcon)typeof(MainAppForm).GetField("notifyIcon", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mainForm);
                     bool trayDisposed = false;
                     tray.Disposed += delegate { trayDisposed = true; };
                     Engine.WaitFor("the tray balloon", Balloon);

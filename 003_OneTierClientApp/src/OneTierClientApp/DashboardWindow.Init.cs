@@ -457,7 +457,7 @@ namespace OneTierClientApp
             styleItem.MenuItems.Add(darkThemeMenuItem);
 
             //reset dynnamic item index for color palette group
-            styleItem.SetDynamiceItemsStringIndex(styleItem.MenuItems.Count);
+            styleItem.SetDynamicItemsStringIndex(styleItem.MenuItems.Count);
             // Palette and theme click handlers are stored on the style menu so it can attach them
             // to items it creates on the fly when it pops up.
             styleItem.SetEventHandler(new EventHandler(paletteItem_Click));

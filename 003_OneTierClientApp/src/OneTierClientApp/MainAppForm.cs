@@ -38,7 +38,7 @@ namespace OneTierClientApp
         private IContainer components;
         private string mUpdateFilePath = null;
         private ControllerManagerProxy controllerManager;
-        private NotifyIcon notifyIcon1;
+        private NotifyIcon notifyIcon;
         private Thread mCheckUpdateWindowThread = null;
         private CheckUpdateWindow updateWindow = null;
         private FormWindowState mLastWindowState;
@@ -110,20 +110,20 @@ namespace OneTierClientApp
 
             StringBuilder iScratchBuff = new StringBuilder(255);
             components = new System.ComponentModel.Container();
-            this.notifyIcon1 = new NotifyIcon(components);
-            components.Add(notifyIcon1);
+            this.notifyIcon = new NotifyIcon(components);
+            components.Add(notifyIcon);
 
-            notifyIcon1.BalloonTipIcon = ToolTipIcon.Info;
-            notifyIcon1.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
+            notifyIcon.BalloonTipIcon = ToolTipIcon.Info;
+            notifyIcon.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             controllerManager.getLocaledString((1 << 30) | 40525, iScratchBuff, iScratchBuff.Capacity);
-            notifyIcon1.Text = "CallaVia Desktop " + iScratchBuff.ToString();
-            notifyIcon1.Visible = true;
+            notifyIcon.Text = "CallaVia Desktop " + iScratchBuff.ToString();
+            notifyIcon.Visible = true;
 
-            notifyIcon1.DoubleClick += new EventHandler(notifyIcon_Click);
-            notifyIcon1.Click += new EventHandler(notifyIcon_Click1);
-            notifyIcon1.BalloonTipClicked += new EventHandler(notifyIcon_Click);
+            notifyIcon.DoubleClick += new EventHandler(notifyIcon_Click);
+            notifyIcon.Click += new EventHandler(notifyIcon_ShowUpdateBalloon);
+            notifyIcon.BalloonTipClicked += new EventHandler(notifyIcon_Click);
 
-            notifyIcon1.Visible = false;
+            notifyIcon.Visible = false;
 
             this.Visible = false;
 
@@ -605,12 +605,12 @@ namespace OneTierClientApp
                 this.BeginInvoke(new ShowNotifyIconDelegate(showNotifyIcon), iTime, title, desc);
                 return;
             }
-            notifyIcon1.Visible = true;
-            notifyIcon1.ShowBalloonTip(iTime, title, desc, ToolTipIcon.Info);
-            notifyIcon1.Visible = true;
+            notifyIcon.Visible = true;
+            notifyIcon.ShowBalloonTip(iTime, title, desc, ToolTipIcon.Info);
+            notifyIcon.Visible = true;
         }
 
-        private void notifyIcon_Click1(object sender, EventArgs e)
+        private void notifyIcon_ShowUpdateBalloon(object sender, EventArgs e)
         {            
             StringBuilder iScratchBuff = new StringBuilder(255);
             controllerManager.getLocaledString((1 << 30) | 40525, iScratchBuff, iScratchBuff.Capacity);
@@ -619,7 +619,7 @@ namespace OneTierClientApp
             strUpdateMessageDetails.Replace("%1", updateWindow.getProxy().mNewVersion);
             StringBuilder strRunUpdate = new StringBuilder(255);
             controllerManager.getLocaledString((1 << 30) | 41056, strRunUpdate, strRunUpdate.Capacity);
-            notifyIcon1.ShowBalloonTip(9000,"CallaVia Desktop " + iScratchBuff.ToString(), strUpdateMessageDetails.ToString() + " " + strRunUpdate.ToString(), ToolTipIcon.Info);
+            notifyIcon.ShowBalloonTip(9000,"CallaVia Desktop " + iScratchBuff.ToString(), strUpdateMessageDetails.ToString() + " " + strRunUpdate.ToString(), ToolTipIcon.Info);
         }
         private void run_auto_check_update()
         {
@@ -661,10 +661,10 @@ namespace OneTierClientApp
             {
                 do
                 {
-                    DashboardWindow v = mvDashboardWindow[0];
-                    mvDashboardWindow.Remove(v);
-                    if(v != null)
-                        v.ForceClose();
+                    DashboardWindow window = mvDashboardWindow[0];
+                    mvDashboardWindow.Remove(window);
+                    if(window != null)
+                        window.ForceClose();
 
                 } while(mvDashboardWindow.Count>0);
             }
@@ -688,8 +688,8 @@ namespace OneTierClientApp
                         StringBuilder iFileNotExistMsg = new StringBuilder(1024);
                         controllerManager.getLocaledString((1 << 30) | 43008, iFileNotExistMsg, iFileNotExistMsg.Capacity);
 
-                        String iFirstShowString = iFileNotExistMsg.ToString();
-                        MessageBox.Show(x.Message, iFirstShowString, MessageBoxButtons.OK);
+                        String title = iFileNotExistMsg.ToString();
+                        MessageBox.Show(x.Message, title, MessageBoxButtons.OK);
                     }
                 }
             }

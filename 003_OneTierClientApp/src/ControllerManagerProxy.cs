@@ -161,8 +161,7 @@ public class ControllerManagerProxy : IDisposable
         mLanguageLocale = iLanguageLocale;
         mFormatLocale = iFormatLocale;
 
-        IntPtr dllManager = createControllerManager("test", iLanguageLocale, iFormatLocale, iMode);
-        this.mDSSControllerManager = dllManager;
+        this.mDSSControllerManager = createControllerManager("test", iLanguageLocale, iFormatLocale, iMode);
         mDetectingProxy = 0;
     }
 
@@ -178,8 +177,7 @@ public class ControllerManagerProxy : IDisposable
         CultureInfo currCulture = System.Globalization.CultureInfo.CurrentCulture;
         CultureInfo currUICulture = System.Globalization.CultureInfo.CurrentUICulture;
 
-        IntPtr dllManager = createControllerManager("test", currUICulture.LCID, currCulture.LCID, iMode);
-        this.mDSSControllerManager = dllManager;
+        this.mDSSControllerManager = createControllerManager("test", currUICulture.LCID, currCulture.LCID, iMode);
         mDetectingProxy = 0;
     }
 
@@ -378,7 +376,7 @@ public class ControllerManagerProxy : IDisposable
     /// Reads the locale from native code, so it can differ from the field that
     /// getLiveLanguageLocale returns.
     /// </summary>
-    public int GetLanguangeLocale()
+    public int GetLanguageLocale()
     {
         return GetLocaleLanguage(this.mDSSControllerManager);
     }

@@ -70,12 +70,12 @@ namespace OneTierClientApp
                     bool shift =  ((int)modifiers & (int)OneTierKeyModifier.SHIFT) != 0;
                     bool ctrl =  ((int)modifiers & (int)OneTierKeyModifier.CTRL) != 0;
                     bool alt =  ((int)modifiers & (int)OneTierKeyModifier.ALT) != 0;
-                    // keyup is true only when none of Shift, Ctrl or Alt is held.
-                    bool keyup = !shift && !ctrl && !alt;
-                    bool prsOn = lHost.mPresentationModeOn;
+                    // noModifiers is true only when none of Shift, Ctrl or Alt is held.
+                    bool noModifiers = !shift && !ctrl && !alt;
+                    bool presentationOn = lHost.mPresentationModeOn;
                     // Shift+F5 enters presentation mode and Escape leaves it, both through the
                     // same delegate. mPresentationModeOn decides which one applies.
-                    if (!prsOn && windowsKeyCode == (int)Keys.F5 && shift && !ctrl && !alt)
+                    if (!presentationOn && windowsKeyCode == (int)Keys.F5 && shift && !ctrl && !alt)
                     {
                         Object[] lParams = new Object[2];
                         lParams[0] = lHost;
@@ -83,7 +83,7 @@ namespace OneTierClientApp
                         mHost.Invoke(mHost.mPresentationModeDelegate, lParams);
                         lHandled = true;
                     }
-                    else if (prsOn && keyup && windowsKeyCode == (int)Keys.Escape)
+                    else if (presentationOn && noModifiers && windowsKeyCode == (int)Keys.Escape)
                     {
                         Object[] lParams = new Object[2];
                         lParams[0] = lHost;
@@ -119,7 +119,7 @@ namespace OneTierClientApp
                     }
                     // This second chain is independent, so Ctrl+S and the keys after it are tested
                     // even if a branch above already matched.
-                    if (!prsOn && windowsKeyCode == (int)Keys.S && !shift && ctrl && !alt)
+                    if (!presentationOn && windowsKeyCode == (int)Keys.S && !shift && ctrl && !alt)
                     {
                         Object[] lParams = new Object[2];
                         lParams[0] = lHost;
@@ -127,7 +127,7 @@ namespace OneTierClientApp
                         mHost.Invoke(mHost.mSaveItemDelegate, lParams);
                         lHandled = true;
                     }
-                    else if (!prsOn && windowsKeyCode == (int)Keys.S && shift && ctrl && !alt) 
+                    else if (!presentationOn && windowsKeyCode == (int)Keys.S && shift && ctrl && !alt) 
                     {
                         Object[] lParams = new Object[2];
                         lParams[0] = lHost;
@@ -168,9 +168,9 @@ namespace OneTierClientApp
                             lHandled = true;
                         }
                     }
-                    else if (windowsKeyCode == 0x70)
+                    else if (windowsKeyCode == (int)Keys.F1)
                     {
-                        if (keyup)
+                        if (noModifiers)
                         {
                             Object[] lParams = new Object[2];
                             lParams[0] = lHost;

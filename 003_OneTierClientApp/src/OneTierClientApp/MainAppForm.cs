@@ -90,7 +90,7 @@ namespace OneTierClientApp
             if (!Cef.IsInitialized)
             {
                 CefSharp.WinForms.CefSettings settings = new CefSharp.WinForms.CefSettings();
-                if (controllerManager.GetLanguangeLocale() == 1041)
+                if (controllerManager.GetLanguageLocale() == 1041)
                 {
                     settings.Locale = "ja";
                 }

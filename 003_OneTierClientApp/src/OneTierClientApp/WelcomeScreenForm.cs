@@ -135,7 +135,6 @@ namespace OneTierClientApp
                         if ((dashboardWindow != null) && !dashboardWindow.hasActiveDashboard())
                         {
                             //if there is a dashboard window without an active dashboard, show the sample there instead of opening a new window
-                            object[] lParams = { mWelcomeForm.mHost, null, pathEVRELOR };
                             dashboardWindow.show_sample_form(pathEVRELOR);
                             mWelcomeForm.Close();
                         }
@@ -165,9 +164,9 @@ namespace OneTierClientApp
             public string getMessageBundle()
             {
                 // The capacity of ten million characters is also passed as the buffer limit.
-                StringBuilder bfbundle = new StringBuilder(10240000);
-                mWelcomeForm.mHost.GetController().getLocaleMessage(bfbundle, bfbundle.Capacity);
-                return bfbundle.ToString();
+                StringBuilder messageBundle = new StringBuilder(10240000);
+                mWelcomeForm.mHost.GetController().getLocaleMessage(messageBundle, messageBundle.Capacity);
+                return messageBundle.ToString();
             }
 
             public void sendFeedback()
@@ -222,8 +221,7 @@ namespace OneTierClientApp
                     }
                     else
                     {
-                        string fullPath = null;
-                        mWelcomeForm.mHost.LaunchNewWindow(fullPath, DashboardWindow.EnumDashboardWindowMode.EnumDashboardWindowReserved);
+                        mWelcomeForm.mHost.LaunchNewWindow(null, DashboardWindow.EnumDashboardWindowMode.EnumDashboardWindowReserved);
                     }
                 }
 
@@ -255,18 +253,18 @@ namespace OneTierClientApp
             webBrowser = new ChromiumWebBrowser(uri);
             webBrowser.BrowserSettings = settings;
 
-            Rectangle wArea = Screen.PrimaryScreen.WorkingArea;
+            Rectangle workingArea = Screen.PrimaryScreen.WorkingArea;
             int height;
             int width;
-            if (wArea.Width > wArea.Height)
+            if (workingArea.Width > workingArea.Height)
             {
-                height = (int)(wArea.Height * 0.7);
-                width = (int)(wArea.Height * 1.07);
+                height = (int)(workingArea.Height * 0.7);
+                width = (int)(workingArea.Height * 1.07);
             }
             else
             {
-                width = (int)(wArea.Width);
-                height = (int)(wArea.Width * 0.65);
+                width = workingArea.Width;
+                height = (int)(workingArea.Width * 0.65);
             }
             mBaseZoomFactor = height / 720.0;
 

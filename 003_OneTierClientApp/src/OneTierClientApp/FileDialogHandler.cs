@@ -31,9 +31,9 @@ namespace OneTierClientApp
                 return true;
             }
 
-            using (FileDialog openFileDialog = mode == CefFileDialogMode.Save ? (FileDialog)new SaveFileDialog() : new OpenFileDialog { Multiselect = mode == CefFileDialogMode.OpenMultiple })
+            using (FileDialog fileDialog = mode == CefFileDialogMode.Save ? (FileDialog)new SaveFileDialog() : new OpenFileDialog { Multiselect = mode == CefFileDialogMode.OpenMultiple })
             {
-                openFileDialog.DefaultExt = "*.";
+                fileDialog.DefaultExt = "*.";
                 string filters = "CustomFiles|";
                 for (int  i = 0;  i < acceptFilters.Count;  i++)
                 {
@@ -41,16 +41,16 @@ namespace OneTierClientApp
                         filters += ";";
                     filters += acceptFilters[i].StartsWith(".") ? "*" + acceptFilters[i] : "*.*";
                 }
-                openFileDialog.Filter = filters + "|All Files|*.*";
-                openFileDialog.FilterIndex = 1;
-                openFileDialog.RestoreDirectory = true;
+                fileDialog.Filter = filters + "|All Files|*.*";
+                fileDialog.FilterIndex = 1;
+                fileDialog.RestoreDirectory = true;
 
-                if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                if (fileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
-                    int count = openFileDialog.FileNames.Length;
+                    int count = fileDialog.FileNames.Length;
                     for (int i = 0; i < count; i++)
                     {
-                        paths.Add(openFileDialog.FileNames[i]);
+                        paths.Add(fileDialog.FileNames[i]);
                     }
                 }
             }

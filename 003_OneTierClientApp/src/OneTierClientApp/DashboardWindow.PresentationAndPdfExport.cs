@@ -156,7 +156,7 @@ namespace OneTierClientApp
         {
 
         }
-        public void closeLoadProgressDialog(bool forceCloase)
+        public void closeLoadProgressDialog(bool forceClose)
         {
 
         }

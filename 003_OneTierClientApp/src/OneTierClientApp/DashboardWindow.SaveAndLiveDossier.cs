@@ -176,11 +176,11 @@ namespace OneTierClientApp
         /// each enriched with the name, colours and type taken from the matching palette. As a side
         /// effect it rebuilds mCustomThemeLists on every call that gets past the first check.
         /// </summary>
-        public List<Dictionary<string, object>> tryParsePalleteInfo(string iPalleteInfo, string iThemeID)
+        public List<Dictionary<string, object>> tryParsePaletteInfo(string iPaletteInfo, string iThemeID)
         {
             JToken paletteTokens = null;
             JToken themes = null;
-            JObject result = JObject.Parse(iPalleteInfo);
+            JObject result = JObject.Parse(iPaletteInfo);
             List<Dictionary<string, object>> themePalettes = new List<Dictionary<string, object>>();
             List<Dictionary<string, object>> palettes = new List<Dictionary<string, object>>();
             if (!result.TryGetValue("palettes", out paletteTokens) || !result.TryGetValue("themes", out themes))
@@ -199,7 +199,7 @@ namespace OneTierClientApp
                 if (item_list.TryGetValue("id", out value) && value!=null)
                 {
                     string id=value.ToString();                        
-                  if(!DossierTheme.isBuildInTheme(id))
+                  if(!DossierTheme.isBuiltInTheme(id))
                     {
                         // Only the non-built-in theme whose id equals iThemeID is marked checked;
                         // all other custom themes are marked unchecked.

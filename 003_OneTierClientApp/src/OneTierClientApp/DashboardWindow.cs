@@ -506,7 +506,7 @@ namespace OneTierClientApp
 					String curThemeID = getLiveDossierThemeID();
 					List<Dictionary<string, object>> liveThemeInfo = null;
 
-					liveThemeInfo = tryParsePalleteInfo(mLivePalettelist, curThemeID);
+					liveThemeInfo = tryParsePaletteInfo(mLivePalettelist, curThemeID);
 					if (menu == DesktopMenus.ThemesFromPallete)
 					{
 						// The last argument selects the source, with 1 for palette themes and 2

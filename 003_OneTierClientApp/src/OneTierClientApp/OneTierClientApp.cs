@@ -100,7 +100,7 @@ namespace OneTierClientApp
         public const String darkThemeID = "F1FED8AC42B57AC1B0E9518FED0F89D6";
 
         [return: MarshalAs(UnmanagedType.U1)]
-        public static bool isBuildInTheme(String themeID)
+        public static bool isBuiltInTheme(String themeID)
         {
             bool result = false;
             // themeID must not be null, because Equals is called on it.
@@ -113,7 +113,7 @@ namespace OneTierClientApp
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool isCustomTheme(String themeID)
         {
-            return !isBuildInTheme(themeID);
+            return !isBuiltInTheme(themeID);
         }
     }
 

@@ -20,7 +20,7 @@ namespace OneTierDashboardWindow
         public delegate string DelegateGetAutoDetectProxyUrl();
         public delegate void DelegateLoadSystemFormatInfo(int iID);
         public delegate void DelegateReturnOAuthResponse(string response, [MarshalAs(UnmanagedType.U1)]bool success);
-        public delegate string DelegateControllerRestApi(ref int isSucess, int option,string projectId,string exData);
+        public delegate string DelegateControllerRestApi(ref int isSuccess, int option,string projectId,string exData);
         private delegate void BringToFrontDelegate();
         private delegate void ToggleLogoutMenuDelegate(string iFlag);
         private delegate void UpdateFormTitleDelegate(string iTitle);

@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using DrillExplorer;
 using Xunit;
 
@@ -76,10 +77,11 @@ namespace DrillExplorer.Tests
         {
             Assert.Contains("MariaDB Unicode", ODBCWrapper.GetODBCDrivers());
 
-            // The completed connection string comes back, and the connection made for it is closed.
+            // The completed connection string comes back, and the connection made for it is closed;
+            // the server drops a closed session a moment after the client leaves.
             int sessions = Sessions();
             Assert.Contains("Database=callavia", ODBCWrapper.showDataSourceDialog(IntPtr.Zero, Connection), StringComparison.OrdinalIgnoreCase);
-            Assert.Equal(sessions, Sessions());
+            Assert.True(SpinWait.SpinUntil(() => Sessions() <= sessions, 5000), "a session stays open");
 
             string ini = Path.Combine(Path.GetTempPath(), "callavia-odbc-" + Guid.NewGuid().ToString("N") + ".ini");
             File.WriteAllText(ini, "[CallaViaTest]\nDriver=MariaDB Unicode\nServer=dbhost\n");
